@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using AssemblyCSharp;
+using Assets.common;
+using Assets.common.draw;
+
+namespace Assets.Student
+{
+    /// <summary>
+    /// Student drawing surface: sends the student's strokes to the server and replaces the drawing
+    /// with states that arrive for the student.
+    /// </summary>
+    public class TouchDrawerStudent : TouchDrawer
+    {
+        Participator m_participator;
+
+        protected override void Start()
+        {
+            // Taken before base.Start so it is set before anything in the base start-up runs.
+            m_participator = Participator.Instance;
+            
+            base.Start();
+
+            BinaryStateManager.Instance.Subscribe(OnBinaryStateChanged);
+        }
+
+        /// <summary>
+        /// Unsubscribing keeps the binary state manager from calling into a destroyed drawer.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+
+            BinaryStateManager.Instance.Unsubscribe(OnBinaryStateChanged);
+        }
+
+        /// <summary>
+        /// Does nothing when no touch has been drawn, so an empty answer is never sent.
+        /// </summary>
+        public void SendBinState(String aQuestion, int aQuestionID)
+        {
+            if (m_drawHandler.HasTouchState() == false)
+                return;
+
+            List <DrawState> m_changedState = m_drawHandler.GetFullState();
+
+            TestsSession testsSession = m_participator.GetTestsSession();
+            BinaryStateGenerator binaryStateBuilder = new BinaryStateGenerator(m_changedState);
+
+            // The key has the form "test_<question>_answer_<id>".
+            testsSession.SendBinaryStateOperation(
+                binaryStateBuilder.GetBuffer(),
+                binaryStateBuilder.GetBufferSize(),
+                false, "test_" + aQuestion + "_answer_" + aQuestionID, 3);
+
+        }
+
+        /// <summary>
+        /// The sender, not e, carries the payload; only receiver type 1 is handled.
+        /// </summary>
+        public void OnBinaryStateChanged(object sender, EventArgs e)
+        {
+            Server.BinaryStateChangedIn evetArgs = (Server.BinaryStateChangedIn)sender;
+            if (evetArgs.GetReceiverType() != 1)
+            {
+                return;
+            }
+
+            Update();
+
+            BinaryStateParser testmp = new BinaryStateParser(evetArgs.GetData(), 0, (int)evetArgs.GetSize());
+            // On a failed parse the current drawing is left unchanged.
+            bool res = testmp.Analyse();
+            if (res == false)
+            {
+                UnityEngine.Debug.Log("TouchDrawerStudent OnBinaryStateChanged analyse is false");
+                return;
+            }
+            List<DrawState> forCreateStateChange = testmp.GetStates();
+            // A fresh handler holds only the received states, so the drawing is replaced, not
+            // merged.
+            DrawHandler newHandler = new DrawHandler();
+		    newHandler.AddUpdate(forCreateStateChange);
+
+            m_drawingTarget.ChangeAndUpdateDrawHandler(newHandler);
+        }
+    }
+}

@@ -74,8 +74,8 @@ namespace Assets.Server
 			internal Socket socket;
 			internal byte[] buffer;
 			internal bool isClosing = false;
-			internal Object closingInterlock = new Object();
-			internal Object connectionGuard = new Object();
+			internal object closingInterlock = new object();
+			internal object connectionGuard = new object();
 		}
 		
 		public class SendEndStruct
@@ -628,7 +628,7 @@ namespace Assets.Server
 		#endregion
 
 		#region Send methods
-		public void Send(Object aConnect, byte[] aData, UInt32 size, SendEvent anEndOfSendEvent)
+		public void Send(object aConnect, byte[] aData, UInt32 size, SendEvent anEndOfSendEvent)
 		{
 			// A zero size is a no-op, and no send event is ever set for it.
 			if (size == 0)

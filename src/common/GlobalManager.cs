@@ -4,13 +4,10 @@ using System.Collections.Generic;
 using System.Text;
 using Assets.Teacher.scripts;
 using Assets.Server;
-using Assets.AssemblyCSharp.Core.Presentation;
-using Assets.AssemblyCSharp.Core.FullLogin;
 using Assets;
 using Assets.Student;
 using Assets.common;
 using Assets.common.draw;
-using Assets.AssemblyCSharp;
 using AssemblyCSharp;
 
 namespace Assets.common

@@ -476,7 +476,7 @@ namespace Assets.Server
 							if (((needCheckSum > 0) && (_dataBufferSize < sizeof(UInt32) + 1 )) || //Check need check sum
 								((_dataBufferSize > sizeof(UInt32))  && (needCheckSum != checkSum)))
 							{
-								messageSize += headerLength;
+								messageSize += headerLength + sizeof(Int32);
 								
 								OnCheckSumError(needCheckSum, checkSum);
 								RemoveMessage(messageSize);

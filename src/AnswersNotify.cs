@@ -5,10 +5,8 @@ using AssemblyCSharp;
 using Assets.common.draw;
 
 using Assets.Student;
-using Assets.Server.Basess;
 
 using Assets.common;
-using Assets.common.Binary.Messages;
 
 /// <summary>
 /// A component with no members.

@@ -3,14 +3,10 @@ using System.Collections;
 using System.Threading;
 using AssemblyCSharp;
 using Assets.Server;
-using Assets.Server.commands_to_server;
-using Assets.Server.commands_from_server;
 using Assets.Teacher.scripts;
 using Assets.common;
-using Assets.RatingManagerFolder;
 using UnityEngine;
 using Assets.common.draw;
-using Assets.Underware;
 using System.Linq;
 
 

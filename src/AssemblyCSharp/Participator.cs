@@ -3,10 +3,7 @@ using UnityEngine;
 using Assets.Server;
 using Assets.Utils;
 using Assets;
-using Assets.Questions;
-using Assets.Settings;
 using Assets.Student;
-using Assets.EULA.scripts;
 
 namespace AssemblyCSharp
 {

@@ -155,7 +155,7 @@ namespace Assets.Student
             m_slideLoader = (SlideLoaderStudent)SlideManager.Instance.GetLoader() ?? new SlideLoaderStudent();
             m_slideLoader.SetSlideObjects(GameObject.Find("SlideObject").GetComponent<SlideImage>(), null, null);
             SlideManager.Instance.Init(ROLE.STUDENT, m_slideLoader);
-            m_slideLoader.LoadAndSetSlide(ROLE.STUDENT);
+            m_slideLoader.LoadAndSetSlide(1);
 
             m_colorImages[0] = Resources.Load("Student/img/c1") as Texture2D;
             m_colorImages[1] = Resources.Load("Student/img/c2") as Texture2D;
@@ -759,7 +759,7 @@ namespace Assets.Student
                 // works with this loader.
                 SlideManager.Instance.Init(ROLE.STUDENT, m_slideLoader);
                 presentation.state = (int)STATE.RESULT;
-                m_slideLoader.LoadAndSetSlide((int)presentation.GetSlideNumberFromPath(aUrl));
+                m_slideLoader.LoadAndSetSlide(presentation.GetSlideNumberFromPath(aUrl));
             }
         }
 

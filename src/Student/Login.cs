@@ -16,7 +16,9 @@ namespace Assets.Student
     public class LoginError
     {
         public static int  NO_ERROR  = 0;  
+        public const int  NO_ERRORS  = 0; // the teacher screen's name for NO_ERROR
         public static int  KEY_INCORRECT_ERROR  = 1;  
+        public const int  PRESENTATION_NOT_EXISTS  = 1; // the server's unknown-key answer, as the teacher screen names it
         public static int  NAME_CAPTURED_ERROR  = 2;  
         public static int  OLD_PROTOCOL_ERROR  = 3;  
         public static int  KEY_CLOSED_ERROR	 = 4;  

@@ -69,7 +69,7 @@ namespace Assets.common
             m_currentQuestionState = null;
         }
 
-        public void Subscribe(EventHandler anEventHandlerStart, EventHandler anEventHandlerEnd)
+        public void Subscribe(EventHandler anEventHandlerStart, EventHandler anEventHandlerEnd = null)
         {
             // Removing first keeps a handler from being added twice when Subscribe is repeated.
             Unsubscribe(anEventHandlerStart, anEventHandlerEnd);
@@ -89,7 +89,7 @@ namespace Assets.common
             SendMeCurrentState(anEventHandlerStart, anEventHandlerEnd);
         }
 
-        public void Unsubscribe(EventHandler anEventHandlerStart, EventHandler anEventHandlerEnd)
+        public void Unsubscribe(EventHandler anEventHandlerStart, EventHandler anEventHandlerEnd = null)
         {
             lock (eventLock)
             {

@@ -184,6 +184,11 @@ namespace Assets.common
 			return r;
 		}
 
+		public void ScaledStyle(GUIStyle style)
+		{
+			ScaledStyle(style, style.fontSize);
+		}
+
 		public void ScaledStyle(GUIStyle style, int aDefaultFontSize)
 		{
 			ScaledStyle(style, true, 0, 0, aDefaultFontSize);
@@ -330,7 +335,7 @@ namespace Assets.common
 		/// <summary>
 		/// Rounded and never below 1, so even a zero width comes back as 1.
 		/// </summary>
-		public int GetScaleW(int aW, bool aProportionSave)
+		public int GetScaleW(int aW, bool aProportionSave = false)
 		{
 			float w = aW;
 			if(aProportionSave)
@@ -424,7 +429,7 @@ namespace Assets.common
 			return GetScaleY(anchor, aY, ref dummyHeight, false, balansByProportion);
 		}
 
-		public int GetScaleH(int aH, bool aProportionSave)
+		public int GetScaleH(int aH, bool aProportionSave = false)
 		{
 			float h = aH;
 			if(aProportionSave)

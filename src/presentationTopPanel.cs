@@ -2,6 +2,8 @@ using UnityEngine;
 using AssemblyCSharp;
 using Assets.Teacher.scripts;
 using Assets.common;
+// The controller of the "teacherKey" scene, on its "Main Camera".
+using teacherKey = Assets.Teacher.scripts.LoginControllerTeacher;
 
 /// <summary>
 /// IMGUI top bar for the presenter side; which controls it draws depends on the loaded scene name,

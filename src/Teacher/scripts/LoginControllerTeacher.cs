@@ -305,6 +305,34 @@ namespace Assets.Teacher.scripts
 			Debug.Log("Assets.Student.LoginController.Login()");
 		}
 
+		/// <summary>
+		/// "Join" on the top bar of this scene: joins the lecture whose key is typed in.
+		/// </summary>
+		public void JoinPressed()
+		{
+			OnLogin();
+		}
+
+		/// <summary>
+		/// Item picked in the top bar's "+" menu, in LeftMenu's order: 0 Dropbox, 1 file system,
+		/// 2 demo.
+		/// </summary>
+		public void PopupLeftMenuSelected(int anItemNum)
+		{
+			switch (anItemNum)
+			{
+				case 0:
+					OnDropBox();
+					break;
+				case 1:
+					OnFileSystem();
+					break;
+				case 2:
+					OnDemo();
+					break;
+			}
+		}
+
 		void OnIpGetFailed(string mess)
 		{
 			objLoading.SetActive(false);

@@ -57,6 +57,10 @@ namespace Assets.Teacher.scripts
         public const int TEACHER_QUESTION_SHOW_RATING_STATE = 5;
         public const int TEACHER_STICKERS_BOARD_SHOW_STATE = 107;
         public const int TEACHER_MESSAGES_SHOW_STATE = 110;
+        // The results screen's names for the check, results and rating steps.
+        public const int testingResult = TEACHER_QUESTION_END_STATE;
+        public const int drawRating = TEACHER_QUESTION_SHOW_RESULT_STATE;
+        public const int testingShowResult = TEACHER_QUESTION_SHOW_RATING_STATE;
 
         #endregion
         #region STUDENT_STATE

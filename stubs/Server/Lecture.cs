@@ -408,9 +408,9 @@ namespace ServerStandIn
 				Log.Line(s + ": takes the place of " + old);
 				Leave(old);
 				old.Conn.Close();
-				if (lecture.Owner == old)
-					lecture.Owner = s;
 			}
+			if (lecture.Owner != null && lecture.Owner.Type == s.Type && lecture.Owner.Uuid == s.Uuid)
+				lecture.Owner = s;
 			s.Lecture = lecture;
 			s.LoggedIn = true;
 			if (s.Type == Session.PROJECTOR)

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -30,15 +31,21 @@ namespace ServerStandIn
 			}
 			using (SessionServer server = new SessionServer(port, data))
 			{
+				// Ctrl-C (SIGINT) or SIGTERM stops it.
 				ManualResetEventSlim stop = new ManualResetEventSlim();
-				Console.CancelKeyPress += (sender, e) =>
+				using (PosixSignalRegistration sigint = PosixSignalRegistration.Create(PosixSignal.SIGINT, Stop))
+				using (PosixSignalRegistration sigterm = PosixSignalRegistration.Create(PosixSignal.SIGTERM, Stop))
 				{
-					e.Cancel = true;
-					stop.Set();
-				};
-				server.Start();
-				stop.Wait();
+					server.Start();
+					stop.Wait();
+				}
 				Log.Line("stopping");
+
+				void Stop(PosixSignalContext context)
+				{
+					context.Cancel = true;
+					stop.Set();
+				}
 			}
 			return 0;
 		}

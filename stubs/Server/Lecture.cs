@@ -409,7 +409,8 @@ namespace ServerStandIn
 				Leave(old);
 				old.Conn.Close();
 			}
-			if (lecture.Owner != null && lecture.Owner.Type == s.Type && lecture.Owner.Uuid == s.Uuid)
+			// The owner gets the users count: a projector that comes back, or comes after the owner left.
+			if (s.Type == Session.PROJECTOR && lecture.Owner?.Lecture != lecture)
 				lecture.Owner = s;
 			s.Lecture = lecture;
 			s.LoggedIn = true;

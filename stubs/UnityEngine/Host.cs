@@ -1,0 +1,731 @@
+// Stand-in for the game engine's host side: the frame loop, scene loading, typed input and the screen list that the player and the tests drive.
+/*
+ HOST API: UnityEngine.Host.Engine (static). Call it from one thread, the frame loop's (input commands and ClickText may
+ come from another thread: they only queue). Engine state is global: tests that use it must not run in parallel.
+
+ Set-up
+   Init(dataFolder, width = 1024, height = 768)  resets everything: objects, scenes, time, input, GUI focus, loaded assets,
+       logs; creates dataFolder; loads PlayerPrefs (prefs.json) and the device id (device-id.txt) from it;
+       Application.persistentDataPath = dataFolder/persistent. Platform, SystemLanguage, Version go back to their defaults.
+   Platform (RuntimePlatform.LinuxPlayer), SystemLanguage (English), Version ("1.0"): settable, read by Application.
+   SetScreen(width, height, dpi = 96)            Screen.width/height/dpi.
+   Log (TextWriter, default Console.Error)        where Debug.Log/LogError/LogException write; Errors: the errors logged.
+   RegisterScene(name, Action builder)            the builder creates the scene's GameObjects (Application.LoadLevel(name)).
+   LoadScene(name)                                Application.LoadLevel: at once outside a frame, else at the end of it.
+   CreatePrefab(name)                             a GameObject outside the scene (no messages, not found) to Instantiate.
+   Layout(gameObject, x, y, w, h)                 places a uGUI object on the screen (GUI coordinates), since no canvas
+                                                  layout runs; then Click(x, y) reaches it and the screen list shows its rect.
+   Quit()                                         OnApplicationQuit, PlayerPrefs.Save, destroys every object.
+ Frames
+   Step(deltaTime = 1/30)   one frame: the next queued input, Start, Update, coroutines, Invoke, LateUpdate, OnGUI passes
+                            (the screen list), then deferred Destroy and level loads.
+   RunFor(seconds, dt)      steps through simulated time (no waiting). RunUntil(condition, timeoutSeconds, dt) steps,
+                            pacing to real time (for network replies), until condition is true; false on timeout.
+ Input (GUI coordinates: origin top-left, y down; Input.mousePosition is the engine's y up). Each command queues frames;
+ each Step takes the next one.
+   Click(x, y)              frame 1: mouse down (GetMouseButtonDown) and the GUI click; frame 2: mouse up.
+   ClickText(text)          the first clickable item of the current screen list, in click order, whose text (or uGUI
+                            object name) equals text, else contains it, else whose image name contains it: a uGUI Button
+                            is pressed (onClick), else it is clicked at its centre. False if none.
+   Type(text)               typed into the focused field (a GUI.TextField or uGUI InputField that a click focused).
+   Key(name)                "backspace" (to the focused field), "return" (Submit; ends a uGUI edit), "escape" (Cancel);
+                            any name is also a button for Input.GetButtonDown.
+   Touch(x, y)              frame 1: touch Began (and mouse down if Input.simulateMouseWithTouches) and the GUI click;
+                            frame 2: Ended (mouse up).
+   Drag(x1, y1, x2, y2, steps = 5)  down, steps moves, up; as touches on Android/IPhonePlayer (and mouse when simulated),
+                            as the mouse elsewhere; uGUI IBeginDragHandler/IDragHandler under the start point get it.
+   Scroll(x, y, dy)         scrolls the GUI scroll view under the point by dy pixels.
+   AnswerFileDialog(path)   the answer of the next save-file dialog (SFB); FileDialog (Func<string,string>, title in,
+                            path out) is asked when none is queued; neither: the dialog is cancelled ("").
+   InputPending             true while queued input frames remain.
+ Output
+   Screen                   the last frame's screen list (ScreenItem: Kind, Text, Image, X, Y, W, H, Depth, Clickable,
+                            On, Focused, Owner), back to front: legacy GUITexture/GUIText, uGUI, then OnGUI controls.
+   Dump()                   one line per item, e.g. button "Login" [412,300 200x40] img=Teacher/img/b_join
+   Find(text)               the first item whose text equals (else contains) text, or null.
+   OpenedUrls, Shared       URLs given to Application.OpenURL; what NativeShare would have shared.
+   ShownPixels(texture)     the pixels of the texture's last Apply (what the screen would show).
+ Kinds: button, toggle, grid (SelectionGrid cell), textfield, box, label, texture, window, modalwindow, scrollview,
+        guitexture, guitext, ui-button, ui-toggle, ui-input, ui-scrollbar, ui-text, ui-image.
+*/
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+[assembly: InternalsVisibleTo("Plugins")]
+
+namespace UnityEngine.Host
+{
+	/// <summary>One thing on the screen. Rect in GUI coordinates (top-left origin).</summary>
+	public sealed class ScreenItem
+	{
+		internal ScreenItem(string kind, string text, string image, Rect rect)
+		{
+			Kind = kind;
+			Text = text;
+			Image = image;
+			X = rect.x; Y = rect.y; W = rect.width; H = rect.height;
+			Visible = rect;
+		}
+
+		public string Kind { get; }
+		public string Text { get; }
+		public string Image { get; }
+		public float X { get; }
+		public float Y { get; }
+		public float W { get; }
+		public float H { get; }
+		public int Depth { get; internal set; }
+		public bool Clickable { get; internal set; }
+		public bool? On { get; internal set; }
+		public bool Focused { get; internal set; }
+		/// <summary>The script that drew it (OnGUI), or the GameObject (uGUI and legacy items).</summary>
+		public string Owner { get; internal set; }
+
+		internal Rect Visible;
+		internal int Window = -1, WindowSeq = -1, ScriptOrder;
+		internal bool Modal;
+		internal (MonoBehaviour, int) Key;
+		internal Component Ui;
+
+		public override string ToString()
+		{
+			var sb = new StringBuilder(Kind);
+			if (On.HasValue)
+				sb.Append(On.Value ? " [x]" : " [ ]");
+			if (!string.IsNullOrEmpty(Text))
+				sb.Append(" \"").Append(Text.Replace("\n", "\\n")).Append('"');
+			sb.Append(string.Format(CultureInfo.InvariantCulture, " [{0:0},{1:0} {2:0}x{3:0}]", X, Y, W, H));
+			if (Image != null)
+				sb.Append(" img=").Append(Image);
+			if (Focused)
+				sb.Append(" focused");
+			if (Ui != null)
+				sb.Append(" on ").Append(Owner);
+			if (Window >= 0 && Kind != "window" && Kind != "modalwindow")
+				sb.Append(" in window ").Append(Window);
+			return sb.ToString();
+		}
+	}
+
+	internal sealed class InputFrame
+	{
+		public Vector2? pointer;
+		public bool down, up, held, click, touchInput, isScroll;
+		public TouchPhase phase;
+		public string text, key;
+		public ScreenItem uiClick;
+		public Vector2 scroll;
+		public int drag;
+	}
+
+	public static class Engine
+	{
+		static readonly List<GameObject> s_objects = new List<GameObject>();
+		static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
+		static readonly Queue<(string, bool)> s_loads = new Queue<(string, bool)>();
+		static readonly List<(Object, float)> s_destroys = new List<(Object, float)>();
+		static readonly Queue<InputFrame> s_input = new Queue<InputFrame>();
+		static readonly Queue<string> s_fileAnswers = new Queue<string>();
+		static readonly List<string> s_urls = new List<string>(), s_shared = new List<string>();
+		internal static readonly List<string> LoggedErrors = new List<string>();
+		static List<ScreenItem> s_screen = new List<ScreenItem>();
+		static bool s_inFrame;
+		static Vector2 s_lastPointer;
+		static InputField s_uiFocus;
+		static GameObject s_dragTarget;
+
+		public static string DataFolder { get; private set; }
+		internal static string PersistentDataPath { get; private set; } = string.Empty;
+		public static RuntimePlatform Platform { get; set; } = RuntimePlatform.LinuxPlayer;
+		public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.English;
+		public static string Version { get; set; } = "1.0";
+		public static TextWriter Log { get; set; } = Console.Error;
+		public static Func<string, string> FileDialog { get; set; }
+
+		public static string[] Errors { get { lock (LoggedErrors) return LoggedErrors.ToArray(); } }
+		public static string[] OpenedUrls { get { lock (s_urls) return s_urls.ToArray(); } }
+		public static string[] Shared { get { lock (s_shared) return s_shared.ToArray(); } }
+		public static IReadOnlyList<GameObject> Objects => s_objects.Where(o => o.m_inScene).ToList();
+		public static IReadOnlyList<ScreenItem> Screen { get { lock (s_input) return s_screen; } }
+		public static bool InputPending { get { lock (s_input) return s_input.Count > 0; } }
+		internal static List<GameObject> SceneObjects => s_objects;
+
+		public static void Init(string dataFolder, int width = 1024, int height = 768)
+		{
+			foreach (GameObject go in s_objects.ToList())
+				foreach (Component c in go.m_components)
+					c.m_destroyed = true;
+			foreach (GameObject go in s_objects)
+				go.m_destroyed = true;
+			s_objects.Clear();
+			s_scenes.Clear();
+			s_loads.Clear();
+			s_destroys.Clear();
+			lock (s_input)
+			{
+				s_input.Clear();
+				s_screen = new List<ScreenItem>();
+				s_fileAnswers.Clear();
+			}
+			lock (s_urls) s_urls.Clear();
+			lock (s_shared) s_shared.Clear();
+			lock (LoggedErrors) LoggedErrors.Clear();
+			s_uiFocus = null;
+			s_dragTarget = null;
+			Time.time = Time.deltaTime = 0;
+			Time.frameCount = 0;
+			Input.Reset();
+			Input.s_mouse = Vector3.zero;
+			Input.simulateMouseWithTouches = true;
+			Gui.Reset();
+			GUI.depth = 0;
+			Resources.Reset();
+			Application.loadedLevelName = string.Empty;
+			Platform = RuntimePlatform.LinuxPlayer;
+			SystemLanguage = SystemLanguage.English;
+			Version = "1.0";
+			SetScreen(width, height);
+			UnityEngine.Screen.sleepTimeout = SleepTimeout.SystemSetting;
+			DataFolder = Path.GetFullPath(dataFolder);
+			Directory.CreateDirectory(DataFolder);
+			PersistentDataPath = Path.Combine(DataFolder, "persistent");
+			Directory.CreateDirectory(PersistentDataPath);
+			PlayerPrefs.Load(DataFolder);
+			SystemInfo.Load(DataFolder);
+		}
+
+		public static void SetScreen(int width, int height, float dpi = 96)
+		{
+			UnityEngine.Screen.width = width;
+			UnityEngine.Screen.height = height;
+			UnityEngine.Screen.dpi = dpi;
+		}
+
+		public static void RegisterScene(string name, Action builder) => s_scenes[name] = builder;
+
+		public static void LoadScene(string name) => QueueLoad(name, false);
+
+		public static GameObject CreatePrefab(string name) => new GameObject(name, false);
+
+		public static void Layout(GameObject go, float x, float y, float w, float h)
+		{
+			go.AddComponent<RectTransform>();
+			var rt = (RectTransform)go.transform;
+			rt.m_size = new Vector2(w, h);
+			rt.position = new Vector3(x + w * rt.m_pivot.x, UnityEngine.Screen.height - y - h + h * rt.m_pivot.y, rt.position.z);
+		}
+
+		public static Color32[] ShownPixels(Texture2D texture) => texture.m_applied == null ? null : (Color32[])texture.m_applied.Clone();
+
+		public static void Quit()
+		{
+			foreach (MonoBehaviour mb in Behaviours())
+				mb.Send("OnApplicationQuit");
+			PlayerPrefs.Save();
+			foreach (GameObject go in s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList())
+				DestroyNow(go);
+		}
+
+		// ---- frames ----
+
+		public static void Step(float deltaTime = 1f / 30f)
+		{
+			if (s_inFrame)
+				throw new InvalidOperationException("Engine.Step called inside a frame");
+			s_inFrame = true;
+			try
+			{
+				Time.frameCount++;
+				Time.deltaTime = deltaTime;
+				Time.time += deltaTime;
+				InputFrame f;
+				lock (s_input)
+					f = s_input.Count > 0 ? s_input.Dequeue() : null;
+				ApplyInput(f);
+				List<MonoBehaviour> all = Behaviours();
+				foreach (MonoBehaviour mb in all)
+					if (mb.m_on && !mb.m_started && !mb.m_destroyed)
+					{
+						mb.m_started = true;
+						mb.Send("Start");
+					}
+				Send(all, "Update");
+				foreach (MonoBehaviour mb in Behaviours())
+					if (!mb.m_destroyed && mb.m_coroutines.Count > 0)
+						mb.RunCoroutines();
+				foreach (MonoBehaviour mb in Behaviours())
+					if (!mb.m_destroyed && mb.m_invokes.Count > 0 && mb.gameObject.activeInHierarchy)
+						mb.RunInvokes();
+				Send(Behaviours(), "LateUpdate");
+				DoGui(f);
+				EndOfFrame();
+			}
+			finally
+			{
+				s_inFrame = false;
+			}
+		}
+
+		public static void RunFor(float seconds, float dt = 1f / 30f)
+		{
+			for (float t = 0; t < seconds - dt / 2; t += dt)
+				Step(dt);
+		}
+
+		public static bool RunUntil(Func<bool> condition, float timeoutSeconds, float dt = 1f / 30f)
+		{
+			var watch = System.Diagnostics.Stopwatch.StartNew();
+			for (int i = 0; !condition(); i++)
+			{
+				if (watch.Elapsed.TotalSeconds > timeoutSeconds)
+					return false;
+				Step(dt);
+				int ahead = (int)((i + 1) * dt * 1000 - watch.ElapsedMilliseconds);
+				if (ahead > 0)
+					Thread.Sleep(ahead);
+			}
+			return true;
+		}
+
+		static void Send(List<MonoBehaviour> list, string message)
+		{
+			foreach (MonoBehaviour mb in list)
+				if (mb.m_on && mb.m_started && !mb.m_destroyed)
+					mb.Send(message);
+		}
+
+		static List<MonoBehaviour> Behaviours() =>
+			s_objects.Where(o => o.m_inScene).SelectMany(o => o.m_components.OfType<MonoBehaviour>()).ToList();
+
+		/// <summary>Depth first from the roots: the order uGUI draws in (later on top).</summary>
+		static IEnumerable<GameObject> Hierarchy()
+		{
+			var stack = new Stack<GameObject>(s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).Reverse());
+			while (stack.Count > 0)
+			{
+				GameObject go = stack.Pop();
+				yield return go;
+				for (int i = go.transform.m_children.Count - 1; i >= 0; i--)
+					stack.Push(go.transform.m_children[i].gameObject);
+			}
+		}
+
+		internal static void Register(GameObject go) => s_objects.Add(go);
+
+		internal static void MoveToEnd(GameObject go)
+		{
+			if (s_objects.Remove(go))
+				s_objects.Add(go);
+		}
+
+		internal static void AddOpenedUrl(string url) { lock (s_urls) s_urls.Add(url); }
+		internal static void AddShared(string what) { lock (s_shared) s_shared.Add(what); }
+
+		internal static string TakeFileDialogAnswer(string title)
+		{
+			string answer = null;
+			lock (s_input)
+				if (s_fileAnswers.Count > 0)
+					answer = s_fileAnswers.Dequeue();
+			if (answer == null && FileDialog != null)
+				answer = FileDialog(title);
+			return answer ?? string.Empty;
+		}
+
+		// ---- destroy and load at the end of the frame ----
+
+		internal static void QueueDestroy(Object obj, float delay)
+		{
+			if (Object.Alive(obj))
+				s_destroys.Add((obj, Time.time + delay));
+		}
+
+		internal static void QueueLoad(string name, bool additive)
+		{
+			s_loads.Enqueue((name, additive));
+			if (!s_inFrame)
+				EndOfFrame();
+		}
+
+		static void EndOfFrame()
+		{
+			foreach ((Object, float) d in s_destroys.ToList())
+				if (Time.time >= d.Item2)
+				{
+					s_destroys.Remove(d);
+					DestroyNow(d.Item1);
+				}
+			while (s_loads.Count > 0)
+			{
+				(string name, bool additive) = s_loads.Dequeue();
+				if (!s_scenes.TryGetValue(name, out Action builder))
+				{
+					Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
+					continue;
+				}
+				if (!additive)
+				{
+					foreach (GameObject go in s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList())
+						DestroyNow(go);
+					Application.loadedLevelName = name;
+					Gui.s_focus = default;
+					s_uiFocus = null;
+				}
+				try
+				{
+					builder();
+				}
+				catch (Exception e)
+				{
+					Debug.LogException(e);
+				}
+			}
+		}
+
+		static void DestroyNow(Object obj)
+		{
+			if (!Object.Alive(obj))
+				return;
+			switch (obj)
+			{
+				case GameObject go:
+					go.transform.m_parent?.m_children.Remove(go.transform);
+					DestroyTree(go);
+					break;
+				case Transform _:
+					Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+					break;
+				case Component c:
+					DestroyComponent(c);
+					c.gameObject.m_components.Remove(c);
+					break;
+				default:
+					obj.m_destroyed = true;
+					break;
+			}
+		}
+
+		static void DestroyTree(GameObject go)
+		{
+			foreach (Transform ch in go.transform.m_children.ToList())
+				DestroyTree(ch.gameObject);
+			foreach (Component c in go.m_components.ToList())
+				DestroyComponent(c);
+			go.m_destroyed = true;
+			s_objects.Remove(go);
+		}
+
+		static void DestroyComponent(Component c)
+		{
+			if (c is MonoBehaviour mb)
+			{
+				if (mb.m_on)
+				{
+					mb.m_on = false;
+					mb.Send("OnDisable");
+				}
+				if (mb.m_awoken)
+					mb.Send("OnDestroy");
+				mb.m_coroutines.Clear();
+				mb.m_invokes.Clear();
+			}
+			c.m_destroyed = true;
+		}
+
+		// ---- input ----
+
+		static void Queue(params InputFrame[] frames)
+		{
+			lock (s_input)
+				foreach (InputFrame f in frames)
+					s_input.Enqueue(f);
+		}
+
+		public static void Click(float x, float y) => Queue(
+			new InputFrame { pointer = new Vector2(x, y), down = true, held = true, click = true },
+			new InputFrame { pointer = new Vector2(x, y), up = true });
+
+		public static void Touch(float x, float y) => Queue(
+			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Began, down = true, held = true, click = true },
+			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Ended, up = true });
+
+		public static void Drag(float x1, float y1, float x2, float y2, int steps = 5)
+		{
+			bool touch = Platform == RuntimePlatform.Android || Platform == RuntimePlatform.IPhonePlayer;
+			steps = Math.Max(1, steps);
+			var frames = new List<InputFrame> { new InputFrame { pointer = new Vector2(x1, y1), touchInput = touch, phase = TouchPhase.Began, down = true, held = true } };
+			for (int i = 1; i <= steps; i++)
+			{
+				var p = Vector2.Lerp(new Vector2(x1, y1), new Vector2(x2, y2), (float)i / steps);
+				frames.Add(new InputFrame { pointer = p, touchInput = touch, phase = TouchPhase.Moved, held = true, drag = i == 1 ? 1 : 2 });
+			}
+			frames.Add(new InputFrame { pointer = new Vector2(x2, y2), touchInput = touch, phase = TouchPhase.Ended, up = true, drag = 3 });
+			Queue(frames.ToArray());
+		}
+
+		public static void Scroll(float x, float y, float dy) => Queue(new InputFrame { pointer = new Vector2(x, y), isScroll = true, scroll = new Vector2(0, dy) });
+
+		public static void Type(string text) => Queue(new InputFrame { text = text });
+
+		public static void Key(string name) => Queue(new InputFrame { key = name });
+
+		public static void AnswerFileDialog(string path) { lock (s_input) s_fileAnswers.Enqueue(path); }
+
+		public static bool ClickText(string text)
+		{
+			List<ScreenItem> clickable = Gui.ByPriority(Screen).Where(i => i.Clickable).ToList();
+			ScreenItem item = clickable.FirstOrDefault(i => i.Text == text || i.Ui != null && i.Owner == text)
+				?? clickable.FirstOrDefault(i => Contains(i.Text, text) || i.Ui != null && Contains(i.Owner, text))
+				?? clickable.FirstOrDefault(i => Contains(i.Image, text));
+			if (item == null)
+				return false;
+			if (item.Ui != null && (item.W <= 0 || item.H <= 0))
+				Queue(new InputFrame { uiClick = item });
+			else
+				Click(item.Visible.center.x, item.Visible.center.y);
+			return true;
+		}
+
+		static bool Contains(string s, string part) => s != null && s.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
+
+		public static ScreenItem Find(string text)
+		{
+			IReadOnlyList<ScreenItem> items = Screen;
+			return items.FirstOrDefault(i => i.Text == text) ?? items.FirstOrDefault(i => Contains(i.Text, text));
+		}
+
+		public static string Dump() => string.Join(Environment.NewLine, Screen.Select(i => i.ToString()));
+
+		static void ApplyInput(InputFrame f)
+		{
+			Input.Reset();
+			if (f == null || f.pointer == null)
+				return;
+			Vector2 p = f.pointer.Value;
+			var engine = new Vector2(p.x, UnityEngine.Screen.height - p.y);
+			Vector2 delta = f.phase == TouchPhase.Began ? Vector2.zero : engine - s_lastPointer;
+			s_lastPointer = engine;
+			bool mouse = !f.touchInput || Input.simulateMouseWithTouches;
+			if (f.touchInput)
+				Input.s_touches.Add(new Touch
+				{
+					position = engine, deltaPosition = delta,
+					phase = f.phase == TouchPhase.Moved && delta == Vector2.zero ? TouchPhase.Stationary : f.phase
+				});
+			if (mouse)
+			{
+				Input.s_mouse = engine;
+				Input.s_down[0] = f.down;
+				Input.s_up[0] = f.up;
+				Input.s_held[0] = f.held;
+			}
+			if (f.drag == 1)
+				s_dragTarget = UiAt(p, c => c is IBeginDragHandler || c is IDragHandler);
+			if (f.drag > 0 && s_dragTarget)
+			{
+				var data = new PointerEventData { position = engine, delta = delta };
+				foreach (Component c in s_dragTarget.m_components.ToList())
+				{
+					if (f.drag == 1 && c is IBeginDragHandler b)
+						Guard(() => b.OnBeginDrag(data));
+					if (f.drag <= 2 && c is IDragHandler d)
+						Guard(() => d.OnDrag(data));
+				}
+			}
+			if (f.drag == 3)
+				s_dragTarget = null;
+		}
+
+		static void Guard(Action a)
+		{
+			try
+			{
+				a();
+			}
+			catch (Exception e)
+			{
+				Debug.LogException(e);
+			}
+		}
+
+		/// <summary>The topmost laid-out uGUI object under the point with a matching component (or a parent with one).</summary>
+		static GameObject UiAt(Vector2 p, Func<Component, bool> wanted)
+		{
+			GameObject hit = null;
+			foreach (GameObject go in Hierarchy())
+				if (go.activeInHierarchy && go.transform is RectTransform rt && rt.m_size.x > 0 && rt.ScreenRect.Contains(p))
+					hit = go;
+			for (Transform t = hit?.transform; t != null; t = t.m_parent)
+				if (t.gameObject.m_components.Any(wanted))
+					return t.gameObject;
+			return null;
+		}
+
+		// ---- the GUI: passes, clicks, typing, the screen list ----
+
+		static void DoGui(InputFrame f)
+		{
+			List<MonoBehaviour> scripts = Behaviours().Where(mb => mb.m_on && mb.m_started && mb.HasMessage("OnGUI")).ToList();
+			if (f != null && (f.click || f.text != null || f.key != null || f.uiClick != null || f.isScroll))
+			{
+				List<ScreenItem> layout = Gui.RunPass(Gui.Pass.Layout, scripts);
+				bool eventPass = false;
+				if (f.click)
+				{
+					Vector2 p = f.pointer.Value;
+					ScreenItem hit = Gui.ByPriority(UiItems().Concat(layout)).FirstOrDefault(i => i.Clickable && i.Visible.Contains(p));
+					Gui.s_focus = default;
+					s_uiFocus = null;
+					if (hit?.Ui != null)
+						PressUi(hit);
+					else if (hit != null)
+					{
+						Gui.s_target = hit.Key;
+						if (hit.Kind == "textfield")
+							Gui.s_focus = hit.Key;
+						eventPass = true;
+					}
+				}
+				if (f.uiClick != null)
+					PressUi(f.uiClick);
+				if (f.isScroll)
+				{
+					ScreenItem view = layout.LastOrDefault(i => i.Kind == "scrollview" && i.Visible.Contains(f.pointer.Value));
+					if (view != null)
+					{
+						Gui.s_scrollTarget = view.Key;
+						Gui.s_scrollDelta = f.scroll;
+						eventPass = true;
+					}
+				}
+				if (f.text != null || f.key != null)
+				{
+					Gui.s_typed = f.text;
+					Gui.s_key = f.key?.ToLowerInvariant();
+					eventPass |= Gui.s_focus.Item1 != null;
+					TypeIntoUi(f);
+				}
+				if (eventPass)
+					Gui.RunPass(Gui.Pass.Event, scripts);
+				Gui.s_target = Gui.s_scrollTarget = default;
+				Gui.s_typed = Gui.s_key = null;
+			}
+			List<ScreenItem> items = UiItems().ToList();
+			items.AddRange(Gui.RunPass(Gui.Pass.Repaint, scripts));
+			lock (s_input)
+				s_screen = items;
+		}
+
+		static void PressUi(ScreenItem item)
+		{
+			switch (item.Ui)
+			{
+				case Button b:
+					b.Press();
+					break;
+				case Toggle t when t.CanInteract():
+					t.isOn = !t.isOn;
+					break;
+				case InputField field when field.CanInteract():
+					s_uiFocus = field;
+					break;
+			}
+		}
+
+		static void TypeIntoUi(InputFrame f)
+		{
+			if (!s_uiFocus)
+				return;
+			if (f.text != null)
+				s_uiFocus.Type(f.text);
+			string key = f.key?.ToLowerInvariant();
+			if (key == "backspace" && s_uiFocus.text.Length > 0)
+				s_uiFocus.text = s_uiFocus.text.Substring(0, s_uiFocus.text.Length - 1);
+			if (key == "return" || key == "enter")
+			{
+				InputField field = s_uiFocus;
+				s_uiFocus = null;
+				field.onEndEdit.Invoke(field.text);
+			}
+		}
+
+		/// <summary>Legacy GUITexture/GUIText (by z), then the uGUI components in hierarchy order.</summary>
+		static IEnumerable<ScreenItem> UiItems()
+		{
+			var legacy = new List<(float, ScreenItem)>();
+			var ui = new List<ScreenItem>();
+			int w = UnityEngine.Screen.width, h = UnityEngine.Screen.height;
+			foreach (GameObject go in Hierarchy())
+			{
+				if (!go.activeInHierarchy || Hidden(go))
+					continue;
+				Vector3 pos = go.transform.position;
+				Rect rect = go.transform is RectTransform rt && rt.m_size.x > 0 ? rt.ScreenRect : default;
+				bool selectable = go.GetComponent<Selectable>() != null;
+				foreach (Component c in go.m_components)
+				{
+					if (c is Behaviour b && !b.enabled)
+						continue;
+					ScreenItem item = null;
+					switch (c)
+					{
+						case GUITexture gt when gt.texture:
+							Rect inset = gt.pixelInset;
+							var r = new Rect(pos.x * w + inset.x, h - (pos.y * h + inset.y) - inset.height, inset.width, inset.height);
+							legacy.Add((pos.z, new ScreenItem("guitexture", null, gt.texture.name, r) { Owner = go.name }));
+							break;
+						case GUIText gx:
+							int size = gx.fontSize > 0 ? gx.fontSize : 13;
+							var tr = new Rect(pos.x * w + gx.pixelOffset.x, h - (pos.y * h + gx.pixelOffset.y), gx.text.Length * size * 0.6f, size * 1.2f);
+							legacy.Add((pos.z, new ScreenItem("guitext", gx.text, null, tr) { Owner = go.name }));
+							break;
+						case Button btn:
+							item = new ScreenItem("ui-button", go.GetComponentInChildren<Text>()?.text ?? go.name, btn.image?.sprite?.name, rect) { Clickable = btn.CanInteract() };
+							break;
+						case Toggle tg:
+							item = new ScreenItem("ui-toggle", go.GetComponentInChildren<Text>()?.text ?? go.name, null, rect) { Clickable = tg.CanInteract(), On = tg.isOn };
+							break;
+						case InputField field:
+							item = new ScreenItem("ui-input", field.text, null, rect) { Clickable = field.CanInteract(), Focused = field == s_uiFocus };
+							break;
+						case Scrollbar bar:
+							item = new ScreenItem("ui-scrollbar", bar.value.ToString("0.##", CultureInfo.InvariantCulture), null, rect);
+							break;
+						case Text text:
+							item = new ScreenItem("ui-text", text.text, null, rect);
+							break;
+						case Image img when !selectable:
+							item = new ScreenItem("ui-image", null, img.sprite?.name, rect);
+							break;
+					}
+					if (item != null)
+					{
+						item.Ui = c;
+						item.Owner = go.name;
+						ui.Add(item);
+					}
+				}
+			}
+			return legacy.OrderBy(l => l.Item1).Select(l => l.Item2).Concat(ui);
+		}
+
+		static bool Hidden(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.m_parent)
+			{
+				CanvasGroup g = t.gameObject.GetComponent<CanvasGroup>();
+				if (g != null && g.enabled && g.alpha <= 0)
+					return true;
+			}
+			return false;
+		}
+	}
+}

@@ -1,0 +1,214 @@
+// Stand-in for the game engine's uGUI (UnityEngine.UI), events (UnityEngine.Events) and event system (UnityEngine.EventSystems): plain data components.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+	public delegate void UnityAction();
+	public delegate void UnityAction<T0>(T0 arg0);
+
+	public abstract class UnityEventBase
+	{
+		protected readonly List<Delegate> m_calls = new List<Delegate>();
+		public void RemoveAllListeners() => m_calls.Clear();
+
+		/// <summary>Calls each listener; one that throws is logged and the others still run.</summary>
+		protected void Call(params object[] args)
+		{
+			foreach (Delegate d in m_calls.ToList())
+			{
+				if (d == null)
+					continue;
+				try
+				{
+					d.DynamicInvoke(args);
+				}
+				catch (System.Reflection.TargetInvocationException e)
+				{
+					Debug.LogException(e.InnerException ?? e);
+				}
+			}
+		}
+	}
+
+	public class UnityEvent : UnityEventBase
+	{
+		public void AddListener(UnityAction call) => m_calls.Add(call);
+		public void RemoveListener(UnityAction call) => m_calls.Remove(call);
+		public void Invoke() => Call();
+	}
+
+	public class UnityEvent<T0> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
+		public void RemoveListener(UnityAction<T0> call) => m_calls.Remove(call);
+		public void Invoke(T0 arg0) => Call(arg0);
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	/// <summary>Base of the uGUI components; it gives them a RectTransform.</summary>
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+		public virtual bool IsActive() => isActiveAndEnabled;
+	}
+
+	public interface IEventSystemHandler { }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+
+	public class BaseEventData { }
+
+	/// <summary>Positions in screen pixels, y up; delta is the move since the last event.</summary>
+	public class PointerEventData : BaseEventData
+	{
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+	}
+}
+
+namespace UnityEngine
+{
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1f;
+		public bool interactable { get; set; } = true;
+	}
+}
+
+namespace UnityEngine.UI
+{
+	using UnityEngine.Events;
+
+	public abstract class Graphic : UIBehaviour
+	{
+		public Color color = Color.white;
+	}
+
+	public abstract class MaskableGraphic : Graphic { }
+
+	public class Text : MaskableGraphic
+	{
+		public string text = string.Empty;
+		public int fontSize = 14;
+		public Font font;
+	}
+
+	public class Image : MaskableGraphic
+	{
+		public Sprite sprite;
+	}
+
+	public class Selectable : UIBehaviour
+	{
+		public bool interactable = true;
+		public Image image;
+
+		protected override void Awake()
+		{
+			if (image == null)
+				image = GetComponent<Image>();
+		}
+
+		/// <summary>Interactable here and in every CanvasGroup above, as the engine decides.</summary>
+		internal bool CanInteract()
+		{
+			if (!interactable || !IsActive())
+				return false;
+			for (Transform t = transform; t != null; t = t.parent)
+			{
+				CanvasGroup g = t.gameObject.GetComponent<CanvasGroup>();
+				if (g != null && !g.interactable)
+					return false;
+			}
+			return true;
+		}
+	}
+
+	public class Button : Selectable
+	{
+		public class ButtonClickedEvent : UnityEvent { }
+		public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+		internal void Press()
+		{
+			if (CanInteract())
+				onClick.Invoke();
+		}
+	}
+
+	public class Toggle : Selectable
+	{
+		public class ToggleEvent : UnityEvent<bool> { }
+		public ToggleEvent onValueChanged = new ToggleEvent();
+		bool m_isOn;
+
+		public bool isOn
+		{
+			get => m_isOn;
+			set
+			{
+				if (m_isOn == value)
+					return;
+				m_isOn = value;
+				onValueChanged.Invoke(value);
+			}
+		}
+	}
+
+	public class Scrollbar : Selectable
+	{
+		float m_value;
+		public float value { get => m_value; set => m_value = Mathf.Clamp01(value); }
+	}
+
+	/// <summary>Typing reaches it when it has the focus (a click on it); the content type filters what is typed.</summary>
+	public class InputField : Selectable
+	{
+		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+
+		public class SubmitEvent : UnityEvent<string> { }
+		public SubmitEvent onEndEdit = new SubmitEvent();
+		public int characterLimit;
+		public ContentType contentType;
+		string m_text = string.Empty;
+
+		public string text
+		{
+			get => m_text;
+			set => m_text = value ?? string.Empty;
+		}
+
+		internal void Type(string typed)
+		{
+			foreach (char c in typed)
+			{
+				if (characterLimit > 0 && m_text.Length >= characterLimit)
+					break;
+				if (Accepts(c))
+					m_text += c;
+			}
+		}
+
+		bool Accepts(char c)
+		{
+			switch (contentType)
+			{
+				case ContentType.IntegerNumber: return char.IsDigit(c) || c == '-' && m_text.Length == 0;
+				case ContentType.DecimalNumber: return char.IsDigit(c) || c == '-' && m_text.Length == 0 || c == '.' && !m_text.Contains('.');
+				case ContentType.Pin: return char.IsDigit(c);
+				case ContentType.Alphanumeric: return char.IsLetterOrDigit(c);
+				default: return !char.IsControl(c);
+			}
+		}
+	}
+}

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Text.Json;
@@ -91,6 +92,7 @@ namespace UnityEngine
 		internal static void Load(string folder)
 		{
 			string file = Path.Combine(folder, "device-id.txt");
+			s_id = null;
 			if (File.Exists(file))
 				s_id = File.ReadAllText(file).Trim();
 			if (string.IsNullOrEmpty(s_id))
@@ -119,7 +121,12 @@ namespace UnityEngine
 		public static void LogWarning(object message) => Write("Warning", message?.ToString() ?? "Null");
 		public static void LogError(object message) => Write("Error", message?.ToString() ?? "Null");
 		public static void LogFormat(string format, params object[] args) => Write("Log", string.Format(format, args));
-		public static void LogException(Exception e) => Write("Error", e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
+		/// <summary>The exception and its stack, without the frames of the reflection call that sent the message.</summary>
+		public static void LogException(Exception e)
+		{
+			var frames = (e.StackTrace ?? string.Empty).Split('\n').Where(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_"));
+			Write("Error", e.GetType().Name + ": " + e.Message + Environment.NewLine + string.Join("\n", frames).TrimEnd());
+		}
 	}
 
 	/// <summary>A real HTTP GET in the background; yield it in a coroutine to wait for it.</summary>

@@ -296,7 +296,8 @@ namespace UnityEngine
 			Rect visible = s_clip.HasValue ? Intersect(screen, s_clip.Value) : screen;
 			if (s_clip.HasValue && (visible.width <= 0 || visible.height <= 0))
 				return s_ordinal;
-			s_items.Add(new ScreenItem(kind, text, image?.name, screen)
+			string imageName = image != null && !image.name.StartsWith("builtin/") ? image.name : null;
+			s_items.Add(new ScreenItem(kind, text, imageName, screen)
 			{
 				Depth = GUI.depth, Clickable = clickable, On = on, Owner = s_script.GetType().Name,
 				Visible = visible, Window = s_window, WindowSeq = s_windowSeq, Modal = s_modal,

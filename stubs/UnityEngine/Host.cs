@@ -10,7 +10,8 @@
    Platform (RuntimePlatform.LinuxPlayer), SystemLanguage (English), Version ("1.0"): settable, read by Application.
    SetScreen(width, height, dpi = 96)            Screen.width/height/dpi.
    Log (TextWriter, default Console.Error)        where Debug.Log/LogError/LogException write; Errors: the errors logged.
-   RegisterScene(name, Action builder)            the builder creates the scene's GameObjects (Application.LoadLevel(name)).
+   RegisterScene(name, Action builder)            the builder creates the scene's GameObjects (Application.LoadLevel(name));
+                                                  Awake/OnEnable wait until it returns, so it may fill fields after AddComponent.
    LoadScene(name)                                Application.LoadLevel: at once outside a frame, else at the end of it.
    CreatePrefab(name)                             a GameObject outside the scene (no messages, not found) to Instantiate.
    Layout(gameObject, x, y, w, h)                 places a uGUI object on the screen (GUI coordinates), since no canvas
@@ -34,6 +35,7 @@
                             frame 2: Ended (mouse up).
    Drag(x1, y1, x2, y2, steps = 5)  down, steps moves, up; as touches on Android/IPhonePlayer (and mouse when simulated),
                             as the mouse elsewhere; uGUI IBeginDragHandler/IDragHandler under the start point get it.
+   Pinch(x, y, startDistance, endDistance, steps = 5)  two touches about (x, y) moving apart (zoom) or together.
    Scroll(x, y, dy)         scrolls the GUI scroll view under the point by dy pixels.
    AnswerFileDialog(path)   the answer of the next save-file dialog (SFB); FileDialog (Func<string,string>, title in,
                             path out) is asked when none is queued; neither: the dialog is cancelled ("").
@@ -102,7 +104,10 @@ namespace UnityEngine.Host
 				sb.Append(On.Value ? " [x]" : " [ ]");
 			if (!string.IsNullOrEmpty(Text))
 				sb.Append(" \"").Append(Text.Replace("\n", "\\n")).Append('"');
-			sb.Append(string.Format(CultureInfo.InvariantCulture, " [{0:0},{1:0} {2:0}x{3:0}]", X, Y, W, H));
+			if (Ui != null && W <= 0 && H <= 0)
+				sb.Append(" [-]");
+			else
+				sb.Append(string.Format(CultureInfo.InvariantCulture, " [{0:0},{1:0} {2:0}x{3:0}]", X, Y, W, H));
 			if (Image != null)
 				sb.Append(" img=").Append(Image);
 			if (Focused)
@@ -117,7 +122,7 @@ namespace UnityEngine.Host
 
 	internal sealed class InputFrame
 	{
-		public Vector2? pointer;
+		public Vector2? pointer, second;
 		public bool down, up, held, click, touchInput, isScroll;
 		public TouchPhase phase;
 		public string text, key;
@@ -138,7 +143,7 @@ namespace UnityEngine.Host
 		internal static readonly List<string> LoggedErrors = new List<string>();
 		static List<ScreenItem> s_screen = new List<ScreenItem>();
 		static bool s_inFrame;
-		static Vector2 s_lastPointer;
+		static Vector2 s_lastPointer, s_lastSecond;
 		static InputField s_uiFocus;
 		static GameObject s_dragTarget;
 
@@ -157,6 +162,7 @@ namespace UnityEngine.Host
 		public static IReadOnlyList<ScreenItem> Screen { get { lock (s_input) return s_screen; } }
 		public static bool InputPending { get { lock (s_input) return s_input.Count > 0; } }
 		internal static List<GameObject> SceneObjects => s_objects;
+		internal static bool Building { get; private set; }
 
 		public static void Init(string dataFolder, int width = 1024, int height = 768)
 		{
@@ -167,6 +173,7 @@ namespace UnityEngine.Host
 				go.m_destroyed = true;
 			s_objects.Clear();
 			s_scenes.Clear();
+			Building = false;
 			s_loads.Clear();
 			s_destroys.Clear();
 			lock (s_input)
@@ -379,6 +386,7 @@ namespace UnityEngine.Host
 					Gui.s_focus = default;
 					s_uiFocus = null;
 				}
+				Building = true;
 				try
 				{
 					builder();
@@ -387,6 +395,12 @@ namespace UnityEngine.Host
 				{
 					Debug.LogException(e);
 				}
+				finally
+				{
+					Building = false;
+				}
+				foreach (GameObject go in s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList())
+					Lifecycle.RefreshTree(go);
 			}
 		}
 
@@ -471,6 +485,24 @@ namespace UnityEngine.Host
 			Queue(frames.ToArray());
 		}
 
+		/// <summary>Two fingers about (x, y), level with each other, from startDistance apart to endDistance apart.</summary>
+		public static void Pinch(float x, float y, float startDistance, float endDistance, int steps = 5)
+		{
+			steps = Math.Max(1, steps);
+			var frames = new List<InputFrame>();
+			for (int i = 0; i <= steps + 1; i++)
+			{
+				float d = (startDistance + (endDistance - startDistance) * Math.Min(i, steps) / steps) / 2;
+				TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+				frames.Add(new InputFrame
+				{
+					pointer = new Vector2(x - d, y), second = new Vector2(x + d, y), touchInput = true, phase = phase,
+					down = i == 0, held = i <= steps, up = i > steps
+				});
+			}
+			Queue(frames.ToArray());
+		}
+
 		public static void Scroll(float x, float y, float dy) => Queue(new InputFrame { pointer = new Vector2(x, y), isScroll = true, scroll = new Vector2(0, dy) });
 
 		public static void Type(string text) => Queue(new InputFrame { text = text });
@@ -507,6 +539,11 @@ namespace UnityEngine.Host
 		static void ApplyInput(InputFrame f)
 		{
 			Input.Reset();
+			if (f?.key != null)
+			{
+				string key = f.key.ToLowerInvariant();
+				Input.s_buttons.Add(key == "escape" ? "Cancel" : key == "return" || key == "enter" ? "Submit" : f.key);
+			}
 			if (f == null || f.pointer == null)
 				return;
 			Vector2 p = f.pointer.Value;
@@ -515,11 +552,13 @@ namespace UnityEngine.Host
 			s_lastPointer = engine;
 			bool mouse = !f.touchInput || Input.simulateMouseWithTouches;
 			if (f.touchInput)
-				Input.s_touches.Add(new Touch
-				{
-					position = engine, deltaPosition = delta,
-					phase = f.phase == TouchPhase.Moved && delta == Vector2.zero ? TouchPhase.Stationary : f.phase
-				});
+				AddTouch(0, engine, delta, f.phase);
+			if (f.touchInput && f.second != null)
+			{
+				var second = new Vector2(f.second.Value.x, UnityEngine.Screen.height - f.second.Value.y);
+				AddTouch(1, second, f.phase == TouchPhase.Began ? Vector2.zero : second - s_lastSecond, f.phase);
+				s_lastSecond = second;
+			}
 			if (mouse)
 			{
 				Input.s_mouse = engine;
@@ -543,6 +582,12 @@ namespace UnityEngine.Host
 			if (f.drag == 3)
 				s_dragTarget = null;
 		}
+
+		static void AddTouch(int finger, Vector2 position, Vector2 delta, TouchPhase phase) => Input.s_touches.Add(new Touch
+		{
+			fingerId = finger, position = position, deltaPosition = delta,
+			phase = phase == TouchPhase.Moved && delta == Vector2.zero ? TouchPhase.Stationary : phase
+		});
 
 		static void Guard(Action a)
 		{

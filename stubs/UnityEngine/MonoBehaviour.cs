@@ -211,13 +211,14 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Awake, OnEnable, OnDisable as objects become active or enabled; the engine's rules.</summary>
+	/// <summary>Awake, OnEnable, OnDisable as objects become active or enabled; the engine's rules. While a scene is
+	/// being built they wait until the builder has set every object up, as a loaded scene is deserialized before Awake.</summary>
 	internal static class Lifecycle
 	{
 		internal static void Refresh(MonoBehaviour mb)
 		{
 			GameObject go = mb.gameObject;
-			if (mb.m_destroyed || go == null || !go.m_inScene)
+			if (mb.m_destroyed || go == null || !go.m_inScene || Engine.Building)
 				return;
 			bool active = go.activeInHierarchy;
 			if (active && !mb.m_awoken)

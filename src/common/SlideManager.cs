@@ -100,7 +100,8 @@ namespace Assets.common
 
 		/// <summary>
 		/// Slides wanted now: a saved one is read from the cache, the others are queued ahead of
-		/// the preloads. Returns the slides that will be asked from the server.
+		/// the preloads and asked at once, without waiting for the answer on its way (which is
+		/// still taken when it comes). Returns the slides that will be asked from the server.
 		/// </summary>
 		public virtual ArrayList LoadSlideImmediately(ArrayList aList)
 		{
@@ -122,9 +123,10 @@ namespace Assets.common
 				foreach (ushort num in fromServer)
 				{
 					preloadSlides.Remove(num);
-					if (!immediateSlides.Contains(num))
+					if (num != loadingSlide && !immediateSlides.Contains(num))
 					{
 						immediateSlides.Add(num);
+						loadingSlide = 0;
 					}
 				}
 			}

@@ -35,7 +35,10 @@ namespace Assets.Teacher.scripts
 		/// </summary>
 		protected Dictionary<ushort, string> loadedSlides = new Dictionary<ushort, string>();
 
-		private ushort m_loadingSlide = 0;
+		/// <summary>
+		/// The slide asked for and not come yet; 0 when none.
+		/// </summary>
+		protected ushort loadingSlide = 0;
 		private DateTime m_loadingStartTime = DateTime.MinValue;
 		private readonly EventHandler m_onGetFile;
 
@@ -59,7 +62,7 @@ namespace Assets.Teacher.scripts
 				immediateSlides.Clear();
 				preloadSlides.Clear();
 				loadedSlides.Clear();
-				m_loadingSlide = 0;
+				loadingSlide = 0;
 			}
 			if (taskSlide != null)
 			{
@@ -87,7 +90,7 @@ namespace Assets.Teacher.scripts
 			lock (lockQueue)
 			{
 				// The slide on its way is not loaded yet: it may be overdue and asked again.
-				return m_loadingSlide == 0 && immediateSlides.Count == 0 &&
+				return loadingSlide == 0 && immediateSlides.Count == 0 &&
 					!preloadSlides.Exists(n => !IsSlideLoaded(n)) && GetFirstSlideNotLoaded() == 0;
 			}
 		}
@@ -100,15 +103,15 @@ namespace Assets.Teacher.scripts
 		{
 			lock (lockQueue)
 			{
-				if (m_loadingSlide != 0 && (DateTime.UtcNow - m_loadingStartTime).TotalSeconds > LOADING_TIMEOUT_SECONDS)
+				if (loadingSlide != 0 && (DateTime.UtcNow - m_loadingStartTime).TotalSeconds > LOADING_TIMEOUT_SECONDS)
 				{
-					if (!IsSlideLoaded(m_loadingSlide) && !immediateSlides.Contains(m_loadingSlide))
+					if (!IsSlideLoaded(loadingSlide) && !immediateSlides.Contains(loadingSlide))
 					{
-						immediateSlides.Insert(0, m_loadingSlide);
+						immediateSlides.Insert(0, loadingSlide);
 					}
-					m_loadingSlide = 0;
+					loadingSlide = 0;
 				}
-				return m_loadingSlide != 0;
+				return loadingSlide != 0;
 			}
 		}
 
@@ -136,7 +139,7 @@ namespace Assets.Teacher.scripts
 					num = GetFirstSlideNotLoaded();
 				}
 
-				m_loadingSlide = num;
+				loadingSlide = num;
 				m_loadingStartTime = DateTime.UtcNow;
 				return num;
 			}
@@ -151,9 +154,9 @@ namespace Assets.Teacher.scripts
 			lock (lockQueue)
 			{
 				loadedSlides[aNum] = aFileName;
-				if (m_loadingSlide == aNum)
+				if (loadingSlide == aNum)
 				{
-					m_loadingSlide = 0;
+					loadingSlide = 0;
 				}
 			}
 		}
@@ -185,9 +188,9 @@ namespace Assets.Teacher.scripts
 		{
 			lock (lockQueue)
 			{
-				if (m_loadingSlide == aNum)
+				if (loadingSlide == aNum)
 				{
-					m_loadingSlide = 0;
+					loadingSlide = 0;
 				}
 			}
 		}

@@ -296,7 +296,7 @@ namespace UnityEngine
 			Rect visible = s_clip.HasValue ? Intersect(screen, s_clip.Value) : screen;
 			if (s_clip.HasValue && (visible.width <= 0 || visible.height <= 0))
 				return s_ordinal;
-			string imageName = image != null && !image.name.StartsWith("builtin/") ? image.name : null;
+			string imageName = image != null && image.name.StartsWith("builtin/") ? null : ImageName(image);
 			s_items.Add(new ScreenItem(kind, text, imageName, screen)
 			{
 				Depth = GUI.depth, Clickable = clickable, On = on, Owner = s_script.GetType().Name,
@@ -306,6 +306,9 @@ namespace UnityEngine
 			});
 			return s_ordinal;
 		}
+
+		/// <summary>A texture by its name (the asset path), or by its size when it was made at run time.</summary>
+		internal static string ImageName(Texture t) => t == null ? null : t.name.Length > 0 ? t.name : t.width + "x" + t.height;
 
 		internal static bool Hit(int id) => s_pass == Pass.Event && s_target == (s_script, id);
 		internal static bool IsFocused(int id) => s_pass == Pass.Event && s_focus == (s_script, id);

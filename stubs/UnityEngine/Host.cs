@@ -44,9 +44,13 @@
    Screen                   the last frame's screen list (ScreenItem: Kind, Text, Image, X, Y, W, H, Depth, Clickable,
                             On, Focused, Owner), back to front: legacy GUITexture/GUIText, uGUI, then OnGUI controls.
    Dump()                   one line per item, e.g. button "Login" [412,300 200x40] img=Teacher/img/b_join
+                            (img: the texture's asset path, or WxH for one made at run time; [-]: uGUI not laid out).
    Find(text)               the first item whose text equals (else contains) text, or null.
    OpenedUrls, Shared       URLs given to Application.OpenURL; what NativeShare would have shared.
    ShownPixels(texture)     the pixels of the texture's last Apply (what the screen would show).
+ Clicks go as in the engine: a shown modal window alone takes them; else windows (BringWindowToFront first), then
+ OnGUI scripts from the lowest GUI.depth (drawn on top), in one script the first control in code order; then uGUI.
+ Objects (the scene's GameObjects); Errors (what was logged as an error, exceptions in messages included).
  Kinds: button, toggle, grid (SelectionGrid cell), textfield, box, label, texture, window, modalwindow, scrollview,
         guitexture, guitext, ui-button, ui-toggle, ui-input, ui-scrollbar, ui-text, ui-image.
 */
@@ -725,7 +729,7 @@ namespace UnityEngine.Host
 						case GUITexture gt when gt.texture:
 							Rect inset = gt.pixelInset;
 							var r = new Rect(pos.x * w + inset.x, h - (pos.y * h + inset.y) - inset.height, inset.width, inset.height);
-							legacy.Add((pos.z, new ScreenItem("guitexture", null, gt.texture.name, r) { Owner = go.name }));
+							legacy.Add((pos.z, new ScreenItem("guitexture", null, Gui.ImageName(gt.texture), r) { Owner = go.name }));
 							break;
 						case GUIText gx:
 							int size = gx.fontSize > 0 ? gx.fontSize : 13;
@@ -733,7 +737,7 @@ namespace UnityEngine.Host
 							legacy.Add((pos.z, new ScreenItem("guitext", gx.text, null, tr) { Owner = go.name }));
 							break;
 						case Button btn:
-							item = new ScreenItem("ui-button", go.GetComponentInChildren<Text>()?.text ?? go.name, btn.image?.sprite?.name, rect) { Clickable = btn.CanInteract() };
+							item = new ScreenItem("ui-button", go.GetComponentInChildren<Text>()?.text ?? go.name, Gui.ImageName(btn.image?.sprite?.texture), rect) { Clickable = btn.CanInteract() };
 							break;
 						case Toggle tg:
 							item = new ScreenItem("ui-toggle", go.GetComponentInChildren<Text>()?.text ?? go.name, null, rect) { Clickable = tg.CanInteract(), On = tg.isOn };
@@ -748,7 +752,7 @@ namespace UnityEngine.Host
 							item = new ScreenItem("ui-text", text.text, null, rect);
 							break;
 						case Image img when !selectable:
-							item = new ScreenItem("ui-image", null, img.sprite?.name, rect);
+							item = new ScreenItem("ui-image", null, Gui.ImageName(img.sprite?.texture), rect);
 							break;
 					}
 					if (item != null)

@@ -24,6 +24,11 @@ namespace UnityEngine
 		/// <summary>Runs the routine up to its first yield now, then once a frame after Update, as the engine.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
+			if (m_gameObject == null || !m_gameObject.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!");
+				return null;
+			}
 			var co = new Coroutine { m_owner = this, m_root = routine, m_startFrame = Time.frameCount };
 			co.m_stack.Push(routine);
 			m_coroutines.Add(co);
@@ -269,7 +274,7 @@ namespace UnityEngine
 
 		static GameObject CloneRoot(GameObject original, Transform parent)
 		{
-			var map = new Dictionary<Object, Object>();
+			var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			GameObject copy = CopyTree(original, map);
 			copy.name = original.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> pair in map.Where(p => p.Key is Component).ToList())

@@ -29,7 +29,7 @@ namespace SmartLocalization
 		/// <summary>The languages that have data; none is in the project.</summary>
 		readonly List<SmartCultureInfo> m_available = new List<SmartCultureInfo>();
 		readonly Dictionary<string, string> m_texts = new Dictionary<string, string>();
-		public string CurrentlyLoadedLanguage { get; private set; }
+		string m_loadedLanguage;
 
 		/// <summary>The culture of the system language when data for it exists, else null.</summary>
 		public SmartCultureInfo GetSupportedSystemLanguage()
@@ -46,9 +46,9 @@ namespace SmartLocalization
 		/// <summary>Loads the texts of the language; without its data the table stays empty (and says so once).</summary>
 		public void ChangeLanguage(string languageCode)
 		{
-			if (languageCode == CurrentlyLoadedLanguage)
+			if (languageCode == m_loadedLanguage)
 				return;
-			CurrentlyLoadedLanguage = languageCode;
+			m_loadedLanguage = languageCode;
 			m_texts.Clear();
 			if (!IsLanguageSupported(languageCode))
 				Debug.LogWarning("SmartLocalization: no language data for \"" + languageCode + "\"");

@@ -480,7 +480,7 @@ namespace Assets.Server
 								
 								OnCheckSumError(needCheckSum, checkSum);
 								RemoveMessage(messageSize);
-								break;
+								continue;
 							}
 
 							if ((type < _inMessageHandlers.Length) && (_inMessageHandlers[type] != null))

@@ -67,7 +67,7 @@ public class IpController : MonoBehaviour
     #region Публичные функции
 
     /// <summary>
-    /// Returns the cached address at once. Only when it is empty is it fetched from _URL, and then
+    /// Returns the cached address (or the PlayerPrefs "serverHost" when set) at once. Only when it is empty is it fetched from _URL, and then
     /// the callbacks run later from the coroutine.
     /// </summary>
     public void GetIp(Action<string> actSuccess, Action<string> actFailed)
@@ -78,7 +78,7 @@ public class IpController : MonoBehaviour
             return;
         }
 
-        actSuccess(_ip);
+        actSuccess(PlayerPrefs.GetString("serverHost", _ip));
     }
 
     /// <summary>

@@ -1,0 +1,107 @@
+// Stands in for the student's scene files: "login", "DrawTouch" and the additive "StudentRating", built from the
+// scripts in src/ with the objects, names and editor fields they look up.
+using Assets;
+using Assets.common;
+using Assets.Server;
+using Assets.Student;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Host;
+using UnityEngine.UI;
+using static Player.Kit;
+
+namespace Player
+{
+	public static class StudentScenes
+	{
+		public const string Login = "login";
+
+		public static void Register()
+		{
+			Engine.RegisterScene(Login, BuildLogin);
+		}
+
+		/// <summary>The student's first screen: the lesson key, the name and Login; help; the notice line.</summary>
+		static void BuildLogin()
+		{
+			GameObject camera = Obj("Main Camera");
+			LoginController login = camera.AddComponent<LoginController>();
+			IpController ip = camera.AddComponent<IpController>();
+			MainThread();
+
+			GameObject canvas = Obj("Canvas");
+			Text("Title", canvas, "Enter the lesson key and your name", 262, 150, 500, 40, 26);
+			InputFieldController key = Controller(Input("KeyField", canvas, "Key", InputField.ContentType.IntegerNumber, 4, 362, 260, 300, 50));
+			InputFieldController name = Controller(Input("NameField", canvas, "Name", InputField.ContentType.Standard, 0, 362, 350, 300, 50));
+			Button("Login", canvas, "Login", 412, 440, 200, 60, login.OnLogin);
+
+			GameObject helpObject = Obj("Help");
+			Help help = helpObject.AddComponent<Help>();
+			Field(help, "_onBtnBack", new UnityEvent());
+			HelpScreenController helpScreen = helpObject.AddComponent<HelpScreenController>();
+			Button("HelpButton", canvas, "?", 954, 20, 50, 50, helpScreen.OnBtnHelp);
+			GameObject helpPanel = Obj("HelpScreen", canvas, false).At(212, 100, 600, 500);
+			helpPanel.AddComponent<Image>();
+			Button("Examples", helpPanel, "Examples", 362, 200, 300, 60, helpScreen.OnHelpVideoShow);
+			Button("Site", helpPanel, "Site", 362, 280, 300, 60, helpScreen.OnGoToSite);
+			Button("AppStore", helpPanel, "App Store", 362, 360, 300, 60, helpScreen.OnGoToStore);
+			helpScreen.objHelpScreen = helpPanel;
+			helpScreen.btnBack = Button("Back", helpPanel, "Back", 362, 440, 300, 60, helpScreen.OnBtnHelp);
+
+			VersionController version = camera.AddComponent<VersionController>();
+			version.objVersion = Text("Version", canvas, string.Empty, 874, 730, 140, 30, 14);
+
+			KeyboardController keyboard = Keyboard(canvas);
+			key.keyBoard = name.keyBoard = keyboard.gameObject;
+
+			login.ifctrKey = key;
+			login.ifctrName = name;
+			login.notify = Notify(canvas);
+			login.objLoading = Loading();
+			login.keyboardController = keyboard;
+			login.ipController = ip;
+		}
+
+		/// <summary>The key and name fields' controller: the frame's tints for default, editing and a wrong value.</summary>
+		internal static InputFieldController Controller(InputField field)
+		{
+			InputFieldController c = field.gameObject.AddComponent<InputFieldController>();
+			c.inputField = field;
+			c.clrDefault = Color.white;
+			c.clrEdit = new Color(1f, 0.95f, 0.8f, 1f);
+			c.clrWrong = new Color(1f, 0.6f, 0.6f, 1f);
+			return c;
+		}
+
+		/// <summary>The on-screen keyboard (shown by InputFieldController.OnPress): the letter block "Chars" with its
+		/// "Rus" and "Eng" sets. It starts hidden; typed text reaches the fields directly.</summary>
+		internal static KeyboardController Keyboard(GameObject canvas)
+		{
+			GameObject board = Obj("Keyboard", canvas, false);
+			GameObject chars = Obj("Chars", board);
+			Obj("Rus", chars);
+			Obj("Eng", chars);
+			return board.AddComponent<KeyboardController>();
+		}
+
+		/// <summary>The notice line at the bottom of the screen (App.Component.Notify hides itself at Start).</summary>
+		internal static App.Component.Notify Notify(GameObject canvas)
+		{
+			GameObject go = Obj("Notify", canvas).At(212, 640, 600, 50);
+			App.Component.Notify notify = go.AddComponent<App.Component.Notify>();
+			notify.canvasGroup = go.AddComponent<CanvasGroup>();
+			notify.background = Image("NotifyBackground", go, "common/img/notify_bg", 212, 640, 600, 50);
+			notify.imgIcon = Image("NotifyIcon", go, "common/img/notify_icon", 222, 650, 30, 30);
+			notify.message = Text("NotifyMessage", go, string.Empty, 262, 650, 540, 30);
+			return notify;
+		}
+
+		/// <summary>The "Loading..." overlay shown while the login is on its way: a PreloaderCenter, hidden at first.</summary>
+		internal static GameObject Loading()
+		{
+			GameObject go = Obj("Loading", null, false);
+			go.AddComponent<PreloaderCenter>();
+			return go;
+		}
+	}
+}

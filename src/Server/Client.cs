@@ -394,7 +394,7 @@ namespace Assets.Server
 					OnErrorClose("readBytes == 0");
 				}
 			}
-			catch (SocketException e)
+			catch (Exception e)
 			{
 				OnErrorClose("Сервер не доступен " + e.Message);
 			}

@@ -15,10 +15,14 @@ namespace Player
 	public static class StudentScenes
 	{
 		public const string Login = "login";
+		public const string DrawTouch = "DrawTouch";
+		public const string StudentRating = "StudentRating";
 
 		public static void Register()
 		{
 			Engine.RegisterScene(Login, BuildLogin);
+			Engine.RegisterScene(DrawTouch, BuildDrawTouch);
+			Engine.RegisterScene(StudentRating, BuildStudentRating);
 		}
 
 		/// <summary>The student's first screen: the lesson key, the name and Login; help; the notice line.</summary>
@@ -60,6 +64,46 @@ namespace Player
 			login.objLoading = Loading();
 			login.keyboardController = keyboard;
 			login.ipController = ip;
+		}
+
+		/// <summary>The student's lesson screen: the slide and the layers drawn over it (GUITextures in the order the
+		/// engine draws them, insets in the student's 800x480 layout), the pen column and popups (DrawTouch's OnGUI),
+		/// the stickers board, the message to the teacher, and the question timer.</summary>
+		static void BuildDrawTouch()
+		{
+			GameObject camera = Obj("Main Camera");
+			Assets.Student.DrawTouch screen = camera.AddComponent<Assets.Student.DrawTouch>();
+			camera.AddComponent<questionTimerStudent>().guiSkinTime = Skin("Student/skins/GUISkinTime");
+			MainThread();
+			Obj("Preloader").AddComponent<PreloaderCenter>();
+
+			GuiTexture("StudentSlideFon", "Student/img/slide_fon", new Rect(0, 0, 800, 480), 0);
+			GuiTexture("SlideObject", null, default, 1).gameObject.AddComponent<SlideImage>();
+			GuiTexture("RemoteStudentsDraw", null, default, 2);
+			GameObject remote = GuiTexture("RemoteDrawObject", null, default, 3).gameObject;
+			remote.AddComponent<Assets.Teacher.scripts.ResultsDrawer>();
+			remote.AddComponent<RemoteDrawHandler>();
+			GuiTexture("RemoteTeachDraw", null, default, 4).gameObject.AddComponent<Assets.common.draw.TeachDrawer>();
+			GuiTexture("touchDraw", null, default, 5).gameObject.AddComponent<TouchDrawerStudent>();
+			GuiTexture("verticalLine", "Student/img/verticalLine", new Rect(0, 0, 2, 480), 6);
+			Obj("RemoteTouchPointer").AddComponent<Assets.Proektor.TouchPointerProjector>().guiSkinCursor = Skin("common/skins/GUISkinCursor");
+
+			screen.stickersBoard = CommonScenes.StickersBoard(false).gameObject;
+
+			GameObject feedback = Obj("Feedback");
+			FeedBack message = feedback.AddComponent<FeedBack>();
+			message.canvas = Obj("FeedbackCanvas", feedback, false).At(112, 200, 800, 300);
+			message.canvas.AddComponent<Image>();
+			Text("FeedbackTitle", message.canvas, "A message to the teacher", 162, 220, 700, 40, 24);
+			message.textField = Input("FeedbackText", message.canvas, "Message", InputField.ContentType.Standard, 0, 162, 290, 700, 100);
+			Button("SendMessage", message.canvas, "Send", 412, 420, 200, 60, message.SendMessageToTeacher);
+			screen.feedback = feedback;
+		}
+
+		/// <summary>Loaded on top of "DrawTouch": the ratings the teacher shows (StudentRatings draws them in OnGUI).</summary>
+		static void BuildStudentRating()
+		{
+			Obj("StudentRating").AddComponent<StudentRatings>().ProgressBar = Tex("common/img/progress_bar");
 		}
 
 		/// <summary>The key and name fields' controller: the frame's tints for default, editing and a wrong value.</summary>

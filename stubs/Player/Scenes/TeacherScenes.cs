@@ -1,11 +1,15 @@
 // Stands in for the teacher's scene files: "teacherKey", "loadPresentation", "loadPresentationFindFile",
 // "presentationScene", and the additive "topPanelScene" and "TeacherRating", built from the scripts in src/ with the
 // objects, names and editor fields they look up.
+using System.Reflection;
+using Assets;
 using Assets.common;
+using Assets.common.draw;
 using Assets.Server;
 using Assets.Teacher.scripts;
 using SDKBOX.iap;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.Host;
 using UnityEngine.UI;
 using static Player.Kit;
@@ -15,10 +19,20 @@ namespace Player
 	public static class TeacherScenes
 	{
 		public const string TeacherKey = "teacherKey";
+		public const string LoadPresentation = "loadPresentation";
+		public const string LoadPresentationFindFile = "loadPresentationFindFile";
+		public const string PresentationScene = "presentationScene";
+		public const string TopPanel = "topPanelScene";
+		public const string TeacherRating = "TeacherRating";
 
 		public static void Register()
 		{
 			Engine.RegisterScene(TeacherKey, BuildTeacherKey);
+			Engine.RegisterScene(LoadPresentation, BuildLoadPresentation);
+			Engine.RegisterScene(LoadPresentationFindFile, BuildLoadPresentation);
+			Engine.RegisterScene(PresentationScene, BuildPresentation);
+			Engine.RegisterScene(TopPanel, BuildTopPanel);
+			Engine.RegisterScene(TeacherRating, BuildTeacherRating);
 		}
 
 		/// <summary>The teacher's first screen: a lesson key to join, the demo and the presentation sources, the IMGUI top
@@ -75,6 +89,146 @@ namespace Player
 			Field(tariffs, "_txtDescription", Text("DescriptionText", description, string.Empty, 232, 260, 560, 200));
 			Field(tariffs, "_btnSubscribe", Button("Subscribe", description, "Subscribe", 412, 490, 200, 60));
 			return panel;
+		}
+	
+		/// <summary>Both upload screens (the scene name tells loadPresent which dialog to open first: a cloud link or a
+		/// file); loadPresent draws them in OnGUI with the skins the editor gave it, and loads the top bar.</summary>
+		static void BuildLoadPresentation()
+		{
+			GameObject camera = Obj("Main Camera");
+			loadPresent load = camera.AddComponent<loadPresent>();
+			foreach (string name in new[] { "guiLoadDisk", "guiLoadCloud", "guiSkinName", "guiBlueButton", "guiBlueButtonSmall", "guiProgressBar",
+				"guiProgressBarProgress", "guiProgressLabel", "guiKeyInfo", "Label12", "guiProp" })
+				Field(load, name, Skin("Teacher/skins/load/" + name));
+			MainThread();
+			Obj("Preloader").AddComponent<PreloaderCenter>();
+		}
+
+		/// <summary>Loaded on top of the teacher's screens: the IMGUI top bar on "TopMainCamera".</summary>
+		static void BuildTopPanel()
+		{
+			Obj("TopMainCamera").AddComponent<presentationTopPanel>();
+		}
+
+		/// <summary>Loaded on top of "presentationScene": the ratings ("Main CameraRating") and the quiz reports dialog
+		/// ("QuizzesTotals" with its CSender).</summary>
+		static void BuildTeacherRating()
+		{
+			Obj("Main CameraRating").AddComponent<Ratings>().ProgressBar = Tex("common/img/progress_bar");
+			GameObject totals = Obj("QuizzesTotals");
+			QuizzesListController reports = totals.AddComponent<QuizzesListController>();
+			totals.AddComponent<CSender>();
+
+			GameObject window = Obj("QuizTotalsListWindow", totals, false).At(212, 84, 600, 600);
+			window.AddComponent<Image>();
+			reports.m_quizTotalsListWindow = window;
+			reports.m_headerText = Text("QuizTotalsHeader", window, string.Empty, 232, 94, 400, 40, 24).gameObject;
+			reports.m_keyTextField = Text("QuizTotalsKey", window, string.Empty, 652, 94, 140, 40, 24).gameObject;
+			GameObject list = Obj("QuizTotalsList", window).At(232, 144, 560, 440);
+			reports.m_shareOrSaveButton = Button("ShareOrSave", window, "Save", 232, 604, 270, 60, reports.ShareOrSaveSelectedListItems).gameObject;
+			reports.m_shareOrSaveImage = Image("ShareOrSaveImage", reports.m_shareOrSaveButton, "Teacher/img/b_save", 240, 614, 40, 40).gameObject;
+			reports.m_closeButton = Button("CloseReports", window, "Close dialog", 522, 604, 270, 60, reports.CloseQuizTotalsListWindow).gameObject;
+
+			GameObject item = Engine.CreatePrefab("LectureListItem");
+			QuizInfoContainer row = item.AddComponent<QuizInfoContainer>();
+			row.shareToggle = Obj("ShareToggle", item).AddComponent<Toggle>();
+			row.lectureDateBegin = Obj("LectureDateBegin", item).AddComponent<Text>();
+			Field(reports, "m_quizzesListItem", Engine.CreatePrefab("QuizzesListItem"));
+			Field(reports, "m_lectureListItem", item);
+			Field(reports, "m_itemsList", list.transform);
+		}
+
+		/// <summary>The teacher's lesson screen: "Main Camera" (PresentationScript, presentationLeftPanel), the three
+		/// slides and the layers drawn over them (GUITextures, insets in the 1024x768 layout), the question bar, the
+		/// stickers board, the students' messages (ticker and list), help, the clock and the reminder.</summary>
+		static void BuildPresentation()
+		{
+			GameObject camera = Obj("Main Camera");
+			PresentationScript screen = camera.AddComponent<PresentationScript>();
+			presentationLeftPanel left = camera.AddComponent<presentationLeftPanel>();
+			foreach (FieldInfo f in typeof(presentationLeftPanel).GetFields(BindingFlags.Instance | BindingFlags.Public))
+				if (f.FieldType == typeof(GUISkin))
+					f.SetValue(left, Skin("Teacher/skins/leftPanel/" + f.Name));
+			MainThread();
+			Obj("Preloader").AddComponent<PreloaderCenter>();
+
+			GuiTexture("TeacherSlideFon", "Teacher/img/slide_fon", new Rect(52, 80, 972, 640), 0);
+			GuiTexture("bottomFon", "Teacher/img/bottom_fon", new Rect(0, 0, 1024, 84), 0);
+			GuiTexture("SlideObject", null, default, 1).gameObject.AddComponent<SlideImage>();
+			GuiTexture("SlideObject2", null, default, 1).gameObject.AddComponent<SlideImage>();
+			GuiTexture("SlideObject3", null, default, 1).gameObject.AddComponent<SlideImage>();
+			GameObject answers = GuiTexture("studentForCheckDraw", null, default, 2).gameObject;
+			answers.AddComponent<ResultsDrawer>();
+			ResultsHandler results = answers.AddComponent<ResultsHandler>();
+			results.guiSkinQuestionsStart = Skin("Teacher/skins/GUISkinQuestionsStart");
+			results.guiSkinQuestionsShowResultsRu = Skin("Teacher/skins/GUISkinQuestionsShowResultsRu");
+			results.guiSkinQuestionsShowResultsEn = Skin("Teacher/skins/GUISkinQuestionsShowResultsEn");
+			GuiTexture("teachDraw", null, default, 3).gameObject.AddComponent<TeachDrawer>();
+			GuiTexture("touchForCheckDraw", null, default, 4).gameObject.AddComponent<TouchDrawer>();
+			GameObject ink = GuiTexture("touchDraw", null, default, 5).gameObject;
+			ink.AddComponent<TouchDrawerTeacher>();
+			ink.AddComponent<TouchPointerTeacher>().guiSkinCursor = Skin("common/skins/GUISkinCursor");
+			GuiTexture("verticalLine", "Teacher/img/verticalLine", new Rect(0, 80, 2, 640), 6);
+			GuiTexture("horizontalLine", "Teacher/img/horizontalLine", new Rect(0, 84, 1024, 2), 6);
+			Obj("slideForAll").AddComponent<SlideForAll>();
+
+			questionPanel questions = Obj("questionPanel").AddComponent<questionPanel>();
+			questions.guiSkinBtn11 = Skin("Teacher/skins/GUISkinBtn11");
+			questions.guiSkinBtn12 = Skin("Teacher/skins/GUISkinBtn12");
+			Obj("Clock").AddComponent<Clock>().GuiSkinClock = Skin("Teacher/skins/GUISkinClock");
+			Obj("ReminderMessage").AddComponent<ReminderMessage>().GuiSkinMessBox = Skin("Teacher/skins/GUISkinMessBox");
+			HelpStartScreen helpStart = Obj("HelpStartScreen").AddComponent<HelpStartScreen>();
+			var back = new UnityEvent();
+			back.AddListener(helpStart.HideHelpMoving);
+			Field(Obj("Help").AddComponent<Help>(), "_onBtnBack", back);
+
+			StickersManager stickers = CommonScenes.StickersBoard(true);
+			screen.stickersBoard = stickers.gameObject;
+			left.stickersManager = stickers.gameObject;
+			Messages(left);
+		}
+
+		/// <summary>The students' messages: "Messages" (the list's data and its row template), the ticker panel
+		/// "PnlMessages" with its OneMessageController, and the full list "BackgroundAllMessages".</summary>
+		static void Messages(presentationLeftPanel left)
+		{
+			GameObject canvas = Obj("MessagesCanvas");
+			Messages messages = Obj("Messages").AddComponent<Messages>();
+
+			GameObject ticker = Obj("PnlMessages", canvas, false).At(60, 620, 954, 60);
+			ticker.AddComponent<MessagesActivator>();
+			GameObject one = Obj("OneMessage", ticker).At(60, 620, 800, 60);
+			OneMessageController oneMessage = one.AddComponent<OneMessageController>();
+			Field(oneMessage, "_messages", messages);
+			Field(oneMessage, "_txtTime", Text("OneMessageTime", one, string.Empty, 60, 630, 80, 40));
+			Field(oneMessage, "_txtAuthor", Text("OneMessageAuthor", one, string.Empty, 150, 630, 150, 40));
+			Field(oneMessage, "_txtText", Text("OneMessageText", one, string.Empty, 310, 630, 550, 40));
+			Field(oneMessage, "_animator", one.AddComponent<Animator>());
+
+			GameObject all = Obj("BackgroundAllMessages", canvas, false).At(60, 60, 954, 550);
+			all.AddComponent<Image>();
+			all.AddComponent<MessagesAllActivator>();
+			GameObject content = Obj("MessagesContent", all).At(70, 70, 900, 530);
+			GameObject row = Obj("Message", content, false);
+			Text("Time", Obj("PnlLeft", row), string.Empty, 0, 0, 0, 0);
+			Text("Author", row.transform.Find("PnlLeft").gameObject, string.Empty, 0, 0, 0, 0);
+			Text("Text", Obj("PnlRight", row), string.Empty, 0, 0, 0, 0);
+			GameObject bar = Obj("MessagesScrollbar", all).At(980, 70, 24, 530);
+			bar.AddComponent<MessageScrollHandler>().messageScrollBar = bar.AddComponent<Scrollbar>();
+
+			Button showAll = Button("ShowAllMessages", ticker, "All messages", 874, 625, 130, 50);
+			ShowAllMessages toggle = showAll.gameObject.AddComponent<ShowAllMessages>();
+			toggle.bgAllMessage = all;
+			toggle.imgActive = Sprite("Teacher/img/b_messages_act");
+			toggle.imgSimple = Sprite("Teacher/img/b_messages");
+			showAll.onClick.AddListener(toggle.OnClick);
+
+			messages.oneMessage = one;
+			messages.backgroundaAllMessages = all;
+			messages.message = row;
+			left.pnlMessages = ticker;
+			left.bgAllMessage = all;
+			left.messages = messages;
 		}
 	}
 }

@@ -1,0 +1,71 @@
+extern alias ServerStandIn;
+
+using System;
+using System.IO;
+using System.Linq;
+using AssemblyCSharp;
+using Assets.Server;
+using Assets.Student;
+using UnityEngine;
+using UnityEngine.Host;
+using SessionServer = ServerStandIn::ServerStandIn.SessionServer;
+
+namespace App.Tests
+{
+	/// <summary>
+	/// A job test's stage: the engine with the player's scenes, the server stand-in on port 80 (found the
+	/// app's way, PlayerPrefs "serverHost"), and server frames handed to the app's own session, for what the
+	/// server would relay from a teacher (the trial check refuses every teacher login).
+	/// </summary>
+	public sealed class Stage : IDisposable
+	{
+		public readonly string Dir = Path.Combine(Path.GetTempPath(), "app-tests-" + Guid.NewGuid().ToString("N"));
+		readonly SessionServer m_server;
+
+		public Stage(string firstScene, bool withServer = true)
+		{
+			Engine.Init(Path.Combine(Dir, "client"));
+			Participator.KillInstanceIfNeeded(-1);
+			PlayerPrefs.SetString("serverHost", "localhost");
+			if (withServer)
+			{
+				m_server = new SessionServer(80, Path.Combine(Dir, "server"));
+				m_server.Start();
+			}
+			Player.Scenes.RegisterAll();
+			if (firstScene != null)
+				Engine.LoadScene(firstScene);
+		}
+
+		/// <summary>A server frame: 53 97, type, id 0, checksum (sum of the body bytes unless given), size, body.</summary>
+		public static byte[] Frame(int type, byte[] body, uint? checksum = null)
+		{
+			return new byte[] { 0x53, 0x97, (byte)type, 0, 0 }
+				.Concat(BitConverter.GetBytes(checksum ?? (uint)body.Sum(b => b)))
+				.Concat(BitConverter.GetBytes(body.Length)).Concat(body).ToArray();
+		}
+
+		/// <summary>Hands the app's session an IN packet as the server would send it.</summary>
+		public static void Relay(int inType, DataBuffer body)
+		{
+			byte[] frame = Frame(inType, body == null ? new byte[0] : body.GetBuffer());
+			Login.participator.GetTestsSession().ReceiveData(frame, frame.Length);
+		}
+
+		public static bool Until(Func<bool> condition, float timeoutSeconds = 10)
+		{
+			return Engine.RunUntil(condition, timeoutSeconds);
+		}
+
+		public void Dispose()
+		{
+			if (Login.participator != null)
+				Login.participator.Disconnect();
+			Participator.KillInstanceIfNeeded(-1);
+			Engine.Quit();
+			if (m_server != null)
+				m_server.Dispose();
+			try { Directory.Delete(Dir, true); } catch (IOException) { }
+		}
+	}
+}

@@ -249,11 +249,12 @@ namespace Assets.Teacher.scripts
 
         /// <summary>
         /// Loads the disconnect scene once; the flag blocks additive loading of a second copy until
-        /// Reset clears it.
+        /// Reset clears it. The window shows for every outage.
         /// </summary>
         public static void ShowDisconnectWindow()
         {
             Login.bLoginError = LoginError.NO_ERROR;
+            common.DisconnectWindow.isDisconnected = true;
 
             if (loadDisconnectWindowScene == true)
             {
@@ -262,8 +263,6 @@ namespace Assets.Teacher.scripts
 
             Application.LoadLevelAdditive("disconnectWindowScene");
             loadDisconnectWindowScene = true;
-
-            common.DisconnectWindow.isDisconnected = true;
         }
 
         public static string GetSlidePath(ushort slideNumber)

@@ -307,9 +307,9 @@ namespace Assets.Student
             int key;
             try
             {
-                // Non-numeric or overflowing text throws here; an empty string converts to 0, and
-                // so does a real key of "0", and both stop the caller with no error set.
+                // Non-numeric, empty or overflowing text throws here; a key of 0 ("0000") is no key either.
                 key = Convert.ToInt32(aKey);
+                if (key == 0) throw new FormatException("key 0");
             }
             catch (Exception e)
             {

@@ -59,8 +59,8 @@ namespace Assets.common {
     }
     
     public void AddSymbol(string symbol) {
-      // Input stops once the text reaches characterLimit.
-      if (inputField.text.Length == inputField.characterLimit) return;
+      // Input stops once the text reaches characterLimit (0 is no limit).
+      if (inputField.characterLimit > 0 && inputField.text.Length == inputField.characterLimit) return;
 
       SetSelectedColor();
 
@@ -68,7 +68,7 @@ namespace Assets.common {
 
       // An empty result means the key was rejected by ValidateString, so nothing is appended.
       if (validateSymbol == string.Empty) return;
-      inputField.text += symbol;
+      inputField.text += validateSymbol;
     }
 
     public void DeleteSymbol() {

@@ -229,10 +229,17 @@ namespace UnityEngine
 		public bool isKinematic { get; set; }
 	}
 
-	/// <summary>No animation clips are in the project: triggers set are kept (triggers) for the host to read.</summary>
+	/// <summary>No animation clips are in the project: triggers set are kept (triggers) for the host to read, and the
+	/// animation event of the clip a trigger plays (events, scene data: the script method it calls) runs at once.</summary>
 	public sealed class Animator : Behaviour
 	{
 		public readonly List<string> triggers = new List<string>();
-		public void SetTrigger(string name) => triggers.Add(name);
+		public readonly Dictionary<string, Action> events = new Dictionary<string, Action>();
+		public void SetTrigger(string name)
+		{
+			triggers.Add(name);
+			if (events.TryGetValue(name, out Action clipEvent))
+				clipEvent();
+		}
 	}
 }

@@ -73,6 +73,7 @@ namespace AssemblyCSharp
         public EventHandler evOnMessageFeedbackActivate;
         public EventHandler evOnShowMessagesOnProjector;
         public EventHandler evOnShowOneMessageOnProjector;
+        public EventHandler evOnMessagesScrolled;
 
         private const int UPDATE_INTERVAL = 5;
 		private const int HIDDEN_RECONNECT_INTERVAL = 5;
@@ -177,6 +178,7 @@ namespace AssemblyCSharp
             evOnLectureIDReceived = null;
             evOnMessageFeedbackActivate = null;
             evOnShowMessagesOnProjector = null;
+            evOnMessagesScrolled = null;
         }
 
         public int GetAppType()
@@ -452,6 +454,7 @@ namespace AssemblyCSharp
             m_session.evOnMessageFeedbackActivate = OnMessageFeedbackActivate;
             m_session.evOnShowMessagesOnProjector = OnShowMessagesOnProjector;
             m_session.evOnShowOneMessageOnProjector = OnShowOneMessageOnProjector;
+            m_session.evOnMessagesScrolled = OnMessagesScrolled;
 
             if (m_type == (int)GlobalVariables.APPTYPE_TYPE.APPTYPE_STUDENT) {
                 m_session.SendDeviceType();
@@ -622,6 +625,12 @@ namespace AssemblyCSharp
         {
             if (evOnShowOneMessageOnProjector != null)
                 evOnShowOneMessageOnProjector(sender, e);
+        }
+
+        public void OnMessagesScrolled(System.Object sender, EventArgs e)
+        {
+            if (evOnMessagesScrolled != null)
+                evOnMessagesScrolled(sender, e);
         }
 
         public void OnStickerDelete(System.Object sender, EventArgs e)

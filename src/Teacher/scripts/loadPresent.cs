@@ -557,6 +557,7 @@ namespace Assets.Teacher.scripts
 
         public void GoToDropBox() {
             state = LOAD_URL_STATE;
+            cloudLoadWnd.Show();
         }
 
         public void GoToFindFile() {
@@ -689,6 +690,8 @@ namespace Assets.Teacher.scripts
 				}
 				else if (state == LOAD_URL_STATE)
 				{
+					// The link window closed by its close icon: back to the choice.
+					if (!cloudLoadWnd.IsShow()) state = START_STATE;
 				}
 			}
 			
@@ -783,6 +786,8 @@ namespace Assets.Teacher.scripts
 			if (presentation.errorCode == 0)
 			{
 				state = LOADING_STATE;
+				// Each upload has its own ID, so a result of an earlier, cancelled one is told apart.
+				PresentationIdGenerator.Instance.GetUnicPresentationID();
 				// The teacher connects the uploader first, and the upload starts in
 				// onUploaderLoginSuccess. Other roles upload at once.
 				if (presentation.IsTeacher())

@@ -687,6 +687,10 @@ namespace UnityEngine.Host
 					s_uiFocus = field;
 					break;
 			}
+			// The object's pointer-click handlers (an EventTrigger with editor-set listeners) get the click too.
+			foreach (Component c in item.Ui.gameObject.m_components.ToList())
+				if (c is IPointerClickHandler h && c is Behaviour b && b.isActiveAndEnabled)
+					Guard(() => h.OnPointerClick(new PointerEventData()));
 		}
 
 		static void TypeIntoUi(InputFrame f)

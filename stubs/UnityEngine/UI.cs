@@ -64,6 +64,7 @@ namespace UnityEngine.EventSystems
 	public interface IEventSystemHandler { }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 
 	public class BaseEventData { }
 
@@ -73,6 +74,34 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
+	}
+}
+
+namespace UnityEngine.EventSystems
+{
+	using UnityEngine.Events;
+
+	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+
+	/// <summary>Pointer-event listeners set in the editor on a uGUI object; the stand-in sends it clicks.</summary>
+	public class EventTrigger : MonoBehaviour, IPointerClickHandler
+	{
+		public class TriggerEvent : UnityEvent<BaseEventData> { }
+
+		public class Entry
+		{
+			public EventTriggerType eventID = EventTriggerType.PointerEnter;
+			public TriggerEvent callback = new TriggerEvent();
+		}
+
+		public List<Entry> triggers = new List<Entry>();
+
+		public virtual void OnPointerClick(PointerEventData eventData)
+		{
+			foreach (Entry entry in triggers.ToList())
+				if (entry.eventID == EventTriggerType.PointerClick)
+					entry.callback.Invoke(eventData);
+		}
 	}
 }
 

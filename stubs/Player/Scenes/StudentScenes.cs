@@ -6,6 +6,7 @@ using Assets.Server;
 using Assets.Student;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.Host;
 using UnityEngine.UI;
 using static Player.Kit;
@@ -114,18 +115,50 @@ namespace Player
 			c.clrDefault = Color.white;
 			c.clrEdit = new Color(1f, 0.95f, 0.8f, 1f);
 			c.clrWrong = new Color(1f, 0.6f, 0.6f, 1f);
+			// A tap on the field opens the on-screen keyboard (an EventTrigger set in the editor).
+			EventTrigger.Entry tap = new EventTrigger.Entry { eventID = EventTriggerType.PointerClick };
+			tap.callback.AddListener(_ => c.OnPress());
+			field.gameObject.AddComponent<EventTrigger>().triggers.Add(tap);
 			return c;
 		}
 
-		/// <summary>The on-screen keyboard (shown by InputFieldController.OnPress): the letter block "Chars" with its
-		/// "Rus" and "Eng" sets. It starts hidden; typed text reaches the fields directly.</summary>
+		/// <summary>The on-screen keyboard (shown by InputFieldController.OnPress), hidden at first: the digits row, the
+		/// letter block "Chars" (hidden for number fields) with its "Eng" rows and the "Rus" rows over them, and the
+		/// bottom row. Each key's OnClick passes its caption to OnKey.</summary>
 		internal static KeyboardController Keyboard(GameObject canvas)
 		{
-			GameObject board = Obj("Keyboard", canvas, false);
+			GameObject board = Obj("Keyboard", canvas, false).At(0, 508, 1024, 260);
+			board.AddComponent<Image>();
+			KeyboardController keyboard = board.AddComponent<KeyboardController>();
+			Keys(keyboard, Obj("Digits", board), 514, "1234567890");
 			GameObject chars = Obj("Chars", board);
-			Obj("Rus", chars);
-			Obj("Eng", chars);
-			return board.AddComponent<KeyboardController>();
+			Keys(keyboard, Obj("Eng", chars), 566, "qwertyuiop", "asdfghjkl", "zxcvbnm");
+			Keys(keyboard, Obj("Rus", chars), 566, "йцукенгшщзхъ", "фывапролджэ", "ячсмитьбю");
+			Button("Shift", chars, "Shift", 8, 670, 110, 46, keyboard.OnShift);
+			Button("Lang", chars, "Lang", 906, 670, 110, 46, keyboard.OnLang);
+			Button("ToDigits", chars, "123", 8, 722, 110, 40, keyboard.OnDigits);
+			Button("ToChars", board, "ABC", 124, 722, 110, 40, keyboard.OnChar);
+			Button("Space", board, "Space", 240, 722, 420, 40, keyboard.OnSpace);
+			Button("Delete", board, "Del", 666, 722, 110, 40, keyboard.OnDelete);
+			Button("Enter", board, "Enter", 782, 722, 120, 40, keyboard.OnEnter);
+			Button("Close", board, "Close", 908, 722, 108, 40, keyboard.OnClose);
+			return keyboard;
+		}
+
+		/// <summary>Rows of keys under parent (one object a row, as KeyboardController.ChangeCase walks them).</summary>
+		static void Keys(KeyboardController keyboard, GameObject parent, float top, params string[] rows)
+		{
+			for (int r = 0; r < rows.Length; r++)
+			{
+				GameObject row = Obj("Row" + r, parent);
+				for (int i = 0; i < rows[r].Length; i++)
+				{
+					string key = rows[r].Substring(i, 1);
+					Button b = Button("Key" + key, row, key, 8 + 14 * r + 84 * i, top + 52 * r, 80, 46);
+					Text caption = b.gameObject.GetComponentInChildren<Text>(true);
+					b.onClick.AddListener(() => keyboard.OnKey(caption));
+				}
+			}
 		}
 
 		/// <summary>The notice line at the bottom of the screen (App.Component.Notify hides itself at Start).</summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace Assets.UniPasteBoard
 {
 	/// <summary>
-	/// Clipboard access with no platform backing: reads return empty and writes do nothing.
+	/// Clipboard access: reads give the engine's system clipboard; writes do nothing.
 	/// </summary>
 	public class UniPasteBoard {
 		
@@ -12,7 +12,7 @@ namespace Assets.UniPasteBoard
 
         public static string GetClipBoardString()
         {
-            return string.Empty;
+            return GUIUtility.systemCopyBuffer;
         }
 
         public static void SetClipBoardString(string text)

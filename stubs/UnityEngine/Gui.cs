@@ -123,6 +123,9 @@ namespace UnityEngine
 
 	public static class GUIUtility
 	{
+		/// <summary>The system clipboard: what the user copied, in this app or elsewhere (the player's "copy").</summary>
+		public static string systemCopyBuffer { get; set; } = string.Empty;
+
 		/// <summary>Rotates what is drawn after it about a pivot (GUI coordinates) by angle degrees.</summary>
 		public static void RotateAroundPivot(float angle, Vector2 pivotPoint)
 		{

@@ -197,6 +197,7 @@ namespace UnityEngine.Host
 			Input.s_mouse = Vector3.zero;
 			Input.simulateMouseWithTouches = true;
 			Gui.Reset();
+			GUIUtility.systemCopyBuffer = string.Empty;
 			GUI.depth = 0;
 			Resources.Reset();
 			Application.loadedLevelName = string.Empty;

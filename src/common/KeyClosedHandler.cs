@@ -142,12 +142,14 @@ public class KeyClosedHandler
 	}
 	protected void OnKeyClosedByLoginErrorStudent (System.Object sender, EventArgs e) 
 	{ 
+		// The session's own code: Login.bLoginError follows only the first answer to a login, not a reconnect's.
+		int error = Participator.Instance.GetTestsSession().GetLoginErrorCode();
 		// Any other login error value is ignored and causes no scene change.
-		if(Login.bLoginError == LoginError.KEY_INCORRECT_ERROR ||
-			Login.bLoginError == LoginError.TEACHER_LOGGED_ALREADY ||
-			Login.bLoginError == LoginError.PROJECTOR_LOGGED_ALREADY ||
-			Login.bLoginError == LoginError.TOO_MANY_STUDENTS || 
-			Login.bLoginError == LoginError.NAME_CAPTURED_ERROR)
+		if(error == LoginError.KEY_INCORRECT_ERROR ||
+			error == LoginError.TEACHER_LOGGED_ALREADY ||
+			error == LoginError.PROJECTOR_LOGGED_ALREADY ||
+			error == LoginError.TOO_MANY_STUDENTS || 
+			error == LoginError.NAME_CAPTURED_ERROR)
 		{
 			m_keyClosedByLoginError = true;
 		}

@@ -420,8 +420,7 @@ namespace ServerStandIn
 				lecture.Students.Add(s);
 			Status(s, OK);
 			SendState(s);
-			if (s.Type == Session.STUDENT)
-				UsersCount(lecture);
+			UsersCount(lecture);
 		}
 
 		/// <summary>

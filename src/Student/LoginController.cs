@@ -120,9 +120,8 @@ namespace Assets.Student
             {
                 notify.Show(Translate.Instance.T(Assets.Student.Login.GetStringCurrentError()), true);
             }
-            // The refused session is dropped, so it does not dial again with the same key every 5 s
-            // (with the code cleared below, Participator's no-reconnect check cannot see the error).
-            Participator.KillInstanceIfNeeded(-1);
+            // The refused session is no longer pumped, so it does not dial again with the same key every
+            // 5 s (with the code cleared below, Participator's no-reconnect check cannot see the error).
             Assets.Student.Login.participator = null;
             // Clearing the code makes each error show once; without this the notification would
             // repeat every frame.

@@ -227,6 +227,9 @@ namespace Assets {
         private void Update()
         {
             _sb2.Update();
+            // Zoom and pan are taken before ScrollSlide, which places the slides at normal size.
+            if (!presentationLeftPanel.bActPen && !presentationLeftPanel.bActPointer)
+                _scaleObjects.Update();
             ScrollSlide();
 
             QuestionStateHandler.Instance.Update();
@@ -360,8 +363,11 @@ namespace Assets {
             }
             else
             {
-                // When zoomed, swipes are ignored and the slides stay where the zoom put them.
+                // When zoomed, swipes are ignored and the slide stays where the zoom put it; its
+                // neighbours, which the zoom puts there too, are kept off screen.
                 deltaDrag = 0;
+                _prevSlide.transform.position = new Vector3(-2, 0);
+                _nextSlide.transform.position = new Vector3(2, 0);
             }
         }
 

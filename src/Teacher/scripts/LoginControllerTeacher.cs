@@ -31,6 +31,10 @@ namespace Assets.Teacher.scripts
         private bool _isDemo;
 		private string _lang;
         private string savedPresentationKey;
+        // The projector pairing windows, drawn in OnGUI: the PIN the projector shows, typed into
+        // the first, joins its lecture; its other button shows this teacher's own PIN (the last key).
+        private PopupPinWnd m_pinWnd;
+        private PopupMyPinWnd m_myPinWnd;
 
         // Use this for initialization
         void Awake()
@@ -61,6 +65,13 @@ namespace Assets.Teacher.scripts
             if (savedPresentationKey != string.Empty) {
                 ifctrKey.SetText(savedPresentationKey);
             }
+
+            m_pinWnd = new PopupPinWnd();
+            m_pinWnd.SetParams(ScaleCoordinates2.Instance, 540, 380, string.Empty, string.Empty, 310, 2, null, ShowMyPin, "Join", "My pin");
+            m_pinWnd.SetEventhandler(OnPinEntered);
+            m_pinWnd.SetMyKey(savedPresentationKey);
+            m_myPinWnd = new PopupMyPinWnd();
+            m_myPinWnd.SetParams(ScaleCoordinates2.Instance, 540, 360, string.Empty, string.Empty, 0, 0, null);
 
             FileManager.GetInstance(1);
 			presentation.showPropButton = false;
@@ -305,12 +316,38 @@ namespace Assets.Teacher.scripts
 			Debug.Log("Assets.Student.LoginController.Login()");
 		}
 
+		void OnGUI()
+		{
+			CWindowManager.GetInstance().OnGUI();
+		}
+
+		void OnDestroy()
+		{
+			CWindowManager.GetInstance().RemoveWnd(m_pinWnd);
+			CWindowManager.GetInstance().RemoveWnd(m_myPinWnd);
+		}
+
 		/// <summary>
-		/// "Join" on the top bar of this scene: joins the lecture whose key is typed in.
+		/// "Join" on the top bar of this scene: asks for the PIN the projector shows.
 		/// </summary>
 		public void JoinPressed()
 		{
+			m_pinWnd.Show();
+		}
+
+		/// <summary>
+		/// The projector's PIN joins its lecture as a key typed on this screen does.
+		/// </summary>
+		void OnPinEntered(object sender, EventArgs e)
+		{
+			ifctrKey.SetText((string)sender);
 			OnLogin();
+		}
+
+		void ShowMyPin()
+		{
+			m_myPinWnd.SetMyKey(m_pinWnd.GetMyKey());
+			m_myPinWnd.Show();
 		}
 
 		/// <summary>

@@ -114,7 +114,7 @@ namespace App.Tests
 		}
 
 		/// <summary>The teacher's first screen, with the server stand-in or with the peer behind the trial check.</summary>
-		void Open(bool withServer)
+		void Open(bool withServer, string lastKey = null)
 		{
 			// A new start: the tools and the trial mode an earlier test left in the statics are gone.
 			presentationLeftPanel.Reset();
@@ -122,6 +122,8 @@ namespace App.Tests
 			m_stage = new Stage(Player.TeacherScenes.TeacherKey, withServer);
 			if (!withServer)
 				m_peer = new Peer();
+			if (lastKey != null)
+				PlayerPrefs.SetString("teacherLastPresentKey", lastKey);
 			Assert.True(Stage.Until(() => TariffManager.Instance.wasSomeResponse));
 			Engine.Step();
 		}
@@ -180,8 +182,9 @@ namespace App.Tests
 		/// <summary>The demo button, then the server's answers: login status 0 and the key.</summary>
 		void LogInWithDemo(uint key)
 		{
+			int logins = m_peer.Sent(TestsSession.OUT_GET_KEY).Count;
 			Click("Demo presentation");
-			Assert.True(Stage.Until(() => m_peer.Sent(TestsSession.OUT_GET_KEY).Count > 0));
+			m_peer.Sent(TestsSession.OUT_GET_KEY, logins + 1);
 			Stage.Relay(TestsSession.IN_CONNECT_STATUS, Body((byte)0));
 			Stage.Relay(TestsSession.IN_SET_KEY, Body(key));
 			Assert.True(Stage.Until(() => Application.loadedLevelName == Player.TeacherScenes.PresentationScene));
@@ -267,21 +270,29 @@ namespace App.Tests
 			Assert.Equal("4321", PlayerPrefs.GetString("teacherLastPresentKey"));
 		}
 
+		/// <summary>The top bar's Join, and the PIN the projector shows typed into its window.</summary>
+		static void EnterPin(string digits)
+		{
+			Click("Join");
+			Assert.NotNull(Engine.Find("Enter pin from projector"));
+			ScreenItem field = Engine.Screen.Single(i => i.Kind == "textfield");
+			Engine.Click(field.X + field.W / 2, field.Y + field.H / 2);
+			Engine.Step();
+			Engine.Type(digits);
+			Click("Join");
+		}
+
 		[Fact]
 		public void JoinsALectureByItsKeyAndMarksAWrongLength()
 		{
 			Open(false);
 			InputFieldController key = GameObject.Find("KeyField").GetComponent<InputFieldController>();
-			Click("KeyField");
-			Engine.Type("12");
-			Click("Join");
+			EnterPin("12");
 			Assert.NotNull(Engine.Find("Key length must be 4 characters"));
 			Assert.Equal(key.clrWrong, key.GetComponent<UnityEngine.UI.Image>().color);
 			Assert.Empty(m_peer.Sent(TestsSession.OUT_HANDSHAKE));
 
-			Click("KeyField");
-			Engine.Type("34");
-			Click("Join");
+			EnterPin("34");
 			Assert.True(Stage.Until(() => m_peer.Sent(TestsSession.OUT_HANDSHAKE).Count > 0));
 			DataReader handshake = Read(m_peer.Sent(TestsSession.OUT_HANDSHAKE).Single());
 			int signature = 0, type = 0, code = 0;
@@ -448,6 +459,36 @@ namespace App.Tests
 			Engine.RunFor(0.3f);
 			Assert.True(Slide().X > zoomed.x);
 			Assert.Equal(presentation.GetSlidePath(1), ShownSlides().Single());
+		}
+	
+		[Fact]
+		public void ClosedLectureAndLostConnectionGoBackToTheKeyScreen()
+		{
+			InLecture();
+			Stage.Relay(TestsSession.IN_LECTION_CLOSED, null);
+			Assert.True(Stage.Until(() => Application.loadedLevelName == Player.TeacherScenes.TeacherKey));
+			Assert.Equal(LoginError.KEY_CLOSED_ERROR, Login.bLoginError);
+
+			Engine.Step();
+			LogInWithDemo(4322);
+			m_peer.Dispose();
+			Assert.True(Stage.Until(() => Engine.Find("Waiting for connection.") != null, 20), Engine.Dump());
+			Click("Cancel");
+			Assert.True(Stage.Until(() => Application.loadedLevelName == Player.TeacherScenes.TeacherKey));
+		}
+	
+		[Fact]
+		public void PinWindowShowsTheTeachersOwnPinUntilAClickOutside()
+		{
+			Open(false, "4321");
+			Click("Join");
+			Click("My pin");
+			Assert.Null(Engine.Find("Enter pin from projector"));
+			Assert.Single(Engine.Screen, i => i.Kind == "label" && i.Text == "4321");
+			Assert.NotNull(Engine.Find("KeyDesc1"));
+			Engine.Click(100, 700);
+			Engine.RunFor(0.2f);
+			Assert.Null(Engine.Find("KeyDesc1"));
 		}
 	}
 }

@@ -815,7 +815,8 @@ namespace Assets.Teacher.scripts
 		}
 		void onUploaderLoginFailed(object sender, EventArgs e)
 		{
-			presentation.ShowDisconnectWindow();
+			// A login error comes on the socket thread; the window's scene loads on the main one.
+			DoOnMainThread.ExecuteOnMainThread.Enqueue(presentation.ShowDisconnectWindow);
 		}
 
 		void UploadCurrentFile()

@@ -8,14 +8,15 @@ namespace Player
 	/// </summary>
 	public static class Scenes
 	{
-		/// <summary>The scene a role starts on; null where that role's scenes are not there yet.</summary>
+		/// <summary>The scene a role starts on; null for an unknown role.</summary>
 		public static string First(string role)
 		{
 			switch (role)
 			{
 				case "student": return StudentScenes.Login;
 				case "teacher": return TeacherScenes.TeacherKey;
-				default: return null; // "projector": "proectorKey", with Scenes/ProjectorScenes.cs (the projector issue)
+				case "projector": return ProjectorScenes.ProectorKey;
+				default: return null;
 			}
 		}
 
@@ -24,7 +25,7 @@ namespace Player
 			CommonScenes.Register();
 			StudentScenes.Register();
 			TeacherScenes.Register();
-			// ProjectorScenes.Register(): "proectorKey" and the projector's screens come with the projector issue.
+			ProjectorScenes.Register();
 		}
 	}
 }

@@ -52,6 +52,12 @@ namespace App.Tests
 			Login.participator.GetTestsSession().ReceiveData(frame, frame.Length);
 		}
 
+		/// <summary>The server goes away and its connections close: a lost connection.</summary>
+		public void StopServer()
+		{
+			m_server.Dispose();
+		}
+
 		public static bool Until(Func<bool> condition, float timeoutSeconds = 10)
 		{
 			return Engine.RunUntil(condition, timeoutSeconds);

@@ -1,0 +1,289 @@
+extern alias ServerStandIn;
+
+using System;
+using System.IO;
+using System.Linq;
+using AssemblyCSharp;
+using Assets.common;
+using Assets.common.draw;
+using Assets.Server;
+using Assets.Student;
+using Assets.Teacher.scripts;
+using PdfSharp.Pdf;
+using Player;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+using SessionServer = ServerStandIn::ServerStandIn.SessionServer;
+
+namespace App.Tests
+{
+	/// <summary>
+	/// The projector's jobs, through its scenes as the player builds them, against the server stand-in; what a teacher
+	/// would make the server relay is handed to the projector's session (Stage.Relay).
+	/// </summary>
+	public sealed class ProjectorTests : IDisposable
+	{
+		readonly Stage m_stage;
+
+		public ProjectorTests()
+		{
+			// As after a closed session: the key screen drops what earlier tests' sessions left.
+			Login.bLoginError = LoginError.CLOSE_SESSION;
+			m_stage = new Stage(ProjectorScenes.ProectorKey);
+			Engine.RunFor(0.2f);
+		}
+
+		public void Dispose()
+		{
+			m_stage.Dispose();
+		}
+
+		static DataBuffer Body(Action<DataBuffer> fill)
+		{
+			DataBuffer body = new DataBuffer();
+			fill(body);
+			return body;
+		}
+
+		static bool Shows(string text)
+		{
+			return Stage.Until(() => Engine.Find(text) != null);
+		}
+
+		static bool Gone(string text)
+		{
+			return Stage.Until(() => Engine.Find(text) == null);
+		}
+
+		static void Click(string text)
+		{
+			Assert.True(Stage.Until(() => Engine.ClickText(text)), text);
+			Engine.RunFor(0.2f);
+		}
+
+		/// <summary>A new lesson from the key screen: the projector's screen, its upload screen and the lesson's key.</summary>
+		static void Open()
+		{
+			Click("New lesson");
+			Assert.True(Shows("To proceed with the upload presentation."));
+			Assert.True(Shows("Pin: <b>" + presentation.key + "</b>"));
+		}
+
+		static Color32[] Pixels(string layer)
+		{
+			return Engine.ShownPixels((Texture2D)GameObject.Find(layer).GetComponent<GUITexture>().texture);
+		}
+
+		static bool Drawn(string layer)
+		{
+			return Stage.Until(() => Pixels(layer)?.Any(p => p.a > 0) == true);
+		}
+
+		static void ShowSlide(string path, string name, int count)
+		{
+			Stage.Relay(TestsSession.IN_SHOW_SLIDE, Body(b => { b.AddUnicode(path); b.AddUnicode(name); b.Add(count); }));
+		}
+
+		[Fact]
+		public void P1_OpensALessonAndShowsItsKeyOrJoinsOneByItsKey()
+		{
+			Engine.Click(512, 377);
+			Engine.Type("1234");
+			Click("Join");
+			Assert.True(Shows("It is an unknown pin"));
+
+			Open();
+			string key = presentation.key;
+			Assert.True(Shows("Pin: <b>" + key + "</b>"));
+
+			// Out through the top panel's exit, and back in by the key.
+			Click("Teacher/img/login/b_exit");
+			Click("OK");
+			Assert.True(Stage.Until(() => Application.loadedLevelName == ProjectorScenes.ProectorKey));
+			Engine.RunFor(0.2f);
+			Engine.Click(512, 377);
+			Engine.Type(key);
+			Click("Join");
+			Assert.True(Shows("Pin: <b>" + key + "</b>"));
+			Assert.Equal(ProjectorScenes.ProectorScene, Application.loadedLevelName);
+		}
+
+		[Fact]
+		public void P2_P3_UploadsAPdfFromDiskAndShowsEachSlideTheTeacherShows()
+		{
+			using (PdfDocument document = new PdfDocument())
+			{
+				document.AddPage();
+				document.AddPage();
+				document.Save(Path.Combine(m_stage.Dir, "lesson.pdf"));
+			}
+			PlayerPrefs.SetString("currentDirectory", m_stage.Dir);
+			Open();
+
+			// The cloud link's dialog, closed by its icon: back to the choice.
+			Click("guiLoadCloud");
+			Assert.True(Shows("Enter a link to the presentation..."));
+			Engine.Click(702, 329);
+			Assert.True(Gone("Enter a link to the presentation..."));
+
+			Click("guiLoadDisk");
+			Click("lesson.pdf");
+			Click("Load");
+			Assert.True(Stage.Until(() => Engine.Find("Slide: <b>1 of 2</b>") != null && Engine.Screen.Any(i => i.Image == "1024x768"), 60));
+
+			string slide2 = presentation.currentSlidePath.Replace("0_0001", "0_0002");
+			ShowSlide(slide2, "lesson", 2);
+			Assert.True(Shows("Slide: <b>2 of 2</b>"));
+			Assert.True(Stage.Until(() => GameObject.Find("SlideObject").GetComponent<SlideImage>().GetSlideNumber() == 2));
+		}
+
+		[Fact]
+		public void P4_ShowsTheTeachersPointer()
+		{
+			Open();
+			Stage.Relay(TestsSession.IN_CHANGE_POINTER, Body(b => { b.Add(true); b.Add(0.5f); b.Add(0.5f); }));
+			// The middle of the slide: 960x720 at (32, 48).
+			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Image == "common/skins/GUISkinCursor" && i.X == 512 && i.Y == 408)));
+			Stage.Relay(TestsSession.IN_CHANGE_POINTER, Body(b => { b.Add(false); b.Add(0.5f); b.Add(0.5f); }));
+			Assert.True(Stage.Until(() => !Engine.Screen.Any(i => i.Image == "common/skins/GUISkinCursor")));
+		}
+
+		static byte[] Stroke()
+		{
+			DrawHandler stroke = new DrawHandler();
+			stroke.SetColor(DrawColors.DRAW_RED_COLOR);
+			stroke.SetWidth(4);
+			stroke.AddPosition(DrawInfo.TOUCH_DOWN_STATE, 0.2f, 0.2f);
+			stroke.AddPosition(DrawInfo.TOUCH_UP_STATE, 0.8f, 0.8f);
+			return new BinaryStateGenerator(stroke.GetFullState()).GetBuffer();
+		}
+
+		[Fact]
+		public void P5_P6_ShowsTheTeachersInkTheAnswersAndTheCorrectZonesUntilTheNextSlide()
+		{
+			Open();
+			foreach (int receiver in new[] { TestsSession.RECEIVER_PROJECTOR, TestsSession.RECEIVER_PROJECTOR_AND_TEACHER })
+			{
+				byte[] states = Stroke();
+				Stage.Relay(TestsSession.IN_BINARY_STATE_CHANGED, Body(b =>
+				{
+					b.AddUnicode("Anna"); b.AddUnicode("test_1_answer_1"); b.Add(receiver); b.Add(1); b.AddLargeArray(states, 0, (uint)states.Length);
+				}));
+			}
+			Assert.True(Drawn("RemoteDrawObject"));
+			Assert.True(Drawn("RemoteStudentsDraw"));
+
+			byte[] zones = Stroke();
+			Stage.Relay(TestsSession.IN_SELECTED_TEACHER_ZONES, Body(b => b.AddLargeArray(zones, 0, (uint)zones.Length)));
+			Assert.True(Drawn("RemoteTeachDraw"));
+			Assert.True(Stage.Until(() => GameObject.Find("RemoteTeachDraw").GetComponent<GUITexture>().enabled));
+			ShowSlide("pres\\x\\medium\\0_0002.jpg", "Lesson", 3);
+			Assert.True(Stage.Until(() => !GameObject.Find("RemoteTeachDraw").GetComponent<GUITexture>().enabled));
+		}
+
+		[Fact]
+		public void P7_ShowsTheRatingFollowingTheTeachersPanelAndStudent()
+		{
+			Open();
+			ResultKeeper.Instance.AddResult("Anna", 1, 1, true);
+			ResultKeeper.Instance.AddResult("Boris", 1, 2, false);
+			byte[] rating = ResultKeeper.Instance.ToByteArray();
+			ResultKeeper.Instance.Clear();
+			Stage.Relay(TestsSession.IN_SHOW_RATING, Body(b => { b.Add(1); b.AddLargeArray(rating, 0, (uint)rating.Length); }));
+			Assert.True(Shows("Boris"));
+			Assert.True(Shows("Pin: <b>" + presentation.key + "</b>"));
+
+			// The race, then the student the teacher picks there.
+			Stage.Relay(TestsSession.IN_RATING_PANEL, Body(b => b.Add(RatingsBase.PANEL_RACE)));
+			Assert.True(Stage.Until(() => Engine.Screen.Count(i => i.Image == "common/img/unit") == 2));
+			Assert.Null(Engine.Find("Anna"));
+			Stage.Relay(TestsSession.IN_SHOW_RACE_STUDENT, Body(b => { b.Add((byte)1); b.AddUnicode("Anna"); }));
+			Assert.True(Shows("Anna"));
+		}
+
+		[Fact]
+		public void P8_ShowsTheStudentsMessagesAllOneAtATimeAndScrolled()
+		{
+			Open();
+			Stage.Relay(TestsSession.IN_SEND_MESSAGE_TO_TEACHER, Body(b => { b.AddUnicode("10:15"); b.AddUnicode("Anna"); b.AddUnicode("Slower, please"); }));
+			Stage.Relay(TestsSession.IN_SHOW_ONE_MESSAGE_ON_PROJECTOR, Body(b => b.Add(true)));
+			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "OneMessageText" && i.Text == "Slower, please")));
+
+			Stage.Relay(TestsSession.IN_SHOW_MESSAGES_ON_PROJECTOR, Body(b => b.Add(true)));
+			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "Text" && i.Text == "Slower, please")));
+			Stage.Relay(TestsSession.IN_SCROLLED_MESSAGES_VALUE, Body(b => b.Add(0.25f)));
+			Assert.True(Shows("0.75"));
+
+			Stage.Relay(TestsSession.IN_SHOW_MESSAGES_ON_PROJECTOR, Body(b => b.Add(false)));
+			Stage.Relay(TestsSession.IN_SHOW_ONE_MESSAGE_ON_PROJECTOR, Body(b => b.Add(false)));
+			Assert.True(Gone("Slower, please"));
+		}
+
+		[Fact]
+		public void P9_ShowsTheStickersBoardAndItsStickers()
+		{
+			Open();
+			Stage.Relay(TestsSession.IN_STICKERS_BOARD_STARTED, Body(b => b.Add(true)));
+			Stage.Relay(TestsSession.IN_STICKER_UPDATE, Body(b => b.AddStickerInfo(new BaseSticker.StickerInfo
+			{
+				stickerId = "s1", isStudent = true, text = "Paris", author = "Anna", pos = new Vector3(0.5f, 0.5f, 0), color = StickersManager.yellow
+			})));
+			Assert.True(Shows("Paris"));
+			Assert.Equal(presentation.PROJECTOR_SHOW_STICKERS_BOARD_STATE, presentation.state);
+			Stage.Relay(TestsSession.IN_STICKERS_BOARD_STARTED, Body(b => b.Add(false)));
+			Assert.True(Gone("Paris"));
+		}
+
+		static void StartQuestion(int id, int showOnProjector)
+		{
+			Stage.Relay(TestsSession.IN_QUESTION_STARTED, Body(b =>
+			{
+				b.AddUnicode(presentation.currentSlidePath); b.AddUnicode("Where is Paris?"); b.Add(id); b.Add(90); b.Add(showOnProjector); b.Add(1); b.Add(0);
+			}));
+		}
+
+		[Fact]
+		public void P10_ShowsTheQuestionAndItsTimerOnlyWhenMeantForTheProjector()
+		{
+			Open();
+			ShowSlide("pres\\x\\medium\\0_0001.jpg", "Lesson", 3);
+			StartQuestion(1, 0);
+			Engine.RunFor(0.5f);
+			Assert.Null(Engine.Find("Where is Paris?"));
+
+			StartQuestion(2, 1);
+			Assert.True(Shows("Where is Paris?"));
+			Assert.True(Shows("01:"));
+			Stage.Relay(TestsSession.IN_QUESTION_ENDED, Body(b => { b.Add(2); b.Add(false); }));
+			Assert.True(Gone("Where is Paris?"));
+		}
+
+		[Fact]
+		public void P11_TopPanelShowsTheTitleTheStudentsAndTheSlide()
+		{
+			Open();
+			Assert.True(Shows("Lecture Racing"));
+			ShowSlide("pres\\x\\medium\\0_0002.jpg", "Geography", 5);
+			Stage.Relay(TestsSession.IN_USERS_IN_LECTURE, Body(b => b.Add(3u)));
+			Assert.True(Shows("Presentation: <b>Geography</b>"));
+			Assert.True(Shows("03"));
+			Assert.True(Shows("Slide: <b>2 of 5</b>"));
+		}
+
+		[Fact]
+		public void P12_ClosedLessonOrLostConnectionGoBackToTheKeyScreen()
+		{
+			Open();
+			Stage.Relay(TestsSession.IN_LECTION_CLOSED, null);
+			Assert.True(Shows("New lesson"));
+
+			Open();
+			m_stage.StopServer();
+			Assert.True(Stage.Until(() => Engine.Find("Connecting.") != null, 20));
+			Click("Cancel");
+			Assert.True(Shows("New lesson"));
+			Assert.Equal(ProjectorScenes.ProectorKey, Application.loadedLevelName);
+		}
+	}
+}

@@ -71,8 +71,8 @@ namespace Assets.Proektor
 
             if (Application.loadedLevelName == _KEY_LEVEL_NAME)
             {
-                // Yes joins the lesson of the typed key, No opens a new one. The window stays up
-                // while connecting, to show a wrong key's error.
+                // Yes joins the lesson of the typed key, No opens a new one. The window hides while
+                // connecting and comes back with a refused login's error.
                 m_pinWnd = new ProektorPopupPinWnd();
                 m_pinWnd.bKeyBoxClose = false;
                 m_pinWnd.SetParams(ScaleCoordinates2.Instance, 351, 180, "Enter the lesson's pin", string.Empty, 0, 2, null, () => Connect(null), "Join", "New lesson");
@@ -126,7 +126,6 @@ namespace Assets.Proektor
 
         private void Connect(string aKey)
         {
-            m_pinWnd.Show();
             PreloaderCenter.visible = true;
             ipController.GetIp(ip =>
             {
@@ -150,6 +149,8 @@ namespace Assets.Proektor
             {
                 if (Login.participator != null)
                     Login.participator.Update();
+                if (Login.bLoginError != LoginError.NO_ERROR)
+                    m_pinWnd.Show();
                 if (Login.bLoginSuccess)
                     Application.LoadLevel(_LEVEL_NAME);
                 return;

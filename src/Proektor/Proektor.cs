@@ -55,6 +55,8 @@ namespace Assets.Proektor
             // As on the other roles' key screens: what a closed lesson or session left is
             // dropped, and the role is set before anything asks for it.
             GlobalManager.ResetAllManagersIfNeeded();
+            // A session left behind (the reset let it go) is no longer pumped, so it cannot dial again.
+            Login.participator = null;
             presentation.state = presentation.PROJECTOR_START_STATE;
             // The slide takes the whole screen under the 48-unit top panel.
             DrawSizeShared.Instance.InitParameters(0f, 0.0625f, 1f, 1f, ScaleCoordinates2.Instance);

@@ -1,5 +1,3 @@
-extern alias ServerStandIn;
-
 using System;
 using System.IO;
 using System.Linq;
@@ -14,7 +12,6 @@ using Player;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
-using SessionServer = ServerStandIn::ServerStandIn.SessionServer;
 
 namespace App.Tests
 {

@@ -1,7 +1,6 @@
 // Stands in for the projector's scene files: "proectorKey" (a new lesson or a lesson's key), the projector's screen
 // "proectorScene" and its upload screen "proectorLoad" (loaded on top while the lesson has no presentation), built from
 // the scripts in src/ with the objects, names and editor fields they look up.
-using Assets;
 using Assets.common;
 using Assets.common.draw;
 using Assets.Proektor;

@@ -152,7 +152,10 @@ namespace Assets.Proektor
                 if (Login.participator != null)
                     Login.participator.Update();
                 if (Login.bLoginError != LoginError.NO_ERROR)
+                {
                     m_pinWnd.Show();
+                    PreloaderCenter.visible = false;
+                }
                 if (Login.bLoginSuccess)
                     Application.LoadLevel(_LEVEL_NAME);
                 return;

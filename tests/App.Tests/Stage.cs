@@ -3,6 +3,7 @@ extern alias ServerStandIn;
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using AssemblyCSharp;
 using Assets.Server;
 using Assets.Student;
@@ -26,6 +27,11 @@ namespace App.Tests
 		{
 			Engine.Init(Path.Combine(Dir, "client"));
 			Participator.KillInstanceIfNeeded(-1);
+			// As in a new process: no login callbacks an earlier test's screen left in Login's statics (a teacher's
+			// would send its first slide on the next role's login), no work queued for the main thread.
+			foreach (string name in new[] { "evOnLoginSuccess", "evOnLoginError" })
+				typeof(Login).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			Assets.DoOnMainThread.ExecuteOnMainThread.Clear();
 			PlayerPrefs.SetString("serverHost", "localhost");
 			if (withServer)
 			{

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using AssemblyCSharp;
 using Assets.common;
@@ -111,14 +112,26 @@ namespace App.Tests
 		{
 			m_stage.Dispose();
 			m_peer?.Dispose();
+			ForgetRole();
+		}
+
+		/// <summary>One app has one role: what a test's role left in the statics that the next test's role would pick up
+		/// (the login callbacks, the key-closed handler's role, the trial mode, the tools) is dropped.</summary>
+		static void ForgetRole()
+		{
+			foreach (string name in new[] { "evOnLoginSuccess", "evOnLoginError" })
+				typeof(Login).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(KeyClosedHandler).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			presentationLeftPanel.Reset();
+			presentation.bTrialOver = false;
 		}
 
 		/// <summary>The teacher's first screen, with the server stand-in or with the peer behind the trial check.</summary>
 		void Open(bool withServer, string lastKey = null)
 		{
-			// A new start: the tools and the trial mode an earlier test left in the statics are gone.
-			presentationLeftPanel.Reset();
-			presentation.bTrialOver = false;
+			// A new start: teacherKey's Awake resets the managers an earlier test left, as after a closed session.
+			Login.bLoginError = LoginError.CLOSE_SESSION;
+			ForgetRole();
 			m_stage = new Stage(Player.TeacherScenes.TeacherKey, withServer);
 			if (!withServer)
 				m_peer = new Peer();

@@ -170,6 +170,17 @@ namespace App.Tests
 			Engine.RunFor(0.2f);
 		}
 
+		/// <summary>The teacher's handshake: its type and the key it logs in with (0: a new lecture).</summary>
+		(int type, int code) Handshake()
+		{
+			DataReader handshake = Read(m_peer.Sent(TestsSession.OUT_HANDSHAKE, 1).Single());
+			int signature = 0, type = 0, code = -1;
+			handshake.Read(ref signature);
+			handshake.Read(ref type);
+			handshake.Read(ref code);
+			return (type, code);
+		}
+
 		/// <summary>The slide paths of the teacher's SHOW_SLIDE packets (variant B: bool false, path).</summary>
 		List<string> ShownSlides()
 		{
@@ -262,15 +273,10 @@ namespace App.Tests
 		{
 			Open(false);
 			LogInWithDemo(4321);
-			DataReader handshake = Read(m_peer.Sent(TestsSession.OUT_HANDSHAKE).Single());
-			int signature = 0, type = 0, code = -1;
-			handshake.Read(ref signature);
-			handshake.Read(ref type);
-			handshake.Read(ref code);
-			Assert.Equal((TestsSession.TYPE_TEACHER, 0), (type, code));
+			Assert.Equal((TestsSession.TYPE_TEACHER, 0), Handshake());
 
 			// After the login the lecture is bound to the demo (SHOW_SLIDE variant A), then the key shows.
-			DataReader show = Read(m_peer.Sent(TestsSession.OUT_SHOW_SLIDE).First());
+			DataReader show = Read(m_peer.Sent(TestsSession.OUT_SHOW_SLIDE, 1).First());
 			bool withDir = false, demo = false;
 			show.Read(ref withDir);
 			string slide = String(show), dir = String(show);
@@ -306,13 +312,7 @@ namespace App.Tests
 			Assert.Empty(m_peer.Sent(TestsSession.OUT_HANDSHAKE));
 
 			EnterPin("34");
-			Assert.True(Stage.Until(() => m_peer.Sent(TestsSession.OUT_HANDSHAKE).Count > 0));
-			DataReader handshake = Read(m_peer.Sent(TestsSession.OUT_HANDSHAKE).Single());
-			int signature = 0, type = 0, code = 0;
-			handshake.Read(ref signature);
-			handshake.Read(ref type);
-			handshake.Read(ref code);
-			Assert.Equal(1234, code);
+			Assert.Equal((TestsSession.TYPE_TEACHER, 1234), Handshake());
 
 			// The server lets the teacher in and tells what the lecture shows (IN 9); the teacher goes on from there.
 			Stage.Relay(TestsSession.IN_CONNECT_STATUS, Body((byte)0));
@@ -324,7 +324,7 @@ namespace App.Tests
 			Assert.NotNull(Engine.Find("Pin: <b>1234</b>"));
 			Assert.NotNull(Engine.Find("Presentation: <b>Physics</b>"));
 		}
-	
+
 		[Fact]
 		public void UploadsAFileFromDiskThenLogsInForANewKey()
 		{
@@ -358,7 +358,7 @@ namespace App.Tests
 			Click("OK");
 			UploadedThenNewKeyLogin();
 		}
-	
+
 		/// <summary>Steps to a slide (the screen point of an arrow or a thumbnail) and checks it went to the lecture
 		/// with its preload.</summary>
 		void StepTo(float x, float y, int slide)
@@ -428,6 +428,7 @@ namespace App.Tests
 			Click("rectBtnPenSkin");
 			var colours = new[] { ("C1", DrawColors.DRAW_RED_COLOR), ("C2", DrawColors.DRAW_YELLOW_COLOR), ("C3", DrawColors.DRAW_GREEN_COLOR),
 				("C4", DrawColors.DRAW_BLUE_COLOR), ("C5", DrawColors.DRAW_BLACK_COLOR) };
+			// From black back to red: green, the colour the pen starts with, is not the first click.
 			foreach (var (button, colour) in colours.Reverse())
 			{
 				Click("rectBtn" + button + "Skin");
@@ -473,7 +474,7 @@ namespace App.Tests
 			Assert.True(Slide().X > zoomed.x);
 			Assert.Equal(presentation.GetSlidePath(1), ShownSlides().Single());
 		}
-	
+
 		[Fact]
 		public void ClosedLectureAndLostConnectionGoBackToTheKeyScreen()
 		{
@@ -489,7 +490,7 @@ namespace App.Tests
 			Click("Cancel");
 			Assert.True(Stage.Until(() => Application.loadedLevelName == Player.TeacherScenes.TeacherKey));
 		}
-	
+
 		[Fact]
 		public void PinWindowShowsTheTeachersOwnPinUntilAClickOutside()
 		{

@@ -323,8 +323,15 @@ namespace UnityEngine
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					bool serialized = (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute), false)) || f.IsDefined(typeof(SerializeField), false);
-					if (!serialized || f.IsInitOnly || typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType))
+					if (!serialized || f.IsInitOnly)
 						continue;
+					if (f.GetValue(src) is Events.UnityEventBase events)
+					{
+						// Only the listeners saved with the original come along, their objects inside the copy remapped.
+						foreach ((Object target, MethodInfo method, Object argument) in events.m_persistent)
+							((Events.UnityEventBase)f.GetValue(dst)).m_persistent.Add(((Object)Map(target, map), method, (Object)Map(argument, map)));
+						continue;
+					}
 					f.SetValue(dst, Map(f.GetValue(src), map));
 				}
 			}

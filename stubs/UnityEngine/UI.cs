@@ -1,7 +1,8 @@
-// Stand-in for the game engine's uGUI (UnityEngine.UI), events (UnityEngine.Events) and event system (UnityEngine.EventSystems): plain data components.
+// Stand-in for the game engine's uGUI (UnityEngine.UI), events (UnityEngine.Events), event system (UnityEngine.EventSystems) and the editor's saving of listeners (UnityEditor.Events): plain data components.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.Events
@@ -12,18 +13,22 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		protected readonly List<Delegate> m_calls = new List<Delegate>();
+		/// <summary>Listeners saved with a scene or prefab (UnityEventTools adds them): a target, its method and an object
+		/// argument. RemoveAllListeners keeps them; Instantiate copies them, objects inside the copy remapped.</summary>
+		internal readonly List<(Object target, MethodInfo method, Object argument)> m_persistent = new List<(Object, MethodInfo, Object)>();
 		public void RemoveAllListeners() => m_calls.Clear();
 
-		/// <summary>Calls each listener; one that throws is logged and the others still run.</summary>
+		/// <summary>Calls the saved listeners, then the others; one that throws is logged and the others still run.</summary>
 		protected void Call(params object[] args)
 		{
-			foreach (Delegate d in m_calls.ToList())
+			var calls = m_persistent.Where(p => Object.Alive(p.target))
+				.Select(p => (Action)(() => p.method.Invoke(p.target, p.method.GetParameters().Length == 0 ? null : new object[] { p.argument })))
+				.Concat(m_calls.Where(d => d != null).Select(d => (Action)(() => d.DynamicInvoke(args))));
+			foreach (Action call in calls.ToList())
 			{
-				if (d == null)
-					continue;
 				try
 				{
-					d.DynamicInvoke(args);
+					call();
 				}
 				catch (System.Reflection.TargetInvocationException e)
 				{
@@ -45,6 +50,20 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
 		public void RemoveListener(UnityAction<T0> call) => m_calls.Remove(call);
 		public void Invoke(T0 arg0) => Call(arg0);
+	}
+}
+
+namespace UnityEditor.Events
+{
+	using UnityEngine.Events;
+
+	/// <summary>What the editor does when a listener is set in the inspector: saves it with the scene or prefab.</summary>
+	public static class UnityEventTools
+	{
+		public static void AddObjectPersistentListener<T>(UnityEventBase unityEvent, UnityAction<T> call, T argument) where T : UnityEngine.Object
+		{
+			unityEvent.m_persistent.Add(((UnityEngine.Object)call.Target, call.Method, argument));
+		}
 	}
 }
 

@@ -150,6 +150,7 @@ namespace UnityEngine.Host
 		static Vector2 s_lastPointer, s_lastSecond;
 		static InputField s_uiFocus;
 		static GameObject s_dragTarget;
+		static Vector2 s_pressPoint;
 
 		public static string DataFolder { get; private set; }
 		internal static string PersistentDataPath { get; private set; } = string.Empty;
@@ -571,8 +572,11 @@ namespace UnityEngine.Host
 				Input.s_up[0] = f.up;
 				Input.s_held[0] = f.held;
 			}
+			if (f.down)
+				s_pressPoint = p;
+			// The drag goes to what was under the press, as the engine's event system decides.
 			if (f.drag == 1)
-				s_dragTarget = UiAt(p, c => c is IBeginDragHandler || c is IDragHandler);
+				s_dragTarget = UiAt(s_pressPoint, c => c is IBeginDragHandler || c is IDragHandler);
 			if (f.drag > 0 && s_dragTarget)
 			{
 				var data = new PointerEventData { position = engine, delta = delta };

@@ -1,6 +1,7 @@
 // Stands in for the scene files every role loads: the additive "disconnectWindowScene", and the parts the student's and
 // the teacher's screens share (the stickers board and its sticker dialog).
 using Assets.common;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Host;
 using UnityEngine.UI;
@@ -63,13 +64,15 @@ namespace Player
 				Button("DeleteAllStickers", canvas, "Delete all", 480, 700, 170, 50, deleteAll.OnClick);
 			}
 
-			GameObject sticker = Engine.CreatePrefab("Sticker");
+			GameObject sticker = Engine.CreatePrefab("Sticker").At(0, 0, 150, 150);
 			sticker.AddComponent<Image>();
 			sticker.AddComponent<Rigidbody2D>();
 			sticker.AddComponent<BoxCollider2D>();
 			sticker.AddComponent<BaseSticker>();
-			Obj("Text", sticker).AddComponent<Text>();
-			Obj("Text", Obj("Dialog", sticker)).AddComponent<Text>();
+			// A tap on a sticker opens it in the sticker dialog: the OnClick set in the editor, with the sticker itself.
+			UnityEventTools.AddObjectPersistentListener<GameObject>(sticker.AddComponent<Button>().onClick, dialog.SaveDeleteCancel, sticker);
+			Obj("Text", sticker).At(0, 0, 150, 110).AddComponent<Text>();
+			Obj("Text", Obj("Dialog", sticker).At(0, 110, 150, 40)).At(0, 110, 150, 40).AddComponent<Text>();
 			stickers.sticker = sticker;
 
 			GameObject dialogPanel = Obj("StickerDialog", Obj("DialogCanvas"), false).At(262, 184, 500, 400);

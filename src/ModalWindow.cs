@@ -64,6 +64,8 @@ public class ModalWindow : MonoBehaviour {
   }
 
   public void CreateSaveDeleteCancel() {
+    // A new sticker: the one edited last is no longer the dialog's.
+    _sticker = null;
     //Имя автора стикера
     string stickerAuthor = string.Empty;
     if (_participator.GetStudent() != null && _participator.GetStudent().GetName() != null) {

@@ -26,23 +26,24 @@ namespace App.Tests
 	public sealed class StudentTests : IDisposable
 	{
 		/// <summary>The lesson: a projector's connection (handshake type 3, code 0, GET_KEY) that shows the demo slides
-		/// and keeps every frame the server sends it.</summary>
+		/// and keeps every frame the server sends it; with a key and a name, another student's device in it.</summary>
 		sealed class Lesson : IDisposable
 		{
 			readonly TcpClient m_client = new TcpClient("localhost", 80);
 			readonly List<(int type, byte[] body)> m_frames = new List<(int, byte[])>();
 			public readonly int Key;
 
-			public Lesson()
+			public Lesson(int key = 0, string name = null)
 			{
-				const string device = "test-projector";
+				string device = name == null ? "test-projector" : "test-student";
 				byte[] uuid = new byte[100];
 				device.Select(c => (byte)c).ToArray().CopyTo(uuid, 0);
-				Send(254, b => { b.Add(38739); b.Add(3); b.Add(0); b.Add(1); b.AddArray(uuid); b.Add(-1); b.Add(-100 + (device + "0" + device + "-1").Sum(c => (byte)c)); });
-				Send(2, b => b.Add(0));
+				Send(254, b => { b.Add(38739); b.Add(name == null ? 3 : 2); b.Add(key); b.Add(1); b.AddArray(uuid); b.Add(-1); b.Add(-100 + (device + key + device + "-1").Sum(c => (byte)c)); });
+				Send(name == null ? 2 : 1, b => { if (name == null) b.Add(0); else b.AddUnicode(name); });
 				new Thread(Read) { IsBackground = true }.Start();
-				Assert.True(SpinWait.SpinUntil(() => Got(2).Count > 0, 10000));
-				Assert.True(new DataReader(Got(2)[0]).Read(ref Key));
+				Assert.True(SpinWait.SpinUntil(() => Got(name == null ? 2 : 0).Count > 0, 10000));
+				if (name == null)
+					Assert.True(new DataReader(Got(2)[0]).Read(ref Key));
 			}
 
 			void Send(int type, Action<DataBuffer> fill)
@@ -490,6 +491,21 @@ namespace App.Tests
 			Assert.True(Stage.Until(() => Engine.Find("Connecting.") != null, 15));
 			Click("Cancel");
 			Assert.True(Stage.Until(() => Application.loadedLevelName == StudentScenes.Login));
+		}
+
+		[Fact]
+		public void S18_ARejoinTheServerRefusesTakesTheStudentBackToLogin()
+		{
+			Join();
+			TestsSession.SetIp("offline.invalid");
+			Participator.Instance.GetTestsSession().DisConnectWithFutureReconnect();
+			// Meanwhile another device takes the name: the server refuses the student's rejoin.
+			using (new Lesson(m_lesson.Key, "Anna"))
+			{
+				TestsSession.SetIp("localhost");
+				Assert.True(Stage.Until(() => Application.loadedLevelName == StudentScenes.Login, 15));
+				Assert.True(Says("Lesson is completed"));
+			}
 		}
 	}
 }

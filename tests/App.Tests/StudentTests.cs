@@ -370,12 +370,12 @@ namespace App.Tests
 			ResultKeeper.Instance.Clear();
 			Relay(10, b => { b.Add(1); b.AddLargeArray(rating, 0, (uint)rating.Length); });
 			Assert.True(Stage.Until(() => presentation.state == (int)STATE.ENDED));
-			Assert.True(Shows("Rating") && Shows("Boris") && Shows("Anna"));
+			Assert.True(Shows("Rating"));
 			foreach ((string tab, int panel) in new[] { ("Race", RatingsBase.PANEL_RACE), ("Last", RatingsBase.PANEL_LAST), ("Overall", RatingsBase.PANEL_COMMON) })
 			{
 				Click(tab);
 				Assert.Equal(panel, RatingsBase.m_curPanel);
-				Assert.True(panel == RatingsBase.PANEL_RACE ? Stage.Until(() => Engine.Screen.Count(i => i.Kind == "texture" && i.Image == "common/img/unit") == 2) : Shows("Anna"));
+				Assert.True(panel == RatingsBase.PANEL_RACE ? Stage.Until(() => Engine.Screen.Count(i => i.Kind == "texture" && i.Image == "common/img/unit") == 2) : Shows("Anna") && Shows("Boris"));
 			}
 		}
 

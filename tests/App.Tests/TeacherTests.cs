@@ -31,7 +31,7 @@ namespace App.Tests
 	public sealed class TeacherTests : IDisposable
 	{
 		/// <summary>Stands where the server would: accepts the teacher's connections and keeps each frame sent.</summary>
-		sealed class Peer : IDisposable
+		internal sealed class Peer : IDisposable
 		{
 			readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 80);
 			readonly List<(int type, byte[] body)> m_frames = new List<(int, byte[])>();
@@ -104,8 +104,8 @@ namespace App.Tests
 			}
 		}
 
-		Stage m_stage;
-		Peer m_peer;
+		internal Stage m_stage;
+		internal Peer m_peer;
 		int m_served;
 
 		public void Dispose()
@@ -141,7 +141,7 @@ namespace App.Tests
 			Engine.Step();
 		}
 
-		static DataBuffer Body(params object[] values)
+		internal static DataBuffer Body(params object[] values)
 		{
 			var body = new DataBuffer();
 			foreach (object v in values)
@@ -155,16 +155,16 @@ namespace App.Tests
 			return body;
 		}
 
-		static DataReader Read(byte[] body) => new DataReader(body);
+		internal static DataReader Read(byte[] body) => new DataReader(body);
 
-		static string String(DataReader reader)
+		internal static string String(DataReader reader)
 		{
 			string s = null;
 			Assert.True(reader.ReadUnicode(ref s));
 			return s;
 		}
 
-		static void Click(string text)
+		internal static void Click(string text)
 		{
 			Assert.True(Engine.ClickText(text), text + " is not on the screen:\n" + Engine.Dump());
 			Engine.RunFor(0.2f);
@@ -189,7 +189,7 @@ namespace App.Tests
 		}
 
 		/// <summary>Answers each GET_FILE the teacher has sent so far, as the server would (IN 7, blank demo slides).</summary>
-		void ServeFiles()
+		internal void ServeFiles()
 		{
 			var store = new Store(Path.Combine(m_stage.Dir, "store"));
 			List<byte[]> asked = m_peer.Sent(TestsSession.OUT_GET_FILE);
@@ -219,7 +219,7 @@ namespace App.Tests
 			&& i.X < 1024 && i.X + i.W > 0 && i.Image == "1024x768");
 
 		/// <summary>In a demo lecture, the tour skipped, until the first slide and the thumbnails on screen have come.</summary>
-		void InLecture()
+		internal void InLecture()
 		{
 			Open(false);
 			LogInWithDemo(4321);

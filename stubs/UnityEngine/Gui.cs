@@ -135,8 +135,9 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Each call records a control into the frame's screen list (Engine.Screen). A control returns a click or typed
-	/// text on the frame the host's input reaches it (see Engine).</summary>
+	/// <summary>Each call records a control into the frame's screen list (Engine.Screen). A button, toggle or grid cell returns
+	/// its click on the release over it after a press on it, as in the engine; a text field takes the keyboard at the press
+	/// and typed text on the frame it comes (see Engine).</summary>
 	public static class GUI
 	{
 		public delegate void WindowFunction(int id);
@@ -245,8 +246,9 @@ namespace UnityEngine
 		static bool s_modal;
 		internal static int s_frontWindow = int.MinValue;
 
-		// What the event pass hands out: the control a click falls on, the field with the keyboard, typed text and keys.
-		internal static (MonoBehaviour, int) s_target, s_focus, s_scrollTarget;
+		// What the event pass hands out: the control a click falls on (s_hot from the press, s_target at the release over
+		// it), the field with the keyboard, typed text and keys.
+		internal static (MonoBehaviour, int) s_hot, s_target, s_focus, s_scrollTarget;
 		internal static Vector2 s_scrollDelta;
 		internal static string s_typed, s_key;
 
@@ -256,7 +258,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_items = new List<ScreenItem>();
-			s_target = s_focus = s_scrollTarget = default;
+			s_hot = s_target = s_focus = s_scrollTarget = default;
 			s_typed = s_key = null;
 			s_frontWindow = int.MinValue;
 			s_defaultSkin = null;

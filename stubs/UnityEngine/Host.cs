@@ -24,17 +24,21 @@
                             pacing to real time (for network replies), until condition is true; false on timeout.
  Input (GUI coordinates: origin top-left, y down; Input.mousePosition is the engine's y up). Each command queues frames;
  each Step takes the next one.
-   Click(x, y)              frame 1: mouse down (GetMouseButtonDown) and the GUI click; frame 2: mouse up.
+   Click(x, y)              frame 1: mouse down (GetMouseButtonDown) and the GUI press; frame 2: mouse up and the
+                            release. As in the engine, a GUI.Button/Toggle/SelectionGrid cell answers at the release over
+                            the control pressed, a uGUI Button/Toggle/pointer-click handler at the release over the object
+                            pressed; a text field or InputField takes the keyboard at the press.
    ClickText(text)          the first clickable item of the current screen list, in click order, whose text (or uGUI
                             object name) equals text, else contains it, else whose image name contains it: a uGUI Button
-                            is pressed (onClick), else it is clicked at its centre. False if none.
+                            is pressed, then released (onClick), else it is clicked at its centre. False if none.
    Type(text)               typed into the focused field (a GUI.TextField or uGUI InputField that a click focused).
    Key(name)                "backspace" (to the focused field), "return" (Submit; ends a uGUI edit), "escape" (Cancel);
                             any name is also a button for Input.GetButtonDown.
-   Touch(x, y)              frame 1: touch Began (and mouse down if Input.simulateMouseWithTouches) and the GUI click;
-                            frame 2: Ended (mouse up).
-   Drag(x1, y1, x2, y2, steps = 5)  down, steps moves, up; as touches on Android/IPhonePlayer (and mouse when simulated),
-                            as the mouse elsewhere; uGUI IBeginDragHandler/IDragHandler under the start point get it.
+   Touch(x, y)              frame 1: touch Began (and mouse down if Input.simulateMouseWithTouches) and the GUI press;
+                            frame 2: Ended (mouse up) and the release.
+   Drag(x1, y1, x2, y2, steps = 5)  down (the press), steps moves, up (the release); as touches on Android/IPhonePlayer
+                            (and mouse when simulated), as the mouse elsewhere; uGUI IBeginDragHandler/IDragHandler under the
+                            start point get it (a drag handler other than the pressed object takes the click away).
    Pinch(x, y, startDistance, endDistance, steps = 5)  two touches about (x, y) moving apart (zoom) or together.
    Scroll(x, y, dy)         scrolls the GUI scroll view under the point by dy pixels.
    AnswerFileDialog(path)   the answer of the next save-file dialog (SFB); FileDialog (Func<string,string>, title in,
@@ -127,10 +131,11 @@ namespace UnityEngine.Host
 	internal sealed class InputFrame
 	{
 		public Vector2? pointer, second;
-		public bool down, up, held, click, touchInput, isScroll;
+		// press: the GUI press (the control under it becomes the pressed one); release: it is let go of.
+		public bool down, up, held, press, release, touchInput, isScroll;
 		public TouchPhase phase;
 		public string text, key;
-		public ScreenItem uiClick;
+		public ScreenItem uiItem;
 		public Vector2 scroll;
 		public int drag;
 	}
@@ -149,7 +154,7 @@ namespace UnityEngine.Host
 		static bool s_inFrame;
 		static Vector2 s_lastPointer, s_lastSecond;
 		static InputField s_uiFocus;
-		static GameObject s_dragTarget;
+		static GameObject s_dragTarget, s_uiPressed;
 		static Vector2 s_pressPoint;
 
 		public static string DataFolder { get; private set; }
@@ -191,7 +196,7 @@ namespace UnityEngine.Host
 			lock (s_shared) s_shared.Clear();
 			lock (LoggedErrors) LoggedErrors.Clear();
 			s_uiFocus = null;
-			s_dragTarget = null;
+			s_dragTarget = s_uiPressed = null;
 			Time.time = Time.deltaTime = 0;
 			Time.frameCount = 0;
 			Input.Reset();
@@ -470,24 +475,24 @@ namespace UnityEngine.Host
 		}
 
 		public static void Click(float x, float y) => Queue(
-			new InputFrame { pointer = new Vector2(x, y), down = true, held = true, click = true },
-			new InputFrame { pointer = new Vector2(x, y), up = true });
+			new InputFrame { pointer = new Vector2(x, y), down = true, held = true, press = true },
+			new InputFrame { pointer = new Vector2(x, y), up = true, release = true });
 
 		public static void Touch(float x, float y) => Queue(
-			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Began, down = true, held = true, click = true },
-			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Ended, up = true });
+			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Began, down = true, held = true, press = true },
+			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Ended, up = true, release = true });
 
 		public static void Drag(float x1, float y1, float x2, float y2, int steps = 5)
 		{
 			bool touch = Platform == RuntimePlatform.Android || Platform == RuntimePlatform.IPhonePlayer;
 			steps = Math.Max(1, steps);
-			var frames = new List<InputFrame> { new InputFrame { pointer = new Vector2(x1, y1), touchInput = touch, phase = TouchPhase.Began, down = true, held = true } };
+			var frames = new List<InputFrame> { new InputFrame { pointer = new Vector2(x1, y1), touchInput = touch, phase = TouchPhase.Began, down = true, held = true, press = true } };
 			for (int i = 1; i <= steps; i++)
 			{
 				var p = Vector2.Lerp(new Vector2(x1, y1), new Vector2(x2, y2), (float)i / steps);
 				frames.Add(new InputFrame { pointer = p, touchInput = touch, phase = TouchPhase.Moved, held = true, drag = i == 1 ? 1 : 2 });
 			}
-			frames.Add(new InputFrame { pointer = new Vector2(x2, y2), touchInput = touch, phase = TouchPhase.Ended, up = true, drag = 3 });
+			frames.Add(new InputFrame { pointer = new Vector2(x2, y2), touchInput = touch, phase = TouchPhase.Ended, up = true, release = true, drag = 3 });
 			Queue(frames.ToArray());
 		}
 
@@ -526,7 +531,7 @@ namespace UnityEngine.Host
 			if (item == null)
 				return false;
 			if (item.Ui != null && (item.W <= 0 || item.H <= 0))
-				Queue(new InputFrame { uiClick = item });
+				Queue(new InputFrame { uiItem = item, press = true }, new InputFrame { uiItem = item, release = true });
 			else
 				Click(item.Visible.center.x, item.Visible.center.y);
 			return true;
@@ -576,7 +581,12 @@ namespace UnityEngine.Host
 				s_pressPoint = p;
 			// The drag goes to what was under the press, as the engine's event system decides.
 			if (f.drag == 1)
+			{
 				s_dragTarget = UiAt(s_pressPoint, c => c is IBeginDragHandler || c is IDragHandler);
+				// Dragging something other than the pressed object ends the press: no click at the release.
+				if (s_dragTarget && s_dragTarget != s_uiPressed)
+					s_uiPressed = null;
+			}
 			if (f.drag > 0 && s_dragTarget)
 			{
 				var data = new PointerEventData { position = engine, delta = delta };
@@ -628,28 +638,43 @@ namespace UnityEngine.Host
 		static void DoGui(InputFrame f)
 		{
 			List<MonoBehaviour> scripts = Behaviours().Where(mb => mb.m_on && mb.m_started && mb.HasMessage("OnGUI")).ToList();
-			if (f != null && (f.click || f.text != null || f.key != null || f.uiClick != null || f.isScroll))
+			if (f != null && (f.press || f.release || f.text != null || f.key != null || f.isScroll))
 			{
 				List<ScreenItem> layout = Gui.RunPass(Gui.Pass.Layout, scripts);
 				bool eventPass = false;
-				if (f.click)
+				if (f.press)
 				{
-					Vector2 p = f.pointer.Value;
-					ScreenItem hit = Gui.ByPriority(UiItems().Concat(layout)).FirstOrDefault(i => i.Clickable && i.Visible.Contains(p));
-					Gui.s_focus = default;
+					// The press makes what is under it the pressed control (a text field takes the keyboard at once);
+					// it answers at the release, as in the engine.
+					ScreenItem hit = f.uiItem ?? HitAt(f.pointer.Value, layout);
+					Gui.s_focus = Gui.s_hot = default;
 					s_uiFocus = null;
+					s_uiPressed = null;
 					if (hit?.Ui != null)
 						PressUi(hit);
 					else if (hit != null)
 					{
-						Gui.s_target = hit.Key;
+						Gui.s_hot = hit.Key;
 						if (hit.Kind == "textfield")
 							Gui.s_focus = hit.Key;
-						eventPass = true;
 					}
 				}
-				if (f.uiClick != null)
-					PressUi(f.uiClick);
+				if (f.release)
+				{
+					// GUI.Button and friends return true on the release over the pressed control; a uGUI object gets
+					// its pointer click when the release is over the object that was pressed.
+					ScreenItem hot = Gui.s_hot.Item1 == null ? null : Gui.ByPriority(layout).FirstOrDefault(i => i.Key == Gui.s_hot);
+					if (hot != null && hot.Visible.Contains(f.pointer.Value))
+					{
+						Gui.s_target = hot.Key;
+						eventPass = true;
+					}
+					ScreenItem over = f.uiItem ?? HitAt(f.pointer.Value, layout);
+					if (s_uiPressed && over?.Ui != null && over.Ui.gameObject == s_uiPressed)
+						ClickUi(over);
+					Gui.s_hot = default;
+					s_uiPressed = null;
+				}
 				if (f.isScroll)
 				{
 					ScreenItem view = layout.LastOrDefault(i => i.Kind == "scrollview" && i.Visible.Contains(f.pointer.Value));
@@ -678,7 +703,19 @@ namespace UnityEngine.Host
 				s_screen = items;
 		}
 
+		static ScreenItem HitAt(Vector2 p, List<ScreenItem> layout) =>
+			Gui.ByPriority(UiItems().Concat(layout)).FirstOrDefault(i => i.Clickable && i.Visible.Contains(p));
+
+		/// <summary>A uGUI press: an input field takes the keyboard; the object is the pressed one until the release.</summary>
 		static void PressUi(ScreenItem item)
+		{
+			if (item.Ui is InputField field && field.CanInteract())
+				s_uiFocus = field;
+			s_uiPressed = item.Ui.gameObject;
+		}
+
+		/// <summary>A pointer click (press and release on one object): a Button's onClick, a Toggle flips.</summary>
+		static void ClickUi(ScreenItem item)
 		{
 			switch (item.Ui)
 			{
@@ -687,9 +724,6 @@ namespace UnityEngine.Host
 					break;
 				case Toggle t when t.CanInteract():
 					t.isOn = !t.isOn;
-					break;
-				case InputField field when field.CanInteract():
-					s_uiFocus = field;
 					break;
 			}
 			// The object's pointer-click handlers (an EventTrigger with editor-set listeners) get the click too.

@@ -454,12 +454,12 @@ namespace Assets.common {
                     {
                         Debug.Log(_mStickers[STICKERIDs[i]].transform.Find("Dialog").GetComponentInChildren<Text>().text);
                         ResultKeeper.Instance.AddResult(_mStickers[STICKERIDs[i]].transform.Find("Dialog").GetComponentInChildren<Text>().text,
-                            presentation.questionID, i + 1, true);
+                            presentation.questionID, _mStickers[STICKERIDs[i]].transform.GetSiblingIndex() + 1, true);
                     }
                     else
                     {
                         ResultKeeper.Instance.AddResult(_mStickers[STICKERIDs[i]].transform.Find("Dialog").GetComponentInChildren<Text>().text,
-                            presentation.questionID, i + 1, false);
+                            presentation.questionID, _mStickers[STICKERIDs[i]].transform.GetSiblingIndex() + 1, false);
 
                     }
                 }

@@ -210,6 +210,7 @@ namespace UnityEngine
 		public Transform parent { get => m_parent; set => SetParent(value, true); }
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
+		public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
 		public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
 
 		public void SetParent(Transform newParent) => SetParent(newParent, true);

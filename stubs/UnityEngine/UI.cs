@@ -213,10 +213,30 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Scrollbar : Selectable
+	/// <summary>A vertical bar, bottom to top (1 at the top): a drag along it moves its value, which tells onValueChanged.</summary>
+	public class Scrollbar : Selectable, IDragHandler
 	{
+		public class ScrollEvent : UnityEvent<float> { }
+		public ScrollEvent onValueChanged = new ScrollEvent();
 		float m_value;
-		public float value { get => m_value; set => m_value = Mathf.Clamp01(value); }
+
+		public float value
+		{
+			get => m_value;
+			set
+			{
+				if (m_value == Mathf.Clamp01(value))
+					return;
+				m_value = Mathf.Clamp01(value);
+				onValueChanged.Invoke(m_value);
+			}
+		}
+
+		public void OnDrag(PointerEventData eventData)
+		{
+			if (CanInteract())
+				value += eventData.delta.y / ((RectTransform)transform).rect.height;
+		}
 	}
 
 	/// <summary>Typing reaches it when it has the focus (a click on it); the content type filters what is typed.</summary>

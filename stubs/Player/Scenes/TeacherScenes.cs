@@ -203,7 +203,10 @@ namespace Player
 			Field(oneMessage, "_txtTime", Text("OneMessageTime", one, string.Empty, 60, 630, 80, 40));
 			Field(oneMessage, "_txtAuthor", Text("OneMessageAuthor", one, string.Empty, 150, 630, 150, 40));
 			Field(oneMessage, "_txtText", Text("OneMessageText", one, string.Empty, 310, 630, 550, 40));
-			Field(oneMessage, "_animator", one.AddComponent<Animator>());
+			Animator animator = one.AddComponent<Animator>();
+			// The ticker's clip for the trigger "action" calls ApplyNewMessage (an animation event set in the editor).
+			animator.events["action"] = oneMessage.ApplyNewMessage;
+			Field(oneMessage, "_animator", animator);
 
 			GameObject all = Obj("BackgroundAllMessages", canvas, false).At(60, 60, 954, 550);
 			all.AddComponent<Image>();
@@ -214,7 +217,9 @@ namespace Player
 			Text("Author", row.transform.Find("PnlLeft").gameObject, string.Empty, 0, 0, 0, 0);
 			Text("Text", Obj("PnlRight", row), string.Empty, 0, 0, 0, 0);
 			GameObject bar = Obj("MessagesScrollbar", all).At(980, 70, 24, 530);
-			bar.AddComponent<MessageScrollHandler>().messageScrollBar = bar.AddComponent<Scrollbar>();
+			MessageScrollHandler scroll = bar.AddComponent<MessageScrollHandler>();
+			scroll.messageScrollBar = bar.AddComponent<Scrollbar>();
+			scroll.messageScrollBar.onValueChanged.AddListener(_ => scroll.OnScroll());
 
 			Button showAll = Button("ShowAllMessages", ticker, "All messages", 874, 625, 130, 50);
 			ShowAllMessages toggle = showAll.gameObject.AddComponent<ShowAllMessages>();

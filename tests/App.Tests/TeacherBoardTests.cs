@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AssemblyCSharp;
+using Assets.common;
+using Assets.Server;
+using Assets.Teacher.scripts;
+using UnityEngine;
+using UnityEngine.Host;
+using Xunit;
+
+namespace App.Tests
+{
+	/// <summary>
+	/// The teacher's stickers, messages, help, tariffs, exit and clock through the player's teacher scenes, from behind the
+	/// trial check as TeacherTests does (its peer keeps what the teacher sends; the server's answers are relayed).
+	/// </summary>
+	public sealed class TeacherBoardTests : IDisposable
+	{
+		readonly TeacherTests m_teacher = new TeacherTests();
+
+		public void Dispose() => m_teacher.Dispose();
+
+		List<byte[]> Sent(int type, int count = 0) => count == 0 ? m_teacher.m_peer.Sent(type) : m_teacher.m_peer.Sent(type, count);
+
+		static BaseSticker.StickerInfo Sticker(byte[] body)
+		{
+			StickerIn packet = new StickerIn(body, 0, body.Length);
+			Assert.True(packet.Analyse());
+			return packet.GetStackerInfo();
+		}
+
+		static bool Shows(string text) => Stage.Until(() => Engine.Find(text) != null);
+
+		/// <summary>The sticker dialog: its text typed, then Save.</summary>
+		static void Write(string text)
+		{
+			Assert.True(Stage.Until(() => GameObject.Find("StickerDialog")));
+			TeacherTests.Click("StickerText");
+			for (int i = GameObject.Find("StickerText").GetComponent<UnityEngine.UI.InputField>().text.Length; i > 0; i--)
+				Engine.Key("backspace");
+			Engine.Type(text);
+			Engine.RunFor(0.2f);
+			TeacherTests.Click("StickerSave");
+		}
+
+		/// <summary>A student's sticker as the server relays it (IN 31), at x, y of the board (fractions).</summary>
+		static void Posted(string id, string author, string text, float x)
+		{
+			var body = new DataBuffer();
+			body.AddStickerInfo(new BaseSticker.StickerInfo { stickerId = id, isStudent = true, text = text, author = author, pos = new Vector3(x, 0.5f, 0), color = StickersManager.yellow });
+			Stage.Relay(TestsSession.IN_STICKER_UPDATE, body);
+		}
+
+		/// <summary>The board (state 107), the teacher's stickers made, edited, moved and deleted, the students' coming, marked
+		/// edited and going, and the sticker quiz, scored by side, the first sticker to come being the fastest.</summary>
+		[Fact]
+		public void J14_StickersOnTheBoardAndTheStickerQuiz()
+		{
+			m_teacher.InLecture();
+			TeacherTests.Click("rectBtnStickersBoardSkin");
+			Assert.True(Shows("New sticker"));
+			Assert.True(Bool(Sent(TestsSession.OUT_STICKERS_BOARD_STARTED, 1).Single()));
+
+			TeacherTests.Click("New sticker");
+			Write("Paris");
+			BaseSticker.StickerInfo paris = Sticker(Sent(TestsSession.OUT_STICKER_UPDATE, 1)[0]);
+			Assert.Equal(("Paris", "Teacher", false), (paris.text, paris.author, paris.isStudent));
+			// A tap opens it (OUT 33), saved as Rome it goes out again; dragged, it sends where it is.
+			TeacherTests.Click("Paris");
+			Sent(TestsSession.OUT_STICKER_EDIT, 1);
+			Write("Rome");
+			Assert.Equal((paris.stickerId, "Rome"), (Sticker(Sent(31, 2)[1]).stickerId, Sticker(Sent(31, 2)[1]).text));
+			ScreenItem rome = Engine.Find("Rome");
+			Engine.Drag(rome.X + 5, rome.Y + 5, rome.X - 195, rome.Y + 105);
+			Engine.RunFor(0.3f);
+			BaseSticker.StickerInfo moved = Sticker(Sent(31, 3).Last());
+			Assert.True(moved.pos.x < paris.pos.x && moved.pos.y < paris.pos.y, moved.pos + " " + paris.pos);
+			TeacherTests.Click("Rome");
+			TeacherTests.Click("StickerDelete");
+			Assert.Equal(paris.stickerId, TeacherTests.String(TeacherTests.Read(Sent(TestsSession.OUT_STICKER_DELETE, 1)[0])));
+
+			// A student's sticker comes; while its author edits it the teacher cannot open it; then it goes.
+			Posted("s1", "Anna", "Hello", 0.3f);
+			Assert.True(Shows("Hello"));
+			Stage.Relay(TestsSession.IN_STICKER_EDIT, TeacherTests.Body("s1", true, "Anna"));
+			TeacherTests.Click("Hello");
+			Assert.False(GameObject.Find("StickerDialog"));
+			Stage.Relay(TestsSession.IN_STICKER_DELETE, TeacherTests.Body("s1", true, "Anna"));
+			Assert.True(Stage.Until(() => Engine.Find("Hello") == null));
+
+			// Delete all empties the board (its freed places must not reorder the quiz's stickers).
+			TeacherTests.Click("New sticker");
+			Write("One");
+			TeacherTests.Click("New sticker");
+			Write("Two");
+			TeacherTests.Click("Delete all");
+			Sent(TestsSession.OUT_STICKER_DELETE, 3);
+			TeacherTests.Click("Sticker quiz");
+			int mode = 0;
+			TeacherTests.Read(Sent(TestsSession.OUT_STICKER_TEST_STARTED, 1)[0]).Read(ref mode);
+			Assert.Equal(1, mode);
+			TeacherTests.Click("StickerCancel");
+			Posted("a1", "Anna", "42", 0.2f);
+			Posted("b1", "Boris", "42", 0.3f);
+			Posted("c1", "Clara", "41", 0.8f);
+			Assert.True(Shows("41"));
+			TeacherTests.Click("Check");
+			TeacherTests.Click("Leaderboard");
+			Assert.Equal(new[] { true, false }, Sent(TestsSession.OUT_STICKER_TEST_SHOW_ANSWERS, 2).Select(Bool));
+			Assert.Equal(5, presentation.state);
+			Assert.Equal((1, 1, 0), (ResultKeeper.Instance.GetCountRight("Anna"), ResultKeeper.Instance.GetCountRight("Boris"), ResultKeeper.Instance.GetCountRight("Clara")));
+			Assert.Equal("Anna", ResultKeeper.Instance.GetFastestStudentName(presentation.questionID));
+		}
+
+		static bool Bool(byte[] body)
+		{
+			bool b = false;
+			TeacherTests.Read(body).Read(ref b);
+			return b;
+		}
+
+		/// <summary>Messages on the projector (state 110): the ticker shows the newest, then cycles through them telling
+		/// the lecture which one it shows; the list goes to the projector too, and its scrolling.</summary>
+		[Fact]
+		public void J15_StudentsMessagesInTheTickerTheListAndOnTheProjector()
+		{
+			m_teacher.InLecture();
+			TeacherTests.Click("rectBtnShowMessagesOnProjectorSkin");
+			Assert.True(Shows("All messages"));
+			Assert.True(Bool(Sent(TestsSession.OUT_SHOW_ONE_MESSAGE_ON_PROJECTOR, 1).Single()));
+			Assert.True(Bool(Sent(TestsSession.OUT_MESSAGE_FEEDBACK_STARTED, 1).Single()));
+			Stage.Relay(TestsSession.IN_SEND_MESSAGE_TO_TEACHER, TeacherTests.Body("10:01", "Alexandrina", "Can you repeat?"));
+			Stage.Relay(TestsSession.IN_SEND_MESSAGE_TO_TEACHER, TeacherTests.Body("10:02", "Boris", "Louder"));
+			Assert.True(Stage.Until(() => Engine.Find("Louder")?.Owner == "OneMessageText"));
+
+			TeacherTests.Click("All messages");
+			Assert.True(Bool(Sent(TestsSession.OUT_SHOW_MESSAGES_ON_PROJECTOR, 1).Single()));
+			Assert.Equal(new[] { "Alexandrin.:", "Boris:" }, Engine.Screen.Where(i => i.Owner == "Author").Select(i => i.Text));
+			ScreenItem bar = Engine.Screen.Single(i => i.Kind == "ui-scrollbar");
+			Engine.Drag(bar.X + 12, bar.Y + 400, bar.X + 12, bar.Y + 135);
+			Engine.RunFor(0.3f);
+			float scrolled = 0;
+			TeacherTests.Read(Sent(TestsSession.OUT_SCROLLED_MESSAGES_VALUE, 1).Last()).Read(ref scrolled);
+			Assert.Equal(0.5f, scrolled, 2);
+
+			Engine.RunFor(10.5f);
+			int shown = -1;
+			TeacherTests.Read(Sent(TestsSession.OUT_ENQUEUE_MESSAGE_NUMBER, 1).Single()).Read(ref shown);
+			Assert.Equal(0, shown);
+			Assert.Equal("Can you repeat?", Engine.Screen.Single(i => i.Owner == "OneMessageText").Text);
+
+			TeacherTests.Click("rectBtnShowMessagesOnProjectorSkinAct");
+			Assert.False(Bool(Sent(TestsSession.OUT_SHOW_ONE_MESSAGE_ON_PROJECTOR, 2).Last()));
+		}
+	}
+}

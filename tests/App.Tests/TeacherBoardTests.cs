@@ -153,5 +153,28 @@ namespace App.Tests
 			TeacherTests.Click("rectBtnShowMessagesOnProjectorSkinAct");
 			Assert.False(Bool(Sent(TestsSession.OUT_SHOW_ONE_MESSAGE_ON_PROJECTOR, 2).Last()));
 		}
+
+		/// <summary>The refused login's tariff panel: each product's description and price from the store; Subscribe asks
+		/// the store, which answers unpaid, and the panel says so; a product this test marks bought is answered paid. The
+		/// server's trial check stays: the teacher stays on the panel either way.</summary>
+		[Fact]
+		public void J18_TheTariffPanelAsksTheStoreWhichAnswersUnpaid()
+		{
+			m_teacher.Open(true);
+			TeacherTests.Click("Demo presentation");
+			Assert.True(Shows("Choose a tariff"));
+			TeacherTests.Click("Monthly");
+			Assert.NotNull(Engine.Find("Subscription for one month\nPrice: 4.99 USD"));
+			TeacherTests.Click("Subscribe");
+			Assert.NotNull(Engine.Find("The store did not take the payment: nothing was bought"));
+			Assert.Null(Engine.Find("Subscription for one month"));
+
+			Sdkbox.BillingStore.MarkBoughtForTest("yearly");
+			TeacherTests.Click("Yearly");
+			Assert.NotNull(Engine.Find("Subscription for one year\nPrice: 39.99 USD"));
+			TeacherTests.Click("Subscribe");
+			Assert.NotNull(Engine.Find("Subscription bought"));
+			Assert.True(presentation.bTrialOver && Engine.Find("Tariff expired") != null && Engine.Find("Choose a tariff") != null);
+		}
 	}
 }

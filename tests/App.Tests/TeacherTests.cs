@@ -127,7 +127,7 @@ namespace App.Tests
 		}
 
 		/// <summary>The teacher's first screen, with the server stand-in or with the peer behind the trial check.</summary>
-		void Open(bool withServer, string lastKey = null)
+		internal void Open(bool withServer, string lastKey = null)
 		{
 			// A new start: teacherKey's Awake resets the managers an earlier test left, as after a closed session.
 			Login.bLoginError = LoginError.CLOSE_SESSION;

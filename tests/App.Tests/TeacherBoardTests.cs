@@ -4,6 +4,7 @@ using System.Linq;
 using AssemblyCSharp;
 using Assets.common;
 using Assets.Server;
+using Assets.Student;
 using Assets.Teacher.scripts;
 using UnityEngine;
 using UnityEngine.Host;
@@ -175,6 +176,28 @@ namespace App.Tests
 			TeacherTests.Click("Subscribe");
 			Assert.NotNull(Engine.Find("Subscription bought"));
 			Assert.True(presentation.bTrialOver && Engine.Find("Tariff expired") != null && Engine.Find("Choose a tariff") != null);
+		}
+
+		/// <summary>The clock in the lecture; the top bar's exit asks first, then leaves for the key screen (with the version
+		/// label). Leaving does not close the lecture (no OUT 16): the key screen offers its key to come back to it.</summary>
+		[Fact]
+		public void J19_J22_TheClockThenExitToTheKeyScreenLeavingTheLectureOpen()
+		{
+			m_teacher.InLecture();
+			string[] now = { DateTime.Now.AddSeconds(-5).ToString("HH:mm"), DateTime.Now.ToString("HH:mm") };
+			Assert.Contains(Engine.Screen.Single(i => i.Owner == "Clock").Text, now);
+
+			TeacherTests.Click("b_exit");
+			TeacherTests.Click("Cancel");
+			Assert.Null(Engine.Find("Do you want to leave the lesson?"));
+			TeacherTests.Click("b_exit");
+			Assert.NotNull(Engine.Find("Do you want to leave the lesson?"));
+			TeacherTests.Click("OK");
+			Assert.True(Stage.Until(() => Application.loadedLevelName == Player.TeacherScenes.TeacherKey));
+			Assert.Null(Login.participator);
+			Assert.Empty(Sent(TestsSession.OUT_LECTION_CLOSED));
+			Assert.Equal("4321", GameObject.Find("KeyField").GetComponent<UnityEngine.UI.InputField>().text);
+			Assert.Equal(Application.version, Engine.Screen.Single(i => i.Owner == "Version").Text);
 		}
 	}
 }

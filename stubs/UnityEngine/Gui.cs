@@ -245,6 +245,7 @@ namespace UnityEngine
 		static int s_window = -1, s_windowSeq = -1;
 		static bool s_modal;
 		internal static int s_frontWindow = int.MinValue;
+		static readonly List<Action> s_windows = new List<Action>();
 
 		// What the event pass hands out: the control a click falls on (s_hot from the press, s_target at the release over
 		// it), the field with the keyboard, typed text and keys.
@@ -284,8 +285,22 @@ namespace UnityEngine
 				s_stack.Clear();
 				s_window = s_windowSeq = -1;
 				s_modal = false;
+				s_windows.Clear();
 				mb.Send("OnGUI");
 				mb.m_guiDepth = GUI.depth;
+				// The windows the script asked for are drawn after its OnGUI returns, as in the engine.
+				for (int i = 0; i < s_windows.Count; i++)
+				{
+					try
+					{
+						s_windows[i]();
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
+				s_windows.Clear();
 			}
 			s_script = null;
 			s_pass = Pass.Repaint;
@@ -343,7 +358,26 @@ namespace UnityEngine
 				(s_origin, s_clip) = s_stack.Pop();
 		}
 
+		/// <summary>Queues the window: its function runs once the script's OnGUI has returned, with the matrix, skin, colour
+		/// and place of the call, so what OnGUI sets after GUI.Window is what the window function sees.</summary>
 		internal static Rect Window(int id, Rect clientRect, GUI.WindowFunction func, string text, GUIStyle style, bool modal)
+		{
+			Vector2 origin = s_origin;
+			Rect? clip = s_clip;
+			Matrix4x4 matrix = GUI.matrix;
+			GUISkin skin = GUI.skin;
+			Color color = GUI.color;
+			bool inModal = s_modal;
+			s_windows.Add(() =>
+			{
+				(s_origin, s_clip, GUI.matrix, GUI.skin, GUI.color, s_modal) = (origin, clip, matrix, skin, color, inModal);
+				s_stack.Clear();
+				DrawWindow(id, clientRect, func, text, style, modal);
+			});
+			return clientRect;
+		}
+
+		static void DrawWindow(int id, Rect clientRect, GUI.WindowFunction func, string text, GUIStyle style, bool modal)
 		{
 			int window = s_window, seq = s_windowSeq;
 			bool wasModal = s_modal;
@@ -365,7 +399,6 @@ namespace UnityEngine
 				s_windowSeq = seq;
 				s_modal = wasModal;
 			}
-			return clientRect;
 		}
 
 		/// <summary>GUI coordinates through GUI.matrix: the bounding box of the turned corners.</summary>

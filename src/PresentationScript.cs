@@ -197,6 +197,7 @@ namespace Assets {
             // The delegate is kept in a field so OnDestroy can unsubscribe the same instance.
             _questionStarted = OnQuestionStarted;
             QuestionStateHandler.Instance.Subscribe(_questionStarted, null);
+            CTimer.GetInstance().TimerCompleted = OnQuestionTimeOver;
 
             _t2DEmpty = new Texture2D(1, 1);
 
@@ -223,6 +224,16 @@ namespace Assets {
             presentation.state = 2;
         }
 
+        /// <summary>
+        /// The question's time is over: it ends for the students, who send their answers, and the
+        /// teacher goes on to check them.
+        /// </summary>
+        private void OnQuestionTimeOver(CTimer aTimer)
+        {
+            EndQuestion();
+            presentation.state = presentation.TEACHER_QUESTION_END_STATE;
+        }
+
         // Update is called once per frame
         private void Update()
         {
@@ -233,6 +244,7 @@ namespace Assets {
             ScrollSlide();
 
             QuestionStateHandler.Instance.Update();
+            CTimer.GetInstance().Update();
             KeyClosedHandler.Instance.Update();
             _participator.Update();
             BinaryStateManager.Instance.Update();
@@ -880,6 +892,7 @@ namespace Assets {
         public void TerminateQuestion()
         {
             _participator.GetTestsSession().SendAbortQuestion(presentation.questionID);
+            CTimer.GetInstance().StopTimer();
             presentation.lastAbortedQuestionID = presentation.questionID;
             presentation.questionID--;
 

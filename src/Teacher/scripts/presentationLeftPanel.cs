@@ -68,6 +68,12 @@ namespace Assets.Teacher.scripts
 		private Rect rectMsgPath= new Rect(200,130, 300, 30);
 
         /// <summary>
+        /// Seconds a question runs. No screen sets a question's time, text or answer mode, so "L"
+        /// starts it with this time, no text and the app's answer mode.
+        /// </summary>
+        private const int QUESTION_TIME = 60;
+
+        /// <summary>
         /// Index of the selected colour button, 1..5.
         /// </summary>
         private int activeButton = 3;
@@ -915,6 +921,7 @@ namespace Assets.Teacher.scripts
 							bActMessages = false;
 							bActShowMessagesOnProjector = false;
                             presentation.state = EGuiState.Question;
+                            GetComponent<PresentationScript>().StartQuestion(QUESTION_TIME, string.Empty, presentation.studentAnswerMode);
 						}
 					}
 

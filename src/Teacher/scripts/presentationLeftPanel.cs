@@ -1048,13 +1048,16 @@ namespace Assets.Teacher.scripts
 		}
 
 		/// <summary>
-		/// Quiz cancel resets to Table before terminating the question on the main camera.
+		/// Quiz cancel resets to Table. Only a running question is terminated on the main camera; an
+		/// ended one (check, results) keeps its id and its answers.
 		/// </summary>
 		private void CancelQuestion()
 		{
+            bool ended = presentation.state == EGuiState.RatingSelectZones || presentation.state == EGuiState.StudentAnswerShow;
             presentation.state = EGuiState.Table;
             bActQuestion = false;
-			GameObject.Find("Main Camera").GetComponent<PresentationScript>().TerminateQuestion();
+			if (!ended)
+				GameObject.Find("Main Camera").GetComponent<PresentationScript>().TerminateQuestion();
 		}
 
 		/// <summary>

@@ -13,7 +13,7 @@ namespace Assets.Teacher.scripts
 	public class FirstPassList
     {
         List<int> list = new List<int>();
-		int minStudentOrder;
+		Dictionary<int, int> minStudentOrder = new Dictionary<int, int>();
 		
 		public FirstPassList()
 		{
@@ -25,20 +25,17 @@ namespace Assets.Teacher.scripts
 			while ( list.Count < (questionNumber+1) )
 			{
 				list.Add(-1);
-				// The running minimum is reset only when the list grows, so it is shared across
-				// questions rather than kept per question.
-				minStudentOrder = -1;
 			}
 			
 			Debug.Log("questionNumber "+questionNumber+" studentNumber "+studentNumber+" anAnswerOrderNum "+anAnswerOrderNum);
-			// A negative minimum means nothing has been recorded yet, so the first pass always
-			// wins.
-			if ( minStudentOrder > anAnswerOrderNum || minStudentOrder < 0 ) 
+			// Each question keeps its own minimum; the first pass recorded for a question always wins.
+			int minOrder;
+			if ( !minStudentOrder.TryGetValue(questionNumber, out minOrder) || minOrder > anAnswerOrderNum ) 
 			{
-				minStudentOrder = anAnswerOrderNum;
+				minStudentOrder[questionNumber] = anAnswerOrderNum;
 				list[questionNumber] = studentNumber;
 			}
-			Debug.Log("minStudentOrder "+minStudentOrder);
+			Debug.Log("minStudentOrder "+minStudentOrder[questionNumber]);
 				
 		}
 		

@@ -206,7 +206,10 @@ namespace Assets.Teacher.scripts
 					{
 						outStr += 0;
 					}
-					outStr += ";";
+					if ( j != endQuestionNumber )
+					{
+						outStr += ";";
+					}
 				}
 				outStr += "\r\n";
 			}
@@ -281,7 +284,10 @@ namespace Assets.Teacher.scripts
 					{
 						outStr += 0;
 					}
-					outStr += "\t";
+					if ( j != endQuestionNumber )
+					{
+						outStr += "\t";
+					}
 				}
 				outStr += "\r\n";
 			}

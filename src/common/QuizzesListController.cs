@@ -182,10 +182,9 @@ namespace Assets.common
                 {
                     Thread.CurrentThread.CurrentCulture = new CultureInfo("ru-RU");
 
-                    // "hh" is a 12-hour clock with no AM/PM marker, so morning and evening times
-                    // look the same. Example: 14:05 on 3 March shows as "02:05 03 марта".
+                    // Example: 14:05 on 3 March shows as "14:05 03 марта".
                     containerValues.lectureDateBegin.text = Translate.Instance.T("Report ") +
-                                                            startedTime.ToLocalTime().ToString("hh:mm dd") +
+                                                            startedTime.ToLocalTime().ToString("HH:mm dd") +
                         GenitiveRUMonthName(Convert.ToInt32(startedTime.ToLocalTime().ToString("MM")));
                 }
                 else
@@ -193,7 +192,7 @@ namespace Assets.common
                     Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 
                     containerValues.lectureDateBegin.text = Translate.Instance.T("Report ") +
-                                                            startedTime.ToLocalTime().ToString("hh:mm dd MMMM");
+                                                            startedTime.ToLocalTime().ToString("HH:mm dd MMMM");
                 }
             }
             

@@ -8,6 +8,7 @@ using Assets.common.draw;
 using Assets.Server;
 using Assets.Teacher.scripts;
 using SDKBOX.iap;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Host;
@@ -134,6 +135,8 @@ namespace Player
 			QuizInfoContainer row = item.AddComponent<QuizInfoContainer>();
 			row.shareToggle = Obj("ShareToggle", item).AddComponent<Toggle>();
 			row.lectureDateBegin = Obj("LectureDateBegin", item).AddComponent<Text>();
+			// A tick picks the report for saving: the toggle's On Value Changed set in the editor, with the row itself.
+			UnityEventTools.AddObjectPersistentListener<QuizInfoContainer>(row.shareToggle.onValueChanged, reports.SelectListItem, row);
 			Field(reports, "m_quizzesListItem", Engine.CreatePrefab("QuizzesListItem"));
 			Field(reports, "m_lectureListItem", item);
 			Field(reports, "m_itemsList", list.transform);

@@ -50,8 +50,9 @@ namespace Player
 			stickers.bottomStickerQuizPanel = Obj("BottomStickerQuizPanel", canvas, false).At(80, 700, 944, 68);
 			stickers.topStickerQuizPanel = Obj("TopStickerQuizPanel", canvas, false).At(80, 48, 944, 60);
 			stickers.createStickerButton = Button("CreateSticker", canvas, "New sticker", 844, 700, 170, 50, dialog.CreateSaveDeleteCancel).gameObject;
-			stickers.seeResultsButton = Button("SeeResults", stickers.bottomStickerQuizPanel, "Check", 612, 706, 180, 50, stickers.CheckResult).gameObject;
-			stickers.showLeaderboardButton = Button("ShowLeaderboard", stickers.bottomStickerQuizPanel, "Leaderboard", 812, 706, 180, 50, stickers.ShowLeaderboard).gameObject;
+			// Not inside the bottom quiz panel: the quiz on the slide shows Check without the panels.
+			stickers.seeResultsButton = Button("SeeResults", canvas, "Check", 612, 706, 180, 50, stickers.CheckResult).gameObject;
+			stickers.showLeaderboardButton = Button("ShowLeaderboard", canvas, "Leaderboard", 812, 706, 180, 50, stickers.ShowLeaderboard).gameObject;
 			stickers.seeResultsButton.SetActive(false);
 			stickers.showLeaderboardButton.SetActive(false);
 			if (teacher)

@@ -199,5 +199,66 @@ namespace App.Tests
 			Assert.Equal("4321", GameObject.Find("KeyField").GetComponent<UnityEngine.UI.InputField>().text);
 			Assert.Equal(Application.version, Engine.Screen.Single(i => i.Owner == "Version").Text);
 		}
+
+		/// <summary>The tour's page, as its dots tell.</summary>
+		static int TourPage() => Engine.Screen.Where(i => i.Image != null && i.Image.StartsWith("Teacher/img/tour/circle")).ToList()
+			.FindIndex(i => i.Image.EndsWith("circle1"));
+
+		/// <summary>The settings menu: the tour (shown by itself on the first start), swiped a page on; help, its walkthrough
+		/// (lines drawn to what it shows) and back to the chooser, the interface page, the links, and back to the lecture.</summary>
+		[Fact]
+		public void J17_TheTourAndHelpFromTheSettingsMenu()
+		{
+			m_teacher.InLecture();
+			Assert.Equal(1, PlayerPrefs.GetInt("firstStart"));
+			TeacherTests.Click("b_settings");
+			TeacherTests.Click("Tour");
+			Assert.Null(Engine.Find("Help"));
+			Assert.Equal(0, TourPage());
+			Engine.Drag(800, 400, 300, 400);
+			Assert.True(Stage.Until(() => TourPage() == 1 && Engine.Screen.Single(i => i.Image == "Teacher/img/tour/page2_en").X == 0));
+			TeacherTests.Click("Skip Tour");
+			Assert.Null(Engine.Find("Skip Tour"));
+
+			TeacherTests.Click("b_settings");
+			TeacherTests.Click("Help");
+			Assert.Null(Engine.Find("Tour"));
+			TeacherTests.Click("help/process");
+			Assert.NotNull(Engine.Find("Launch application"));
+			Assert.Contains(Enumerable.Range(0, 100), _ => { Engine.RunFor(0.1f); return Engine.Screen.Count(i => i.Image == "1x1") == 4; });
+			TeacherTests.Click("help/b_back");
+			TeacherTests.Click("help/interface");
+			Assert.NotNull(Engine.Screen.Single(i => i.Image == "Teacher/img/help/interface_big"));
+			TeacherTests.Click("Close help window");
+			TeacherTests.Click("www.LectureRacing.com");
+			ScreenItem app = Engine.Screen.Last(i => i.Kind == "button" && i.Image == "Teacher/img/blueBtnTex");
+			Engine.Click(app.X + app.W / 2, app.Y + app.H / 2);
+			Engine.RunFor(0.2f);
+			Assert.Equal(2, Engine.OpenedUrls.Length);
+			Assert.Contains("lectureracing.com", Engine.OpenedUrls[0]);
+			Assert.Contains("student", Engine.OpenedUrls[1]);
+			TeacherTests.Click("login/b_back");
+			Assert.Null(Engine.Find("help/process"));
+			Assert.NotNull(Engine.Find("Pin: <b>4321</b>"));
+		}
+
+		/// <summary>The sticker quiz on the slide: the slide is the board's background, and the teacher checks it.</summary>
+		[Fact]
+		public void J14_TheStickerQuizOnTheSlide()
+		{
+			m_teacher.InLecture();
+			TeacherTests.Click("rectBtnStickersBoardSkin");
+			Assert.True(Shows("New sticker"));
+			TeacherTests.Click("Quiz on the slide");
+			int mode = 0;
+			TeacherTests.Read(Sent(TestsSession.OUT_STICKER_TEST_STARTED, 1)[0]).Read(ref mode);
+			Assert.Equal(2, mode);
+			Assert.Equal("1024x768", Engine.Screen.Single(i => i.Owner == "StickerBackground").Image);
+			TeacherTests.Click("StickerCancel");
+			TeacherTests.Click("Check");
+			Assert.True(Bool(Sent(TestsSession.OUT_STICKER_TEST_SHOW_ANSWERS, 1).Single()));
+			TeacherTests.Click("Leaderboard");
+			Assert.Equal(5, presentation.state);
+		}
 	}
 }

@@ -141,8 +141,10 @@ namespace App.Tests
 			ScreenItem bar = Engine.Screen.Single(i => i.Kind == "ui-scrollbar");
 			Engine.Drag(bar.X + 12, bar.Y + 400, bar.X + 12, bar.Y + 135);
 			Engine.RunFor(0.3f);
+			// Each step of the drag is sent: the last one tells where the list is (0 at its top).
 			float scrolled = 0;
-			TeacherTests.Read(Sent(TestsSession.OUT_SCROLLED_MESSAGES_VALUE, 1).Last()).Read(ref scrolled);
+			Assert.True(Stage.Until(() => Sent(TestsSession.OUT_SCROLLED_MESSAGES_VALUE).Count == 5));
+			TeacherTests.Read(Sent(TestsSession.OUT_SCROLLED_MESSAGES_VALUE).Last()).Read(ref scrolled);
 			Assert.Equal(0.5f, scrolled, 2);
 
 			Engine.RunFor(10.5f);

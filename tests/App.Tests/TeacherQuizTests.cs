@@ -194,14 +194,13 @@ namespace App.Tests
 			Checked(EndedQuestion());
 			TeacherTests.Click("Show Rating");
 			Await(presentation.TEACHER_QUESTION_SHOW_RATING_STATE);
-			// The rating goes to the class: the question and the results of both students.
+			// The rating goes to the class: the question and the results of both students (on whichever panel was last open).
 			byte[] rating = null;
 			DataReader show = Read(Sent(TestsSession.OUT_SHOW_RATING, 1).Last());
 			int question = 0;
 			show.Read(ref question);
 			Assert.True(show.ReadArrayLarge(ref rating));
 			Assert.Equal((1, 2), (question, Int(rating)));
-			Assert.True(Engine.Find("Ann") != null && Engine.Find("Bob") != null);
 
 			TeacherTests.Click("Last");
 			int panels = Sent(TestsSession.OUT_RATING_PANEL).Count;
@@ -209,16 +208,17 @@ namespace App.Tests
 			Assert.Equal(RatingsBase.PANEL_RACE, Int(Sent(TestsSession.OUT_RATING_PANEL, panels + 1).Last()));
 			// The race runs in real time: Ann's car goes one step ahead of Bob's; a tap on it shows her to the class.
 			IEnumerable<ScreenItem> Cars() => Engine.Screen.Where(i => i.Image == "common/img/unit").OrderBy(i => i.X);
-			Assert.True(Stage.Until(() => Cars().Count() == 2 && Cars().First().X < Cars().Last().X));
+			Assert.True(Stage.Until(() => Cars().Count() == 2 && Cars().First().X < Cars().Last().X), Engine.Dump());
 			ScreenItem car = Cars().Last();
+			int raced = Sent(TestsSession.OUT_SHOW_RACE_STUDENT).Count;
 			Engine.Click(car.X + car.W / 2, car.Y + car.H / 2);
-			Engine.RunFor(0.2f);
-			DataReader race = Read(Sent(TestsSession.OUT_SHOW_RACE_STUDENT).Last());
+			DataReader race = Read(Sent(TestsSession.OUT_SHOW_RACE_STUDENT, raced + 1).Last());
 			byte named = 0;
 			race.Read(ref named);
 			Assert.Equal((1, "Ann"), (named, String(race)));
 			TeacherTests.Click("Overall");
 			Assert.Equal(RatingsBase.PANEL_COMMON, Int(Sent(TestsSession.OUT_RATING_PANEL, panels + 2).Last()));
+			Assert.True(Engine.Find("Ann") != null && Engine.Find("Bob") != null);
 
 			// Back to the lecture: the slide is shown to all again.
 			int shown = Sent(TestsSession.OUT_SHOW_SLIDE).Count;

@@ -183,11 +183,7 @@ namespace App.Tests
 		public void P7_ShowsTheRatingFollowingTheTeachersPanelAndStudent()
 		{
 			Open();
-			ResultKeeper.Instance.AddResult("Anna", 1, 1, true);
-			ResultKeeper.Instance.AddResult("Boris", 1, 2, false);
-			byte[] rating = ResultKeeper.Instance.ToByteArray();
-			ResultKeeper.Instance.Clear();
-			Stage.Relay(TestsSession.IN_SHOW_RATING, Body(b => { b.Add(1); b.AddLargeArray(rating, 0, (uint)rating.Length); }));
+			Stage.RelayRating();
 			Assert.True(Shows("Boris"));
 			Assert.True(Shows("Pin: <b>" + presentation.key + "</b>"));
 

@@ -7,6 +7,7 @@ using System.Reflection;
 using AssemblyCSharp;
 using Assets.Server;
 using Assets.Student;
+using Assets.Teacher.scripts;
 using UnityEngine;
 using UnityEngine.Host;
 using SessionServer = ServerStandIn::ServerStandIn.SessionServer;
@@ -56,6 +57,20 @@ namespace App.Tests
 		{
 			byte[] frame = Frame(inType, body == null ? new byte[0] : body.GetBuffer());
 			Login.participator.GetTestsSession().ReceiveData(frame, frame.Length);
+		}
+
+		/// <summary>Hands the app's session SHOW_RATING with a rating as the teacher's ResultKeeper packs it: Anna right
+		/// on question 1, Boris wrong.</summary>
+		public static void RelayRating()
+		{
+			ResultKeeper.Instance.AddResult("Anna", 1, 1, true);
+			ResultKeeper.Instance.AddResult("Boris", 1, 2, false);
+			byte[] rating = ResultKeeper.Instance.ToByteArray();
+			ResultKeeper.Instance.Clear();
+			DataBuffer body = new DataBuffer();
+			body.Add(1);
+			body.AddLargeArray(rating, 0, (uint)rating.Length);
+			Relay(TestsSession.IN_SHOW_RATING, body);
 		}
 
 		/// <summary>The server goes away and its connections close: a lost connection.</summary>

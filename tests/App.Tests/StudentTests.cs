@@ -363,12 +363,7 @@ namespace App.Tests
 		public void S12_TheRatingRaceLastAndOverallPanelsFollowTheTeachersRating()
 		{
 			Join();
-			// The rating as the teacher's ResultKeeper packs it for SHOW_RATING.
-			ResultKeeper.Instance.AddResult("Anna", 1, 1, true);
-			ResultKeeper.Instance.AddResult("Boris", 1, 2, false);
-			byte[] rating = ResultKeeper.Instance.ToByteArray();
-			ResultKeeper.Instance.Clear();
-			Relay(10, b => { b.Add(1); b.AddLargeArray(rating, 0, (uint)rating.Length); });
+			Stage.RelayRating();
 			Assert.True(Stage.Until(() => presentation.state == (int)STATE.ENDED));
 			Assert.True(Shows("Rating"));
 			foreach ((string tab, int panel) in new[] { ("Race", RatingsBase.PANEL_RACE), ("Last", RatingsBase.PANEL_LAST), ("Overall", RatingsBase.PANEL_COMMON) })
@@ -499,7 +494,9 @@ namespace App.Tests
 			Join();
 			TestsSession.SetIp("offline.invalid");
 			Participator.Instance.GetTestsSession().DisConnectWithFutureReconnect();
-			// Meanwhile another device takes the name: the server refuses the student's rejoin.
+			// Once the server has seen the student go (the owner's users count is 0), another device takes the
+			// name: the server refuses the student's rejoin.
+			Assert.True(Stage.Until(() => m_lesson.Got(28).Select(b => b[0]).LastOrDefault((byte)1) == 0));
 			using (new Lesson(m_lesson.Key, "Anna"))
 			{
 				TestsSession.SetIp("localhost");

@@ -450,10 +450,15 @@ namespace App.Tests
 			Click("rectBtnPointerSkin");
 			Engine.Drag(300, 300, 512, 360);
 			Engine.RunFor(0.3f);
-			List<byte[]> sent = m_peer.Sent(TestsSession.OUT_CHANGE_POINTER, 1);
-			var pointer = new ChangePointerIn(sent.Last(), 0, sent.Last().Length);
-			Assert.True(pointer.Analyse());
 			// The point is sent as fractions of the slide (y up): 512,360 is the middle of the 704x528 slide at 160,96.
+			// Each step of the drag is sent: read the last once it has reached the peer.
+			ChangePointerIn pointer = null;
+			Stage.Until(() =>
+			{
+				byte[] last = m_peer.Sent(TestsSession.OUT_CHANGE_POINTER).LastOrDefault();
+				pointer = last == null ? null : new ChangePointerIn(last, 0, last.Length);
+				return pointer != null && pointer.Analyse() && Math.Abs(pointer.GetX() - 0.5f) < 0.005f;
+			});
 			Assert.Equal(0.5f, pointer.GetX(), 2);
 			Assert.Equal(0.5f, pointer.GetY(), 2);
 		}

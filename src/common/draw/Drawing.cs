@@ -51,9 +51,7 @@ namespace Assets.common.draw
 		{
 			if (m_lineTexture == null)
 			{
-				m_lineTexture = new Texture2D(1, 1);
-				m_lineTexture.SetPixel(0, 0, new Color(1f, 1f, 1f, 1f));
-				m_lineTexture.Apply();
+				m_lineTexture = GlobalManager.MakeTex(1, 1, new Color32(255, 255, 255, 255));
 			}
 			return m_lineTexture;
 		}

@@ -154,10 +154,7 @@ namespace Assets.Teacher.scripts
 			lock (lockQueue)
 			{
 				loadedSlides[aNum] = aFileName;
-				if (loadingSlide == aNum)
-				{
-					loadingSlide = 0;
-				}
+				OnSlideArrived(aNum);
 			}
 		}
 

@@ -187,7 +187,7 @@ namespace UnityEngine
 		{
 			text = text ?? string.Empty;
 			int id = Gui.Add("textfield", position, text, style?.normal.background, true);
-			return Gui.IsFocused(id) ? Gui.ApplyTyping(text, 0) : text;
+			return Gui.IsFocused(id) ? Gui.ApplyTyping(text) : text;
 		}
 
 		public static void Box(Rect position, string text) => Box(position, text, skin.box);
@@ -334,13 +334,13 @@ namespace UnityEngine
 		internal static bool IsFocused(int id) => s_pass == Pass.Event && s_focus == (s_script, id);
 
 		/// <summary>The text after this frame's typing: typed characters, or a backspace.</summary>
-		internal static string ApplyTyping(string text, int limit)
+		internal static string ApplyTyping(string text)
 		{
 			if (s_typed != null)
 				text += s_typed;
 			if (s_key == "backspace" && text.Length > 0)
 				text = text.Substring(0, text.Length - 1);
-			return limit > 0 && text.Length > limit ? text.Substring(0, limit) : text;
+			return text;
 		}
 
 		internal static void Push(Rect r, Vector2 scroll)

@@ -290,16 +290,7 @@ namespace UnityEngine
 				mb.m_guiDepth = GUI.depth;
 				// The windows the script asked for are drawn after its OnGUI returns, as in the engine.
 				for (int i = 0; i < s_windows.Count; i++)
-				{
-					try
-					{
-						s_windows[i]();
-					}
-					catch (Exception e)
-					{
-						Debug.LogException(e);
-					}
-				}
+					Engine.Guard(s_windows[i]);
 				s_windows.Clear();
 			}
 			s_script = null;

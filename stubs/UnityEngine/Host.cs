@@ -398,18 +398,8 @@ namespace UnityEngine.Host
 					s_uiFocus = null;
 				}
 				Building = true;
-				try
-				{
-					builder();
-				}
-				catch (Exception e)
-				{
-					Debug.LogException(e);
-				}
-				finally
-				{
-					Building = false;
-				}
+				Guard(builder);
+				Building = false;
 				foreach (GameObject go in s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList())
 					Lifecycle.RefreshTree(go);
 			}
@@ -608,7 +598,7 @@ namespace UnityEngine.Host
 			phase = phase == TouchPhase.Moved && delta == Vector2.zero ? TouchPhase.Stationary : phase
 		});
 
-		static void Guard(Action a)
+		internal static void Guard(Action a)
 		{
 			try
 			{

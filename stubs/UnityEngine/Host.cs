@@ -248,7 +248,7 @@ namespace UnityEngine.Host
 			foreach (MonoBehaviour mb in Behaviours())
 				mb.Send("OnApplicationQuit");
 			PlayerPrefs.Save();
-			foreach (GameObject go in s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList())
+			foreach (GameObject go in Roots())
 				DestroyNow(go);
 		}
 
@@ -323,10 +323,12 @@ namespace UnityEngine.Host
 		static List<MonoBehaviour> Behaviours() =>
 			s_objects.Where(o => o.m_inScene).SelectMany(o => o.m_components.OfType<MonoBehaviour>()).ToList();
 
+		static List<GameObject> Roots() => s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList();
+
 		/// <summary>Depth first from the roots: the order uGUI draws in (later on top).</summary>
 		static IEnumerable<GameObject> Hierarchy()
 		{
-			var stack = new Stack<GameObject>(s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).Reverse());
+			var stack = new Stack<GameObject>(Enumerable.Reverse(Roots()));
 			while (stack.Count > 0)
 			{
 				GameObject go = stack.Pop();
@@ -391,7 +393,7 @@ namespace UnityEngine.Host
 				}
 				if (!additive)
 				{
-					foreach (GameObject go in s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList())
+					foreach (GameObject go in Roots())
 						DestroyNow(go);
 					Application.loadedLevelName = name;
 					Gui.s_focus = default;
@@ -400,7 +402,7 @@ namespace UnityEngine.Host
 				Building = true;
 				Guard(builder);
 				Building = false;
-				foreach (GameObject go in s_objects.Where(o => o.m_inScene && o.transform.m_parent == null).ToList())
+				foreach (GameObject go in Roots())
 					Lifecycle.RefreshTree(go);
 			}
 		}

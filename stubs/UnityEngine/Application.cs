@@ -72,7 +72,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { lock (s_values) return s_values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
 		public static void SetInt(string key, int value) { lock (s_values) s_values[key] = value; }
 		public static void SetString(string key, string value) { lock (s_values) s_values[key] = value; }
-		public static void DeleteKey(string key) { lock (s_values) s_values.Remove(key); }
 
 		public static void Save()
 		{

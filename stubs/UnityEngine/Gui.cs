@@ -114,11 +114,9 @@ namespace UnityEngine
 	{
 		public string text = string.Empty;
 		public Texture image;
-		public string tooltip = string.Empty;
 		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(Texture image) { this.image = image; }
-		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
 	}
 
 	public static class GUIUtility

@@ -56,8 +56,6 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
 			m_invokes.Add(new Invocation { method = methodName, at = Time.time + time, repeat = repeatRate });
 
-		public void CancelInvoke() => m_invokes.Clear();
-
 		internal void RunInvokes()
 		{
 			foreach (Invocation inv in m_invokes.ToList())

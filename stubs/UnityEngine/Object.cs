@@ -207,13 +207,12 @@ namespace UnityEngine
 			set => localPosition = m_parent == null ? value : value - m_parent.position;
 		}
 
-		public Transform parent { get => m_parent; set => SetParent(value, true); }
+		public Transform parent => m_parent;
 		public int childCount => m_children.Count;
 		public Transform GetChild(int index) => m_children[index];
 		public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
 		public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
 
-		public void SetParent(Transform newParent) => SetParent(newParent, true);
 		public void SetParent(Transform newParent, bool worldPositionStays)
 		{
 			Vector3 world = position;

@@ -109,8 +109,6 @@ namespace UnityEngine
 
 	public sealed class Font : Object
 	{
-		public Font() { }
-		public Font(string name) { this.name = name; }
 	}
 
 	public class ScriptableObject : Object

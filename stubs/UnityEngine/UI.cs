@@ -41,14 +41,12 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => m_calls.Add(call);
-		public void RemoveListener(UnityAction call) => m_calls.Remove(call);
 		public void Invoke() => Call();
 	}
 
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => m_calls.Remove(call);
 		public void Invoke(T0 arg0) => Call(arg0);
 	}
 }
@@ -92,7 +90,6 @@ namespace UnityEngine.EventSystems
 	{
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 	}
 }
 

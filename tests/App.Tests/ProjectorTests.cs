@@ -12,6 +12,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
+using static App.Tests.Stage;
 
 namespace App.Tests
 {
@@ -36,23 +37,6 @@ namespace App.Tests
 			m_stage.Dispose();
 		}
 
-		static DataBuffer Body(Action<DataBuffer> fill)
-		{
-			DataBuffer body = new DataBuffer();
-			fill(body);
-			return body;
-		}
-
-		static bool Shows(string text)
-		{
-			return Stage.Until(() => Engine.Find(text) != null);
-		}
-
-		static bool Gone(string text)
-		{
-			return Stage.Until(() => Engine.Find(text) == null);
-		}
-
 		static void Click(string text)
 		{
 			Assert.True(Stage.Until(() => Engine.ClickText(text)), text);
@@ -65,16 +49,6 @@ namespace App.Tests
 			Click("New lesson");
 			Assert.True(Shows("To proceed with the upload presentation."));
 			Assert.True(Shows("Pin: <b>" + presentation.key + "</b>"));
-		}
-
-		static Color32[] Pixels(string layer)
-		{
-			return Engine.ShownPixels((Texture2D)GameObject.Find(layer).GetComponent<GUITexture>().texture);
-		}
-
-		static bool Drawn(string layer)
-		{
-			return Stage.Until(() => Pixels(layer)?.Any(p => p.a > 0) == true);
 		}
 
 		static void ShowSlide(string path, string name, int count)

@@ -5,11 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using AssemblyCSharp;
+using Assets.common;
 using Assets.Server;
 using Assets.Student;
 using Assets.Teacher.scripts;
 using UnityEngine;
 using UnityEngine.Host;
+using Xunit;
 using SessionServer = ServerStandIn::ServerStandIn.SessionServer;
 
 namespace App.Tests
@@ -52,6 +54,14 @@ namespace App.Tests
 				.Concat(BitConverter.GetBytes(body.Length)).Concat(body).ToArray();
 		}
 
+		/// <summary>A packet body, filled by fill.</summary>
+		public static DataBuffer Body(Action<DataBuffer> fill)
+		{
+			DataBuffer body = new DataBuffer();
+			fill(body);
+			return body;
+		}
+
 		/// <summary>Hands the app's session an IN packet as the server would send it.</summary>
 		public static void Relay(int inType, DataBuffer body)
 		{
@@ -82,6 +92,24 @@ namespace App.Tests
 		public static bool Until(Func<bool> condition, float timeoutSeconds = 10)
 		{
 			return Engine.RunUntil(condition, timeoutSeconds);
+		}
+
+		public static bool Shows(string text) => Until(() => Engine.Find(text) != null);
+
+		public static bool Gone(string text) => Until(() => Engine.Find(text) == null);
+
+		/// <summary>The pixels a GUITexture layer shows.</summary>
+		public static Color32[] Pixels(string layer) => Engine.ShownPixels((Texture2D)GameObject.Find(layer).GetComponent<GUITexture>().texture);
+
+		/// <summary>The layer comes to show something drawn.</summary>
+		public static bool Drawn(string layer) => Until(() => Pixels(layer)?.Any(p => p.a > 0) == true);
+
+		/// <summary>The sticker a STICKER_UPDATE body carries.</summary>
+		public static BaseSticker.StickerInfo Sticker(byte[] body)
+		{
+			StickerIn packet = new StickerIn(body, 0, body.Length);
+			Assert.True(packet.Analyse());
+			return packet.GetStackerInfo();
 		}
 
 		public void Dispose()

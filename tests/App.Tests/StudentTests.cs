@@ -15,6 +15,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
+using static App.Tests.Stage;
 
 namespace App.Tests
 {
@@ -50,7 +51,7 @@ namespace App.Tests
 			{
 				DataBuffer body = Body(fill);
 				byte[] frame = new byte[] { 0x53, 0x97, (byte)type, 0, 0 }.Concat(BitConverter.GetBytes(body.GetBufferSize()))
-					.Concat(body.GetBuffer().Take((int)body.GetBufferSize())).ToArray();
+					.Concat(body.GetBuffer()).ToArray();
 				m_client.GetStream().Write(frame, 0, frame.Length);
 			}
 
@@ -110,13 +111,6 @@ namespace App.Tests
 			m_lesson?.Dispose();
 		}
 
-		static DataBuffer Body(Action<DataBuffer> fill)
-		{
-			DataBuffer body = new DataBuffer();
-			fill(body);
-			return body;
-		}
-
 		static void Relay(int type, Action<DataBuffer> fill) => Stage.Relay(type, Body(fill));
 
 		/// <summary>Plays the queued input, then a few frames more.</summary>
@@ -140,18 +134,12 @@ namespace App.Tests
 			Play();
 		}
 
-		static bool Shows(string text) => Stage.Until(() => Engine.Find(text) != null);
-
 		/// <summary>The notice line comes to say text (messages queue behind the one showing).</summary>
 		static bool Says(string text) => Stage.Until(() => Engine.Screen.FirstOrDefault(i => i.Owner == "NotifyMessage")?.Text == text);
 
 		static bool Marked(string field) => GameObject.Find(field).GetComponent<UnityEngine.UI.Image>().color == Field(field).clrWrong;
 
 		static InputFieldController Field(string name) => GameObject.Find(name).GetComponent<InputFieldController>();
-
-		static Color32[] Pixels(string layer) => Engine.ShownPixels((Texture2D)GameObject.Find(layer).GetComponent<GUITexture>().texture);
-
-		static bool Drawn(string layer) => Stage.Until(() => Pixels(layer)?.Any(p => p.a > 0) == true);
 
 		/// <summary>Types into a field of the login screen as a person does: a tap on it, then the keys.</summary>
 		static void Enter(string field, string text)
@@ -183,8 +171,7 @@ namespace App.Tests
 			pen.AddPosition(DrawInfo.TOUCH_DOWN_STATE, 0.2f, 0.3f);
 			pen.AddPosition(DrawInfo.TOUCH_MOVE_STATE, 0.5f, 0.5f);
 			pen.AddPosition(DrawInfo.TOUCH_UP_STATE, 0.8f, 0.6f);
-			BinaryStateGenerator states = new BinaryStateGenerator(pen.GetFullState());
-			return states.GetBuffer().Take((int)states.GetBufferSize()).ToArray();
+			return new BinaryStateGenerator(pen.GetFullState()).GetBuffer();
 		}
 
 		/// <summary>A student's answer as the teacher gets it (OUT 4 relayed): sender, key, receiver, operation, states.</summary>
@@ -198,13 +185,6 @@ namespace App.Tests
 			BinaryStateParser parser = new BinaryStateParser(states, 0, states.Length);
 			Assert.True(parser.Analyse());
 			return (sender, name, receiver, parser.GetStates());
-		}
-
-		static BaseSticker.StickerInfo Sticker(byte[] body)
-		{
-			StickerIn packet = new StickerIn(body, 0, body.Length);
-			Assert.True(packet.Analyse());
-			return packet.GetStackerInfo();
 		}
 
 		[Fact]
@@ -340,7 +320,7 @@ namespace App.Tests
 		{
 			Join();
 			Relay(29, b => b.Add(true));
-			Assert.True(Stage.Until(() => Engine.Find("Quiz hasn't been started") == null));
+			Assert.True(Gone("Quiz hasn't been started"));
 			Relay(4, b => { byte[] ink = Stroke(DrawColors.DRAW_RED_COLOR); b.AddUnicode("Teacher"); b.AddUnicode("ink"); b.Add(1); b.Add(1); b.AddLargeArray(ink, 0, (uint)ink.Length); });
 			Assert.True(Drawn("RemoteDrawObject"));
 			Relay(13, b => { b.Add(true); b.Add(0.5f); b.Add(0.5f); });
@@ -411,7 +391,7 @@ namespace App.Tests
 
 			Click("Rome");
 			Click("StickerDelete");
-			Assert.True(Stage.Until(() => m_lesson.Got(32).Count == 1) && Stage.Until(() => Engine.Find("Rome") == null));
+			Assert.True(Stage.Until(() => m_lesson.Got(32).Count == 1) && Gone("Rome"));
 
 			// Another student's sticker shows, is not the student's to open, and goes when deleted.
 			DataBuffer other = new DataBuffer();
@@ -421,7 +401,7 @@ namespace App.Tests
 			Click("Hello");
 			Assert.False(GameObject.Find("StickerDialog"));
 			Relay(32, b => { b.AddUnicode("b1"); b.Add(true); b.AddUnicode("Boris"); });
-			Assert.True(Stage.Until(() => Engine.Find("Hello") == null));
+			Assert.True(Gone("Hello"));
 		}
 
 		[Fact]
@@ -455,7 +435,7 @@ namespace App.Tests
 			Assert.True(message.ReadUnicode(ref time) && message.ReadUnicode(ref author) && message.ReadUnicode(ref text));
 			Assert.Equal((5, "Anna", "Too fast"), (time.Length, author, text));
 			Relay(36, b => b.Add(false));
-			Assert.True(Stage.Until(() => Engine.Find("A message to the teacher") == null) && Shows("Quiz hasn't been started"));
+			Assert.True(Gone("A message to the teacher") && Shows("Quiz hasn't been started"));
 		}
 
 		[Fact]

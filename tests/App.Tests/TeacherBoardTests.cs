@@ -9,6 +9,7 @@ using Assets.Teacher.scripts;
 using UnityEngine;
 using UnityEngine.Host;
 using Xunit;
+using static App.Tests.Stage;
 
 namespace App.Tests
 {
@@ -23,15 +24,6 @@ namespace App.Tests
 		public void Dispose() => m_teacher.Dispose();
 
 		List<byte[]> Sent(int type, int count = 0) => count == 0 ? m_teacher.m_peer.Sent(type) : m_teacher.m_peer.Sent(type, count);
-
-		static BaseSticker.StickerInfo Sticker(byte[] body)
-		{
-			StickerIn packet = new StickerIn(body, 0, body.Length);
-			Assert.True(packet.Analyse());
-			return packet.GetStackerInfo();
-		}
-
-		static bool Shows(string text) => Stage.Until(() => Engine.Find(text) != null);
 
 		/// <summary>The sticker dialog: its text typed, then Save.</summary>
 		static void Write(string text)
@@ -88,7 +80,7 @@ namespace App.Tests
 			TeacherTests.Click("Hello");
 			Assert.False(GameObject.Find("StickerDialog"));
 			Stage.Relay(TestsSession.IN_STICKER_DELETE, TeacherTests.Body("s1", true, "Anna"));
-			Assert.True(Stage.Until(() => Engine.Find("Hello") == null));
+			Assert.True(Gone("Hello"));
 
 			// Delete all empties the board (its freed places must not reorder the quiz's stickers).
 			TeacherTests.Click("New sticker");

@@ -262,7 +262,7 @@ namespace App.Tests
 		{
 			Open(true);
 			Click("Demo presentation");
-			Assert.True(Stage.Until(() => Engine.Find("Choose a tariff") != null));
+			Assert.True(Stage.Shows("Choose a tariff"));
 			Assert.Equal(LoginError.TRIAL_IS_OVER, Login.bLoginError);
 			Assert.NotNull(Engine.Find("Tariff expired"));
 			Assert.Equal(Player.TeacherScenes.TeacherKey, Application.loadedLevelName);

@@ -61,25 +61,16 @@ namespace App.Tests
 				var head = new byte[9];
 				try
 				{
-					while (Fill(stream, head))
+					while (stream.ReadAtLeast(head, head.Length, false) == head.Length)
 					{
 						var body = new byte[BitConverter.ToInt32(head, 5)];
-						if (!Fill(stream, body))
-							return;
+						stream.ReadExactly(body);
 						lock (m_frames)
 							m_frames.Add((head[2], body));
 					}
 				}
 				catch (IOException) { }
 				catch (ObjectDisposedException) { }
-			}
-
-			static bool Fill(NetworkStream stream, byte[] buffer)
-			{
-				for (int got = 0, n; got < buffer.Length; got += n)
-					if ((n = stream.Read(buffer, got, buffer.Length - got)) == 0)
-						return false;
-				return true;
 			}
 
 			public List<byte[]> Sent(int type)

@@ -23,7 +23,7 @@ namespace App.Tests
 
 		public void Dispose() => m_teacher.Dispose();
 
-		List<byte[]> Sent(int type, int count = 0) => count == 0 ? m_teacher.m_peer.Sent(type) : m_teacher.m_peer.Sent(type, count);
+		List<byte[]> Sent(int type, int count = 0) => m_teacher.m_peer.Sent(type, count);
 
 		/// <summary>The sticker dialog: its text typed, then Save.</summary>
 		static void Write(string text)

@@ -30,10 +30,8 @@ namespace App.Tests
 		{
 			Engine.Init(Path.Combine(Dir, "client"));
 			Participator.KillInstanceIfNeeded(-1);
-			// As in a new process: no login callbacks an earlier test's screen left in Login's statics (a teacher's
-			// would send its first slide on the next role's login), no work queued for the main thread.
-			foreach (string name in new[] { "evOnLoginSuccess", "evOnLoginError" })
-				typeof(Login).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			// As in a new process: no earlier test's role, no work queued for the main thread.
+			ForgetRole();
 			Assets.DoOnMainThread.ExecuteOnMainThread.Clear();
 			PlayerPrefs.SetString("serverHost", "localhost");
 			if (withServer)
@@ -44,6 +42,16 @@ namespace App.Tests
 			Player.Scenes.RegisterAll();
 			if (firstScene != null)
 				Engine.LoadScene(firstScene);
+		}
+
+		/// <summary>Drops what an earlier test's role left in the scripts' statics: the login callbacks in Login (a
+		/// teacher's would send its first slide on the next role's login) and the key-closed handler, which is made
+		/// once a process, for one role.</summary>
+		public static void ForgetRole()
+		{
+			foreach (string name in new[] { "evOnLoginSuccess", "evOnLoginError" })
+				typeof(Login).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			typeof(KeyClosedHandler).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
 
 		/// <summary>A server frame: 53 97, type, id 0, checksum (sum of the body bytes unless given), size, body.</summary>

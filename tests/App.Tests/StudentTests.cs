@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using AssemblyCSharp;
 using Assets.common;
@@ -99,8 +98,6 @@ namespace App.Tests
 			// A fresh start: the login screen resets what an earlier test's session left in the scripts' statics, as
 			// after a closed session.
 			Login.bLoginError = LoginError.CLOSE_SESSION;
-			// The key-closed handler is made once a process, for one role: a teacher's or projector's test left its own.
-			typeof(KeyClosedHandler).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			m_stage = new Stage(StudentScenes.Login);
 			Engine.RunFor(0.2f);
 		}

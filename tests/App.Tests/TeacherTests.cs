@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Threading;
 using AssemblyCSharp;
 using Assets.common;
@@ -110,9 +109,7 @@ namespace App.Tests
 		/// (the login callbacks, the key-closed handler's role, the trial mode, the tools) is dropped.</summary>
 		static void ForgetRole()
 		{
-			foreach (string name in new[] { "evOnLoginSuccess", "evOnLoginError" })
-				typeof(Login).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			typeof(KeyClosedHandler).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			Stage.ForgetRole();
 			presentationLeftPanel.Reset();
 			presentation.bTrialOver = false;
 		}

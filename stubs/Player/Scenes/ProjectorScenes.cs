@@ -91,10 +91,7 @@ namespace Player
 			GameObject camera = Obj("Main Camera Load");
 			camera.AddComponent<Camera>();
 			camera.AddComponent<AudioListener>();
-			loadPresent load = camera.AddComponent<loadPresent>();
-			foreach (string name in new[] { "guiLoadDisk", "guiLoadCloud", "guiSkinName", "guiBlueButton", "guiBlueButtonSmall", "guiProgressBar",
-				"guiProgressBarProgress", "guiProgressLabel", "guiKeyInfo", "Label12", "guiProp" })
-				Field(load, name, Skin("Proektor/skins/load/" + name));
+			Skins(camera.AddComponent<loadPresent>(), "Proektor/skins/load/");
 		}
 	}
 }

@@ -1,7 +1,6 @@
 // Stands in for the teacher's scene files: "teacherKey", "loadPresentation", "loadPresentationFindFile",
 // "presentationScene", and the additive "topPanelScene" and "TeacherRating", built from the scripts in src/ with the
 // objects, names and editor fields they look up.
-using System.Reflection;
 using Assets;
 using Assets.common;
 using Assets.common.draw;
@@ -98,10 +97,7 @@ namespace Player
 		static void BuildLoadPresentation()
 		{
 			GameObject camera = Obj("Main Camera");
-			loadPresent load = camera.AddComponent<loadPresent>();
-			foreach (string name in new[] { "guiLoadDisk", "guiLoadCloud", "guiSkinName", "guiBlueButton", "guiBlueButtonSmall", "guiProgressBar",
-				"guiProgressBarProgress", "guiProgressLabel", "guiKeyInfo", "Label12", "guiProp" })
-				Field(load, name, Skin("Teacher/skins/load/" + name));
+			Skins(camera.AddComponent<loadPresent>(), "Teacher/skins/load/");
 			MainThread();
 			Obj("Preloader").AddComponent<PreloaderCenter>();
 		}
@@ -150,9 +146,7 @@ namespace Player
 			GameObject camera = Obj("Main Camera");
 			PresentationScript screen = camera.AddComponent<PresentationScript>();
 			presentationLeftPanel left = camera.AddComponent<presentationLeftPanel>();
-			foreach (FieldInfo f in typeof(presentationLeftPanel).GetFields(BindingFlags.Instance | BindingFlags.Public))
-				if (f.FieldType == typeof(GUISkin))
-					f.SetValue(left, Skin("Teacher/skins/leftPanel/" + f.Name));
+			Skins(left, "Teacher/skins/leftPanel/");
 			MainThread();
 			Obj("Preloader").AddComponent<PreloaderCenter>();
 

@@ -646,7 +646,7 @@ namespace ServerStandIn
 		{
 			if (s.Upload != null && s.Upload != upload && s.Upload.Converting)
 			{
-				s.Conn.Send(3, 0, Body(b => { b.Add(5); b.AddUnicode(""); b.AddUnicode(upload.PresId); b.AddUnicode(""); b.Add(0); }));
+				s.Conn.Send(3, 0, FileUploadedBody(Converted.Failed(5), upload.PresId));
 				if (upload.File != null)
 					File.Delete(upload.File);
 				return;
@@ -685,15 +685,23 @@ namespace ServerStandIn
 						return;
 					}
 					Log.Line(upload.Owner + ": " + upload.FileName + " -> error " + result.Error + ", " + result.Count + " slides in " + result.Dir);
-					upload.Owner.Conn.Send(3, 0, Body(b =>
-					{
-						b.Add(result.Error);
-						b.AddUnicode(result.Dir);
-						b.AddUnicode(upload.PresId);
-						b.AddUnicode(result.Name);
-						b.Add(result.Count);
-					}));
+					upload.Owner.Conn.Send(3, 0, FileUploadedBody(result, upload.PresId));
 				}
+			});
+		}
+
+		/// <summary>
+		/// IN 3: the error, the presentation's dir, the uploader's presentation id, its name and slide count.
+		/// </summary>
+		static byte[] FileUploadedBody(Converted result, string presId)
+		{
+			return Body(b =>
+			{
+				b.Add(result.Error);
+				b.AddUnicode(result.Dir);
+				b.AddUnicode(presId);
+				b.AddUnicode(result.Name);
+				b.Add(result.Count);
 			});
 		}
 

@@ -394,7 +394,7 @@ namespace Assets.Server
 					OnErrorClose("readBytes == 0");
 				}
 			}
-			catch (Exception e)
+			catch (SocketException e)
 			{
 				OnErrorClose("Сервер не доступен " + e.Message);
 			}

@@ -87,16 +87,6 @@ namespace Assets.Server
 		}
 
 		/// <summary>
-		/// Mirrors AddArray: count raw bytes, no length on the wire.
-		/// </summary>
-		public bool ReadArray(ref byte[] value, int count)
-		{
-			if (!Take(count, out ReadOnlySpan<byte> span)) return false;
-			value = span.ToArray();
-			return true;
-		}
-
-		/// <summary>
 		/// Mirrors AddLargeArray and AddData: a uint byte count, then the bytes.
 		/// </summary>
 		public bool ReadArrayLarge(ref byte[] value)

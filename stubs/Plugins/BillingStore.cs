@@ -1,8 +1,6 @@
 // Stands in for the app store's billing service (in-app purchases), which the app's SDKBOX.iap
 // classes ask for product prices and purchases. There is no store here and no money: every
-// request is answered at once, and a purchase is answered "not paid" (cancelled) unless a test
-// itself has marked that product bought through MarkBoughtForTest. No setting, option or start
-// reaches that method.
+// request is answered at once, and every purchase is answered "not paid" (cancelled).
 using System;
 using System.Collections.Generic;
 
@@ -26,9 +24,6 @@ namespace Sdkbox
 			{ "yearly", "39.99 USD" }
 		};
 
-		private static readonly HashSet<string> m_bought = new HashSet<string>();
-		private static readonly object m_lock = new object();
-
 		/// <summary>
 		/// Answers at once with the asked products the catalogue holds; unknown ids are left out.
 		/// </summary>
@@ -47,27 +42,11 @@ namespace Sdkbox
 		}
 
 		/// <summary>
-		/// Answers at once: paid only for a product of the catalogue that a test marked bought.
+		/// Answers at once: nothing is paid.
 		/// </summary>
 		public static void Purchase(string aProductId, Action<string, bool> anOnAnswer)
 		{
-			bool paid;
-			lock (m_lock)
-			{
-				paid = aProductId != null && m_catalogue.ContainsKey(aProductId) && m_bought.Contains(aProductId);
-			}
-			anOnAnswer(aProductId, paid);
-		}
-
-		/// <summary>
-		/// For tests only: the next purchases of this product are answered as paid.
-		/// </summary>
-		public static void MarkBoughtForTest(string aProductId)
-		{
-			lock (m_lock)
-			{
-				m_bought.Add(aProductId);
-			}
+			anOnAnswer(aProductId, false);
 		}
 	}
 }

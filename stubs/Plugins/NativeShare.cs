@@ -1,7 +1,6 @@
-// Stand-in for the NativeShare plugin (the OS share sheet): Share logs what would be shared and hands it to the host (Engine.Shared).
+// Stand-in for the NativeShare plugin (the OS share sheet): Share logs what would be shared.
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Host;
 
 public class NativeShare
 {
@@ -30,7 +29,6 @@ public class NativeShare
 	public void Share()
 	{
 		string what = "subject: " + m_subject + "\nfiles: " + string.Join(", ", m_files) + "\ntext: " + m_text;
-		Engine.AddShared(what);
 		Debug.Log("NativeShare: " + what);
 	}
 }

@@ -6,8 +6,8 @@ using UnityEngine.Host;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperLeft, UpperCenter, MiddleLeft, MiddleCenter, LowerCenter }
+	public enum FontStyle { Normal, Bold }
 
 	public class GUIStyleState
 	{
@@ -26,9 +26,7 @@ namespace UnityEngine
 		public int fontSize;
 		public FontStyle fontStyle;
 		public TextAnchor alignment;
-		public bool wordWrap;
 		public Vector2 contentOffset;
-		public float fixedWidth, fixedHeight;
 
 		public GUIStyle() { }
 
@@ -39,7 +37,7 @@ namespace UnityEngine
 			onNormal = other.onNormal.Copy(); onHover = other.onHover.Copy(); onActive = other.onActive.Copy(); onFocused = other.onFocused.Copy();
 			border = other.border.Copy(); margin = other.margin.Copy(); padding = other.padding.Copy(); overflow = other.overflow.Copy();
 			font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
-			wordWrap = other.wordWrap; contentOffset = other.contentOffset; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
+			contentOffset = other.contentOffset;
 		}
 
 		/// <summary>No font is rendered: about 0.6 of the font size a character, 1.2 of it a line, plus padding.</summary>
@@ -59,7 +57,7 @@ namespace UnityEngine
 				w = Mathf.Round(lines.Max(l => l.Length) * size * 0.6f);
 				h = Mathf.Round(lines.Length * size * 1.2f);
 			}
-			return new Vector2(fixedWidth > 0 ? fixedWidth : w + padding.horizontal, fixedHeight > 0 ? fixedHeight : h + padding.vertical);
+			return new Vector2(w + padding.horizontal, h + padding.vertical);
 		}
 
 		public override string ToString() => name;
@@ -74,7 +72,7 @@ namespace UnityEngine
 	public sealed class GUISkin : ScriptableObject
 	{
 		public Font font;
-		public GUIStyle box, button, label, textField, textArea, toggle, window, scrollView;
+		public GUIStyle box, button, label, textField, toggle, window;
 		public GUISettings settings = new GUISettings();
 
 		/// <summary>A skin with every style set, as the engine's built-in one: blank backgrounds, light text.</summary>
@@ -85,10 +83,8 @@ namespace UnityEngine
 			skin.button = Style("button", TextAnchor.MiddleCenter, new RectOffset(6, 6, 3, 3), true);
 			skin.label = Style("label", TextAnchor.UpperLeft, new RectOffset(2, 2, 1, 2), false);
 			skin.textField = Style("textfield", TextAnchor.UpperLeft, new RectOffset(3, 3, 3, 3), true);
-			skin.textArea = Style("textarea", TextAnchor.UpperLeft, new RectOffset(3, 3, 3, 3), true);
 			skin.toggle = Style("toggle", TextAnchor.UpperLeft, new RectOffset(15, 0, 3, 0), true);
 			skin.window = Style("window", TextAnchor.UpperCenter, new RectOffset(8, 8, 18, 8), true);
-			skin.scrollView = Style("scrollview", TextAnchor.UpperLeft, new RectOffset(), false);
 			return skin;
 		}
 

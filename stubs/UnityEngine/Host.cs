@@ -50,11 +50,11 @@
    Dump()                   one line per item, e.g. button "Login" [412,300 200x40] img=Teacher/img/b_join
                             (img: the texture's asset path, or WxH for one made at run time; [-]: uGUI not laid out).
    Find(text)               the first item whose text equals (else contains) text, or null.
-   OpenedUrls, Shared       URLs given to Application.OpenURL; what NativeShare would have shared.
+   OpenedUrls               URLs given to Application.OpenURL.
    ShownPixels(texture)     the pixels of the texture's last Apply (what the screen would show).
  Clicks go as in the engine: a shown modal window alone takes them; else windows (BringWindowToFront first), then
  OnGUI scripts from the lowest GUI.depth (drawn on top), in one script the first control in code order; then uGUI.
- Objects (the scene's GameObjects); Errors (what was logged as an error, exceptions in messages included).
+ Errors (what was logged as an error, exceptions in messages included).
  Kinds: button, toggle, grid (SelectionGrid cell), textfield, box, label, texture, window, modalwindow, scrollview,
         guitexture, guitext, ui-button, ui-toggle, ui-input, ui-scrollbar, ui-text, ui-image.
 */
@@ -132,7 +132,7 @@ namespace UnityEngine.Host
 	{
 		public Vector2? pointer, second;
 		// press: the GUI press (the control under it becomes the pressed one); release: it is let go of.
-		public bool down, up, held, press, release, touchInput, isScroll;
+		public bool down, up, press, release, touchInput, isScroll;
 		public TouchPhase phase;
 		public string text, key;
 		public ScreenItem uiItem;
@@ -148,7 +148,7 @@ namespace UnityEngine.Host
 		static readonly List<(Object, float)> s_destroys = new List<(Object, float)>();
 		static readonly Queue<InputFrame> s_input = new Queue<InputFrame>();
 		static readonly Queue<string> s_fileAnswers = new Queue<string>();
-		static readonly List<string> s_urls = new List<string>(), s_shared = new List<string>();
+		static readonly List<string> s_urls = new List<string>();
 		internal static readonly List<string> LoggedErrors = new List<string>();
 		static List<ScreenItem> s_screen = new List<ScreenItem>();
 		static bool s_inFrame;
@@ -167,8 +167,6 @@ namespace UnityEngine.Host
 
 		public static string[] Errors { get { lock (LoggedErrors) return LoggedErrors.ToArray(); } }
 		public static string[] OpenedUrls { get { lock (s_urls) return s_urls.ToArray(); } }
-		public static string[] Shared { get { lock (s_shared) return s_shared.ToArray(); } }
-		public static IReadOnlyList<GameObject> Objects => s_objects.Where(o => o.m_inScene).ToList();
 		public static IReadOnlyList<ScreenItem> Screen { get { lock (s_input) return s_screen; } }
 		public static bool InputPending { get { lock (s_input) return s_input.Count > 0; } }
 		internal static List<GameObject> SceneObjects => s_objects;
@@ -193,7 +191,6 @@ namespace UnityEngine.Host
 				s_fileAnswers.Clear();
 			}
 			lock (s_urls) s_urls.Clear();
-			lock (s_shared) s_shared.Clear();
 			lock (LoggedErrors) LoggedErrors.Clear();
 			s_uiFocus = null;
 			s_dragTarget = s_uiPressed = null;
@@ -347,7 +344,6 @@ namespace UnityEngine.Host
 		}
 
 		internal static void AddOpenedUrl(string url) { lock (s_urls) s_urls.Add(url); }
-		internal static void AddShared(string what) { lock (s_shared) s_shared.Add(what); }
 
 		internal static string TakeFileDialogAnswer(string title)
 		{
@@ -467,22 +463,22 @@ namespace UnityEngine.Host
 		}
 
 		public static void Click(float x, float y) => Queue(
-			new InputFrame { pointer = new Vector2(x, y), down = true, held = true, press = true },
+			new InputFrame { pointer = new Vector2(x, y), down = true, press = true },
 			new InputFrame { pointer = new Vector2(x, y), up = true, release = true });
 
 		public static void Touch(float x, float y) => Queue(
-			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Began, down = true, held = true, press = true },
+			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Began, down = true, press = true },
 			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Ended, up = true, release = true });
 
 		public static void Drag(float x1, float y1, float x2, float y2, int steps = 5)
 		{
 			bool touch = Platform == RuntimePlatform.Android || Platform == RuntimePlatform.IPhonePlayer;
 			steps = Math.Max(1, steps);
-			var frames = new List<InputFrame> { new InputFrame { pointer = new Vector2(x1, y1), touchInput = touch, phase = TouchPhase.Began, down = true, held = true, press = true } };
+			var frames = new List<InputFrame> { new InputFrame { pointer = new Vector2(x1, y1), touchInput = touch, phase = TouchPhase.Began, down = true, press = true } };
 			for (int i = 1; i <= steps; i++)
 			{
 				var p = Vector2.Lerp(new Vector2(x1, y1), new Vector2(x2, y2), (float)i / steps);
-				frames.Add(new InputFrame { pointer = p, touchInput = touch, phase = TouchPhase.Moved, held = true, drag = i == 1 ? 1 : 2 });
+				frames.Add(new InputFrame { pointer = p, touchInput = touch, phase = TouchPhase.Moved, drag = i == 1 ? 1 : 2 });
 			}
 			frames.Add(new InputFrame { pointer = new Vector2(x2, y2), touchInput = touch, phase = TouchPhase.Ended, up = true, release = true, drag = 3 });
 			Queue(frames.ToArray());
@@ -500,7 +496,7 @@ namespace UnityEngine.Host
 				frames.Add(new InputFrame
 				{
 					pointer = new Vector2(x - d, y), second = new Vector2(x + d, y), touchInput = true, phase = phase,
-					down = i == 0, held = i <= steps, up = i > steps
+					down = i == 0, up = i > steps
 				});
 			}
 			Queue(frames.ToArray());
@@ -555,11 +551,11 @@ namespace UnityEngine.Host
 			s_lastPointer = engine;
 			bool mouse = !f.touchInput || Input.simulateMouseWithTouches;
 			if (f.touchInput)
-				AddTouch(0, engine, delta, f.phase);
+				AddTouch(engine, delta, f.phase);
 			if (f.touchInput && f.second != null)
 			{
 				var second = new Vector2(f.second.Value.x, UnityEngine.Screen.height - f.second.Value.y);
-				AddTouch(1, second, f.phase == TouchPhase.Began ? Vector2.zero : second - s_lastSecond, f.phase);
+				AddTouch(second, f.phase == TouchPhase.Began ? Vector2.zero : second - s_lastSecond, f.phase);
 				s_lastSecond = second;
 			}
 			if (mouse)
@@ -567,7 +563,6 @@ namespace UnityEngine.Host
 				Input.s_mouse = engine;
 				Input.s_down[0] = f.down;
 				Input.s_up[0] = f.up;
-				Input.s_held[0] = f.held;
 			}
 			if (f.down)
 				s_pressPoint = p;
@@ -594,9 +589,9 @@ namespace UnityEngine.Host
 				s_dragTarget = null;
 		}
 
-		static void AddTouch(int finger, Vector2 position, Vector2 delta, TouchPhase phase) => Input.s_touches.Add(new Touch
+		static void AddTouch(Vector2 position, Vector2 delta, TouchPhase phase) => Input.s_touches.Add(new Touch
 		{
-			fingerId = finger, position = position, deltaPosition = delta,
+			position = position,
 			phase = phase == TouchPhase.Moved && delta == Vector2.zero ? TouchPhase.Stationary : phase
 		});
 
@@ -735,9 +730,7 @@ namespace UnityEngine.Host
 				s_uiFocus.text = s_uiFocus.text.Substring(0, s_uiFocus.text.Length - 1);
 			if (key == "return" || key == "enter")
 			{
-				InputField field = s_uiFocus;
 				s_uiFocus = null;
-				field.onEndEdit.Invoke(field.text);
 			}
 		}
 

@@ -7,9 +7,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -17,14 +15,13 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static Vector3 s_mouse;
-		internal static readonly bool[] s_down = new bool[3], s_up = new bool[3], s_held = new bool[3];
+		internal static readonly bool[] s_down = new bool[3], s_up = new bool[3];
 		internal static readonly List<Touch> s_touches = new List<Touch>();
 		internal static readonly HashSet<string> s_buttons = new HashSet<string>();
 
 		public static Vector3 mousePosition => s_mouse;
 		public static bool GetMouseButtonDown(int button) => button >= 0 && button < 3 && s_down[button];
 		public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && s_up[button];
-		public static bool GetMouseButton(int button) => button >= 0 && button < 3 && s_held[button];
 		public static int touchCount => s_touches.Count;
 		public static Touch GetTouch(int index) => s_touches[index];
 
@@ -37,7 +34,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			for (int i = 0; i < 3; i++)
-				s_down[i] = s_up[i] = s_held[i] = false;
+				s_down[i] = s_up[i] = false;
 			s_touches.Clear();
 			s_buttons.Clear();
 		}

@@ -137,9 +137,6 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
-			foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null)
-					AddComponent(req.m_Type0);
 			if (type == typeof(RectTransform) || typeof(EventSystems.UIBehaviour).IsAssignableFrom(type))
 				EnsureRectTransform();
 			if (type == typeof(RectTransform) || type == typeof(Transform))

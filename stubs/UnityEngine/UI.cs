@@ -97,7 +97,7 @@ namespace UnityEngine.EventSystems
 {
 	using UnityEngine.Events;
 
-	public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+	public enum EventTriggerType { PointerClick = 4 }
 
 	/// <summary>Pointer-event listeners set in the editor on a uGUI object; the stand-in sends it clicks.</summary>
 	public class EventTrigger : MonoBehaviour, IPointerClickHandler
@@ -106,7 +106,7 @@ namespace UnityEngine.EventSystems
 
 		public class Entry
 		{
-			public EventTriggerType eventID = EventTriggerType.PointerEnter;
+			public EventTriggerType eventID;
 			public TriggerEvent callback = new TriggerEvent();
 		}
 
@@ -241,8 +241,6 @@ namespace UnityEngine.UI
 	{
 		public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
 
-		public class SubmitEvent : UnityEvent<string> { }
-		public SubmitEvent onEndEdit = new SubmitEvent();
 		public int characterLimit;
 		public ContentType contentType;
 		string m_text = string.Empty;

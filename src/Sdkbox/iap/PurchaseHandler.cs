@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Assets.common;
 using Sdkbox;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace SDKBOX.iap
 {
@@ -23,12 +21,6 @@ namespace SDKBOX.iap
 		public static PurchaseHandler Instance { get; private set; }
 
 		public List<ProductButton> ProductButtons = new List<ProductButton>();
-
-		/// <summary>
-		/// The tariff panel's line that tells the store's answer to a purchase.
-		/// </summary>
-		[SerializeField]
-		private Text _txtAnswer;
 
 		private void Awake()
 		{
@@ -59,7 +51,6 @@ namespace SDKBOX.iap
 		private void OnPurchaseAnswer(string aProductId, bool aPaid)
 		{
 			Debug.Log("PurchaseHandler: " + aProductId + (aPaid ? " bought" : " not bought (cancelled or not paid)"));
-			_txtAnswer.text = Translate.Instance.T(aPaid ? "Subscription bought" : "The store did not take the payment: nothing was bought");
 		}
 	}
 }

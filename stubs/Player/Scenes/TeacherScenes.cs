@@ -88,7 +88,6 @@ namespace Player
 			Field(tariffs, "_pnlDescription", description);
 			Field(tariffs, "_txtDescription", Text("DescriptionText", description, string.Empty, 232, 260, 560, 200));
 			Field(tariffs, "_btnSubscribe", Button("Subscribe", description, "Subscribe", 412, 490, 200, 60));
-			Field(store, "_txtAnswer", Text("TariffAnswer", panel, string.Empty, 212, 585, 600, 30));
 			return panel;
 		}
 	

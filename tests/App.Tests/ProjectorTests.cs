@@ -230,7 +230,8 @@ namespace App.Tests
 		public void P11_TopPanelShowsTheTitleTheStudentsAndTheSlide()
 		{
 			Open();
-			Assert.True(Shows("Lecture Racing"));
+			// The app's title, as the code names it (GlobalConsts is internal to the scripts).
+			Assert.True(Shows((string)typeof(GlobalManager).Assembly.GetType("Assets.common.GlobalConsts").GetField("APP_COMPLEX_NAME").GetValue(null)));
 			ShowSlide("pres\\x\\medium\\0_0002.jpg", "Geography", 5);
 			Stage.Relay(TestsSession.IN_USERS_IN_LECTURE, Body(b => b.Add(3u)));
 			Assert.True(Shows("Presentation: <b>Geography</b>"));

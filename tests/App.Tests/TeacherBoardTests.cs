@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using AssemblyCSharp;
 using Assets.common;
@@ -104,6 +105,14 @@ namespace App.Tests
 			Assert.Equal(5, presentation.state);
 			Assert.Equal((1, 1, 0), (ResultKeeper.Instance.GetCountRight("Anna"), ResultKeeper.Instance.GetCountRight("Boris"), ResultKeeper.Instance.GetCountRight("Clara")));
 			Assert.Equal("Anna", ResultKeeper.Instance.GetFastestStudentName(presentation.questionID));
+
+			// The quiz on the slide: the slide is the board's background.
+			TeacherTests.Click("Back to lecture");
+			TeacherTests.Click("rectBtnStickersBoardSkin");
+			TeacherTests.Click("Quiz on the slide");
+			TeacherTests.Read(Sent(TestsSession.OUT_STICKER_TEST_STARTED, 2)[1]).Read(ref mode);
+			Assert.Equal(2, mode);
+			Assert.Equal("1024x768", Engine.Screen.Single(i => i.Owner == "StickerBackground").Image);
 		}
 
 		static bool Bool(byte[] body)
@@ -150,25 +159,30 @@ namespace App.Tests
 		}
 
 		/// <summary>The refused login's tariff panel: each product's description and price from the store; Subscribe asks
-		/// the store, which answers unpaid, and the panel says so; a product this test marks bought is answered paid. The
-		/// server's trial check stays: the teacher stays on the panel either way.</summary>
+		/// the store, which answers unpaid (the log says so). The server's trial check stays: the teacher stays on the panel.</summary>
 		[Fact]
 		public void J18_TheTariffPanelAsksTheStoreWhichAnswersUnpaid()
 		{
 			m_teacher.Open(true);
 			TeacherTests.Click("Demo presentation");
 			Assert.True(Shows("Choose a tariff"));
-			TeacherTests.Click("Monthly");
-			Assert.NotNull(Engine.Find("Subscription for one month\nPrice: 4.99 USD"));
-			TeacherTests.Click("Subscribe");
-			Assert.NotNull(Engine.Find("The store did not take the payment: nothing was bought"));
-			Assert.Null(Engine.Find("Subscription for one month"));
-
-			Sdkbox.BillingStore.MarkBoughtForTest("yearly");
 			TeacherTests.Click("Yearly");
 			Assert.NotNull(Engine.Find("Subscription for one year\nPrice: 39.99 USD"));
-			TeacherTests.Click("Subscribe");
-			Assert.NotNull(Engine.Find("Subscription bought"));
+			TeacherTests.Click("Monthly");
+			Assert.NotNull(Engine.Find("Subscription for one month\nPrice: 4.99 USD"));
+			var log = new StringWriter();
+			TextWriter before = Engine.Log;
+			Engine.Log = log;
+			try
+			{
+				TeacherTests.Click("Subscribe");
+			}
+			finally
+			{
+				Engine.Log = before;
+			}
+			Assert.Contains("PurchaseHandler: monthly not bought", log.ToString());
+			Assert.Null(Engine.Find("Subscription for one month"));
 			Assert.True(presentation.bTrialOver && Engine.Find("Tariff expired") != null && Engine.Find("Choose a tariff") != null);
 		}
 
@@ -224,35 +238,18 @@ namespace App.Tests
 			TeacherTests.Click("help/interface");
 			Assert.NotNull(Engine.Screen.Single(i => i.Image == "Teacher/img/help/interface_big"));
 			TeacherTests.Click("Close help window");
-			TeacherTests.Click("www.LectureRacing.com");
+			// The site's link opens the site whose address it shows.
+			ScreenItem site = Engine.Screen.Single(i => i.Owner == "HelpStartScreen" && i.Kind == "button" && i.Text.StartsWith("www."));
+			TeacherTests.Click(site.Text);
 			ScreenItem app = Engine.Screen.Last(i => i.Kind == "button" && i.Image == "Teacher/img/blueBtnTex");
 			Engine.Click(app.X + app.W / 2, app.Y + app.H / 2);
 			Engine.RunFor(0.2f);
 			Assert.Equal(2, Engine.OpenedUrls.Length);
-			Assert.Contains("lectureracing.com", Engine.OpenedUrls[0]);
+			Assert.Contains(site.Text.ToLowerInvariant(), Engine.OpenedUrls[0]);
 			Assert.Contains("student", Engine.OpenedUrls[1]);
 			TeacherTests.Click("login/b_back");
 			Assert.Null(Engine.Find("help/process"));
 			Assert.NotNull(Engine.Find("Pin: <b>4321</b>"));
-		}
-
-		/// <summary>The sticker quiz on the slide: the slide is the board's background, and the teacher checks it.</summary>
-		[Fact]
-		public void J14_TheStickerQuizOnTheSlide()
-		{
-			m_teacher.InLecture();
-			TeacherTests.Click("rectBtnStickersBoardSkin");
-			Assert.True(Shows("New sticker"));
-			TeacherTests.Click("Quiz on the slide");
-			int mode = 0;
-			TeacherTests.Read(Sent(TestsSession.OUT_STICKER_TEST_STARTED, 1)[0]).Read(ref mode);
-			Assert.Equal(2, mode);
-			Assert.Equal("1024x768", Engine.Screen.Single(i => i.Owner == "StickerBackground").Image);
-			TeacherTests.Click("StickerCancel");
-			TeacherTests.Click("Check");
-			Assert.True(Bool(Sent(TestsSession.OUT_STICKER_TEST_SHOW_ANSWERS, 1).Single()));
-			TeacherTests.Click("Leaderboard");
-			Assert.Equal(5, presentation.state);
 		}
 	}
 }

@@ -436,19 +436,19 @@ namespace App.Tests
 		{
 			InLecture();
 			Click("rectBtnPointerSkin");
+			// The pointer may have sent where the mouse rested before: only what the drag sends counts.
+			int before = m_peer.Sent(TestsSession.OUT_CHANGE_POINTER).Count;
 			Engine.Drag(300, 300, 512, 360);
 			Engine.RunFor(0.3f);
 			// The point is sent as fractions of the slide (y up): 512,360 is the middle of the 704x528 slide at 160,96.
 			// Each step of the drag is sent: read the last once it has reached the peer.
 			ChangePointerIn pointer = null;
-			Stage.Until(() =>
+			Assert.True(Stage.Until(() =>
 			{
-				byte[] last = m_peer.Sent(TestsSession.OUT_CHANGE_POINTER).LastOrDefault();
+				byte[] last = m_peer.Sent(TestsSession.OUT_CHANGE_POINTER).Skip(before).LastOrDefault();
 				pointer = last == null ? null : new ChangePointerIn(last, 0, last.Length);
-				return pointer != null && pointer.Analyse() && Math.Abs(pointer.GetX() - 0.5f) < 0.005f;
-			});
-			Assert.Equal(0.5f, pointer.GetX(), 2);
-			Assert.Equal(0.5f, pointer.GetY(), 2);
+				return pointer != null && pointer.Analyse() && Math.Abs(pointer.GetX() - 0.5f) < 0.005f && Math.Abs(pointer.GetY() - 0.5f) < 0.005f;
+			}), pointer == null ? "nothing sent" : pointer.GetX() + ", " + pointer.GetY());
 		}
 
 		[Fact]

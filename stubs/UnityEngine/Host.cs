@@ -27,7 +27,8 @@
    Click(x, y)              frame 1: mouse down (GetMouseButtonDown) and the GUI press; frame 2: mouse up and the
                             release. As in the engine, a GUI.Button/Toggle/SelectionGrid cell answers at the release over
                             the control pressed, a uGUI Button/Toggle/pointer-click handler at the release over the object
-                            pressed; a text field or InputField takes the keyboard at the press.
+                            pressed; a text field or InputField takes the keyboard at the press. The topmost uGUI
+                            graphic under the point takes the press for the control at or above it, and blocks what lies behind.
    ClickText(text)          the first clickable item of the current screen list, in click order, whose text (or uGUI
                             object name) equals text, else contains it, else whose image name contains it: a uGUI Button
                             is pressed, then released (onClick), else it is clicked at its centre. False if none.
@@ -39,6 +40,7 @@
    Drag(x1, y1, x2, y2, steps = 5)  down (the press), steps moves, up (the release); as touches on Android/IPhonePlayer
                             (and mouse when simulated), as the mouse elsewhere; uGUI IBeginDragHandler/IDragHandler under the
                             start point get it (a drag handler other than the pressed object takes the click away).
+   FingerDrag(x1, y1, x2, y2)  the same drag as one finger's touch, whatever the platform.
    Pinch(x, y, startDistance, endDistance, steps = 5)  two touches about (x, y) moving apart (zoom) or together.
    Scroll(x, y, dy)         scrolls the GUI scroll view under the point by dy pixels.
    AnswerFileDialog(path)   the answer of the next save-file dialog (SFB); FileDialog (Func<string,string>, title in,
@@ -470,9 +472,14 @@ namespace UnityEngine.Host
 			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Began, down = true, press = true },
 			new InputFrame { pointer = new Vector2(x, y), touchInput = true, phase = TouchPhase.Ended, up = true, release = true });
 
-		public static void Drag(float x1, float y1, float x2, float y2, int steps = 5)
+		public static void Drag(float x1, float y1, float x2, float y2, int steps = 5) =>
+			Drag(x1, y1, x2, y2, steps, Platform == RuntimePlatform.Android || Platform == RuntimePlatform.IPhonePlayer);
+
+		/// <summary>One finger's drag, whatever the platform.</summary>
+		public static void FingerDrag(float x1, float y1, float x2, float y2) => Drag(x1, y1, x2, y2, 5, true);
+
+		static void Drag(float x1, float y1, float x2, float y2, int steps, bool touch)
 		{
-			bool touch = Platform == RuntimePlatform.Android || Platform == RuntimePlatform.IPhonePlayer;
 			steps = Math.Max(1, steps);
 			var frames = new List<InputFrame> { new InputFrame { pointer = new Vector2(x1, y1), touchInput = touch, phase = TouchPhase.Began, down = true, press = true } };
 			for (int i = 1; i <= steps; i++)
@@ -690,8 +697,19 @@ namespace UnityEngine.Host
 				s_screen = items;
 		}
 
-		static ScreenItem HitAt(Vector2 p, List<ScreenItem> layout) =>
-			Gui.ByPriority(UiItems().Concat(layout)).FirstOrDefault(i => i.Clickable && i.Visible.Contains(p));
+		/// <summary>What a press at the point goes to. As in the engine, the topmost uGUI graphic or control under it
+		/// (each is a raycast target) takes it for the nearest control at or above it; with none, it blocks what lies behind.</summary>
+		static ScreenItem HitAt(Vector2 p, List<ScreenItem> layout)
+		{
+			List<ScreenItem> ui = UiItems().ToList();
+			ScreenItem hit = Gui.ByPriority(ui.Concat(layout)).FirstOrDefault(i => (i.Clickable || i.Ui != null) && i.Visible.Contains(p));
+			if (hit?.Ui == null || hit.Clickable)
+				return hit;
+			for (Transform t = hit.Ui.transform; t != null; t = t.m_parent)
+				if (t.gameObject.GetComponent<Selectable>() != null)
+					return ui.FirstOrDefault(i => i.Clickable && i.Ui.gameObject == t.gameObject);
+			return null;
+		}
 
 		/// <summary>A uGUI press: an input field takes the keyboard; the object is the pressed one until the release.</summary>
 		static void PressUi(ScreenItem item)

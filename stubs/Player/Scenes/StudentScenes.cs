@@ -145,7 +145,8 @@ namespace Player
 			return keyboard;
 		}
 
-		/// <summary>Rows of keys under parent (one object a row, as KeyboardController.ChangeCase walks them).</summary>
+		/// <summary>Rows of keys under parent (one object a row, as KeyboardController.ChangeCase walks them); the third
+		/// row starts right of Shift.</summary>
 		static void Keys(KeyboardController keyboard, GameObject parent, float top, params string[] rows)
 		{
 			for (int r = 0; r < rows.Length; r++)
@@ -154,7 +155,7 @@ namespace Player
 				for (int i = 0; i < rows[r].Length; i++)
 				{
 					string key = rows[r].Substring(i, 1);
-					Button b = Button("Key" + key, row, key, 8 + 14 * r + 84 * i, top + 52 * r, 80, 46);
+					Button b = Button("Key" + key, row, key, (r == 2 ? 124 : 8 + 14 * r) + 84 * i, top + 52 * r, 80, 46);
 					Text caption = b.gameObject.GetComponentInChildren<Text>(true);
 					b.onClick.AddListener(() => keyboard.OnKey(caption));
 				}

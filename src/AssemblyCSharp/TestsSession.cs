@@ -218,7 +218,8 @@ namespace AssemblyCSharp
 
         public void Start()
         {
-            int isProxyUse = PlayerPrefs.GetInt("proxyUse");
+            // The proxy is used once the proxy form has logged in (ProxyConnectController sets it).
+            int isProxyUse = GlobalManager.isProxyEnabled ? 1 : 0;
             if (!_ip.Equals(""))
             {
                 if (isProxyUse == 1)

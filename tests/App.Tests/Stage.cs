@@ -32,6 +32,7 @@ namespace App.Tests
 			Participator.KillInstanceIfNeeded(-1);
 			// As in a new process: no earlier test's role, no work queued for the main thread.
 			ForgetRole();
+			GlobalManager.isProxyEnabled = false;
 			Assets.DoOnMainThread.ExecuteOnMainThread.Clear();
 			PlayerPrefs.SetString("serverHost", "localhost");
 			if (withServer)

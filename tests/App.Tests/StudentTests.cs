@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using AssemblyCSharp;
 using Assets.common;
 using Assets.common.draw;
@@ -88,6 +91,65 @@ namespace App.Tests
 			}
 
 			public void Dispose() => m_client.Close();
+		}
+
+		/// <summary>The proxy Windows has on, in the outside one's place: it asks for Basic authentication (student,
+		/// secret), answers a GET as the address service behind it would (localhost), and opens CONNECT tunnels.</summary>
+		sealed class Proxy : IDisposable
+		{
+			readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
+			public readonly List<string> Tunnels = new List<string>();
+			public int Port => ((IPEndPoint)m_listener.LocalEndpoint).Port;
+
+			public Proxy()
+			{
+				m_listener.Start();
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+						{
+							TcpClient client = m_listener.AcceptTcpClient();
+							new Thread(() => Serve(client)) { IsBackground = true }.Start();
+						}
+					}
+					catch (SocketException) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			void Serve(TcpClient client)
+			{
+				using (client)
+				{
+					NetworkStream stream = client.GetStream();
+					var head = new StringBuilder();
+					while (!head.ToString().EndsWith("\r\n\r\n"))
+					{
+						int b = stream.ReadByte();
+						if (b < 0)
+							return;
+						head.Append((char)b);
+					}
+					string[] lines = head.ToString().Split("\r\n");
+					string[] request = lines[0].Split(' ');
+					string auth = "Proxy-Authorization: Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("student:secret"));
+					if (!lines.Any(l => l.Equals(auth, StringComparison.OrdinalIgnoreCase)))
+						stream.Write(Encoding.ASCII.GetBytes("HTTP/1.0 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"proxy\"\r\nConnection: close\r\n\r\n"));
+					else if (request[0] == "CONNECT")
+					{
+						using TcpClient server = new TcpClient(request[1].Split(':')[0], int.Parse(request[1].Split(':')[1]));
+						lock (Tunnels)
+							Tunnels.Add(request[1]);
+						stream.Write(Encoding.ASCII.GetBytes("HTTP/1.0 200 Connection established\r\n\r\n"));
+						Task.WaitAny(stream.CopyToAsync(server.GetStream()), server.GetStream().CopyToAsync(stream));
+					}
+					else
+						stream.Write(Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nContent-Length: 9\r\nConnection: close\r\n\r\nlocalhost"));
+				}
+			}
+
+			public void Dispose() => m_listener.Stop();
 		}
 
 		readonly Stage m_stage;
@@ -433,6 +495,32 @@ namespace App.Tests
 			Assert.Equal((5, "Anna", "Too fast"), (time.Length, author, text));
 			Relay(36, b => b.Add(false));
 			Assert.True(Gone("A message to the teacher") && Shows("Quiz hasn't been started"));
+		}
+
+		/// <summary>Windows has a proxy on (the registry, read from the data folder): the login screen asks for its login,
+		/// the Windows user's at first; a wrong password is refused; then the student joins through the proxy's tunnel.</summary>
+		[Fact]
+		public void S4_BehindAWindowsProxyTheStudentLogsInToItThenJoinsThroughIt()
+		{
+			using Proxy proxy = new Proxy();
+			File.WriteAllText(Path.Combine(Engine.DataFolder, "registry.reg"),
+				"[HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings]\n\"ProxyEnable\"=dword:00000001\n"
+				+ "\"ProxyServer\"=\"127.0.0.1:" + proxy.Port + "\"\n[HKEY_CURRENT_USER\\Volatile Environment]\n\"USERNAME\"=\"student\"\n");
+			Engine.LoadScene(StudentScenes.Login);
+			Play();
+			Assert.Equal("student", Engine.Screen.Single(i => i.Owner == "ProxyLogin").Text);
+			Enter("ProxyLogin", string.Empty);
+			Click("Connect");
+			Assert.True(Says("enter your login account windows") && Marked("ProxyLogin"));
+			Enter("ProxyLogin", "student");
+			Enter("ProxyPassword", "wrong");
+			Click("Connect");
+			Assert.True(Says("can not connect to the proxy server"));
+			Enter("ProxyPassword", "secret");
+			Click("Connect");
+			Assert.True(Stage.Until(() => !GameObject.Find("ProxyForm")));
+			Join();
+			Assert.Equal(new[] { "localhost:80" }, proxy.Tunnels);
 		}
 
 		[Fact]

@@ -26,7 +26,7 @@ namespace Player
 			Engine.RegisterScene(StudentRating, BuildStudentRating);
 		}
 
-		/// <summary>The student's first screen: the lesson key, the name and Login; help; the notice line.</summary>
+		/// <summary>The student's first screen: the lesson key, the name and Login; help; the proxy form; the notice line.</summary>
 		static void BuildLogin()
 		{
 			GameObject camera = Obj("Main Camera");
@@ -56,8 +56,17 @@ namespace Player
 			VersionController version = camera.AddComponent<VersionController>();
 			version.objVersion = Text("Version", canvas, string.Empty, 874, 730, 140, 30, 14);
 
+			// The proxy form, shown at the start when Windows has a proxy on (ProxyConnectController reads the registry).
+			ProxyConnectController proxy = camera.AddComponent<ProxyConnectController>();
+			proxy.objProxy = Obj("ProxyForm", canvas, false).At(212, 100, 600, 500);
+			proxy.objProxy.AddComponent<Image>();
+			Text("ProxyTitle", proxy.objProxy, "Log in to the proxy server", 262, 150, 500, 40, 26);
+			proxy.ifctrLogin = Controller(Input("ProxyLogin", proxy.objProxy, "Login", InputField.ContentType.Standard, 0, 362, 260, 300, 50));
+			proxy.ifctrPassword = Controller(Input("ProxyPassword", proxy.objProxy, "Password", InputField.ContentType.Password, 0, 362, 350, 300, 50));
+			Button("ProxyConnect", proxy.objProxy, "Connect", 412, 440, 200, 60, proxy.OnProxyLogin);
+
 			KeyboardController keyboard = Keyboard(canvas);
-			key.keyBoard = name.keyBoard = keyboard.gameObject;
+			key.keyBoard = name.keyBoard = proxy.ifctrLogin.keyBoard = proxy.ifctrPassword.keyBoard = keyboard.gameObject;
 
 			login.ifctrKey = key;
 			login.ifctrName = name;
@@ -65,6 +74,10 @@ namespace Player
 			login.objLoading = Loading();
 			login.keyboardController = keyboard;
 			login.ipController = ip;
+			login.proxyConnectController = proxy;
+			proxy.notify = login.notify;
+			proxy.objLoading = login.objLoading;
+			proxy.ipController = ip;
 		}
 
 		/// <summary>The student's lesson screen: the slide and the layers drawn over it (GUITextures in the order the

@@ -73,6 +73,7 @@ namespace AssemblyCSharp
         public EventHandler evOnMessageFeedbackActivate;
         public EventHandler evOnShowMessagesOnProjector;
         public EventHandler evOnShowOneMessageOnProjector;
+        public EventHandler evOnEnqueueMessageNumber;
         public EventHandler evOnMessagesScrolled;
 
         private const int UPDATE_INTERVAL = 5;
@@ -175,6 +176,7 @@ namespace AssemblyCSharp
             evOnStickerTestShowAnswers = null;
             evOnSendMessageToTeacher = null;
             evOnShowOneMessageOnProjector = null;
+            evOnEnqueueMessageNumber = null;
             evOnLectureIDReceived = null;
             evOnMessageFeedbackActivate = null;
             evOnShowMessagesOnProjector = null;
@@ -454,6 +456,7 @@ namespace AssemblyCSharp
             m_session.evOnMessageFeedbackActivate = OnMessageFeedbackActivate;
             m_session.evOnShowMessagesOnProjector = OnShowMessagesOnProjector;
             m_session.evOnShowOneMessageOnProjector = OnShowOneMessageOnProjector;
+            m_session.evOnEnqueueMessageNumber = OnEnqueueMessageNumber;
             m_session.evOnMessagesScrolled = OnMessagesScrolled;
 
             if (m_type == (int)GlobalVariables.APPTYPE_TYPE.APPTYPE_STUDENT) {
@@ -625,6 +628,12 @@ namespace AssemblyCSharp
         {
             if (evOnShowOneMessageOnProjector != null)
                 evOnShowOneMessageOnProjector(sender, e);
+        }
+
+        public void OnEnqueueMessageNumber(System.Object sender, EventArgs e)
+        {
+            if (evOnEnqueueMessageNumber != null)
+                evOnEnqueueMessageNumber(sender, e);
         }
 
         public void OnMessagesScrolled(System.Object sender, EventArgs e)

@@ -50,6 +50,7 @@ namespace AssemblyCSharp
         public EventHandler evOnMessageFeedbackActivate;
         public EventHandler evOnShowMessagesOnProjector;
         public EventHandler evOnShowOneMessageOnProjector;
+        public EventHandler evOnEnqueueMessageNumber;
 
         const int _OPERATION_CLEAR         = 0;
         const int _OPERATION_ADD           = 1;
@@ -199,6 +200,7 @@ namespace AssemblyCSharp
             aInMessageHandlers[IN_SHOW_MESSAGES_ON_PROJECTOR] = OnShowMessagesOnProjector;
             aInMessageHandlers[IN_SCROLLED_MESSAGES_VALUE] = OnMessagesScroll;
             aInMessageHandlers[IN_SHOW_ONE_MESSAGE_ON_PROJECTOR] = OnShowOneMessageOnProjector;
+            aInMessageHandlers[IN_ENQUEUE_MESSAGE_NUMBER] = OnEnqueueMessageNumber;
             SetInMessageHandlers(aInMessageHandlers, null);
             _loginErrorCode = LoginError.NO_ERROR;
             _name = "";
@@ -584,6 +586,17 @@ namespace AssemblyCSharp
             }
             if (evOnShowOneMessageOnProjector != null) evOnShowOneMessageOnProjector(pRec, null); 
 
+        }
+
+        protected void OnEnqueueMessageNumber(byte[] aData, int aDataOffset, int aDataSize)
+        {
+            MessageChangeIn pRec = new MessageChangeIn(aData, aDataOffset, aDataSize);
+            if (!pRec.Analyse())
+            {
+                Debug.Log("MessageChangeIn analyse false");
+                return;
+            }
+            if (evOnEnqueueMessageNumber != null) evOnEnqueueMessageNumber(pRec, null);
         }
 
 

@@ -101,6 +101,7 @@ namespace Assets.Proektor
             m_participator.evOnSendMessageToTeacher = messages.OnSendMessageToTeacher;
             m_participator.evOnShowMessagesOnProjector = OnShowMessages;
             m_participator.evOnShowOneMessageOnProjector = OnShowOneMessage;
+            m_participator.evOnEnqueueMessageNumber = OnEnqueueMessageNumber;
             m_participator.evOnMessagesScrolled = OnMessagesScrolled;
             m_questionStarted = OnQuestionStarted;
             m_questionEnded = OnQuestionEnded;
@@ -205,9 +206,25 @@ namespace Assets.Proektor
             presentation.state = presentation.PROJECTOR_SHOW_PRESENT_STATE;
             if (aUrl != null)
             {
+                ClearLayers(true);
                 presentation.SetSlideNumber(presentation.GetSlideNumberFromPath(aUrl));
                 m_slideLoader.LoadAndSetSlide(presentation.GetSlideNumber());
             }
+        }
+
+        /// <summary>
+        /// The students' answers and the teacher's zones go at a new question; the teacher's ink
+        /// too at a new slide.
+        /// </summary>
+        private void ClearLayers(bool aInk)
+        {
+            DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
+            {
+                GameObject.Find("RemoteStudentsDraw").GetComponent<ResultsDrawer>().ClearAll();
+                GameObject.Find("RemoteTeachDraw").GetComponent<TeachDrawer>().ClearAll();
+                if (aInk)
+                    GameObject.Find("RemoteDrawObject").GetComponent<ResultsDrawer>().ClearAll();
+            });
         }
 
         private void OnTeacherSelectZones(object sender, EventArgs e)
@@ -223,6 +240,9 @@ namespace Assets.Proektor
             {
                 presentation.state = isActivate ? presentation.PROJECTOR_SHOW_STICKERS_BOARD_STATE : presentation.PROJECTOR_SHOW_PRESENT_STATE;
                 stickersBoard.GetComponent<StickersManager>().canvas.SetActive(isActivate);
+                // The board going off ends a sticker test, as on the students' devices.
+                if (!isActivate)
+                    StickersManager.m_isStickerTest = false;
             });
         }
 
@@ -244,6 +264,17 @@ namespace Assets.Proektor
             });
         }
 
+        // IN 39: the message the teacher's ticker shows (the projector's ticker does not cycle itself).
+        private void OnEnqueueMessageNumber(object sender, EventArgs e)
+        {
+            int index = ((MessageChangeIn)sender).EnqueueMessageNumber();
+            DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
+            {
+                if (index < messages.GetStudentMessagesLength())
+                    messages.oneMessage.GetComponent<OneMessageController>().OnNewMessage(messages.GetStudentMessageByIndex(index));
+            });
+        }
+
         // IN 37: 0 is the top, as the teacher's scrollbar sends it.
         private void OnMessagesScrolled(object sender, EventArgs e)
         {
@@ -255,6 +286,7 @@ namespace Assets.Proektor
         {
             QuestionStartedIn packetIn = (QuestionStartedIn)sender;
             presentation.state = presentation.PROJECTOR_SHOW_PRESENT_STATE;
+            ClearLayers(false);
             if (packetIn.IsShowOnProjector())
             {
                 m_question = packetIn.GetQuestion();

@@ -92,13 +92,13 @@ namespace ServerStandIn
 			{ 10, To.Students | To.Projector }, { 13, To.Students | To.Projector }, { 17, To.Students | To.Projector },
 			{ 18, To.Students | To.Projector }, { 24, To.Students | To.Projector }, { 26, To.Students }, { 29, To.Students },
 			{ 30, To.Students | To.Projector }, { 33, To.Others }, { 34, To.Teacher | To.Projector }, { 35, To.Projector },
-			{ 36, To.Students | To.Projector }, { 37, To.Projector }, { 38, To.Projector }, { 41, To.Students | To.Projector },
+			{ 36, To.Students | To.Projector }, { 37, To.Projector }, { 38, To.Projector }, { 39, To.Projector }, { 41, To.Students | To.Projector },
 			{ 42, To.Students | To.Projector }
 		};
 		// Relayed packets whose last body a late joiner gets.
 		static readonly int[] s_kept = { 29, 30, 36, 10, 18, 24, 17 };
 		// Packets the server answers itself, in a lecture or not.
-		static readonly int[] s_own = { 2, 3, 7, 8, 14, 15, 23, 25, 27, 39, 40, 43 };
+		static readonly int[] s_own = { 2, 3, 7, 8, 14, 15, 23, 25, 27, 40, 43 };
 
 		readonly object m_lock = new object();
 		readonly Store m_store;

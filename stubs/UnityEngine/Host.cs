@@ -50,7 +50,8 @@
    Screen                   the last frame's screen list (ScreenItem: Kind, Text, Image, X, Y, W, H, Depth, Clickable,
                             On, Focused, Owner), back to front: legacy GUITexture/GUIText, uGUI, then OnGUI controls.
    Dump()                   one line per item, e.g. button "Login" [412,300 200x40] img=Teacher/img/b_join
-                            (img: the texture's asset path, or WxH for one made at run time; [-]: uGUI not laid out).
+                            (img: the texture's asset path, or WxH for one made at run time; [-]: uGUI not laid out;
+                            a GUITexture layer made at run time: its object and how many pixels are drawn).
    Find(text)               the first item whose text equals (else contains) text, or null.
    OpenedUrls               URLs given to Application.OpenURL.
    ShownPixels(texture)     the pixels of the texture's last Apply (what the screen would show).
@@ -106,6 +107,8 @@ namespace UnityEngine.Host
 		internal bool Modal;
 		internal (MonoBehaviour, int) Key;
 		internal Component Ui;
+		// A legacy layer's texture made at run time: the dump tells how many of its shown pixels are drawn.
+		internal Texture2D Layer;
 
 		public override string ToString()
 		{
@@ -120,6 +123,8 @@ namespace UnityEngine.Host
 				sb.Append(string.Format(CultureInfo.InvariantCulture, " [{0:0},{1:0} {2:0}x{3:0}]", X, Y, W, H));
 			if (Image != null)
 				sb.Append(" img=").Append(Image);
+			if (Layer != null)
+				sb.Append(" on ").Append(Owner).Append(", drawn ").Append(Layer.m_applied?.Count(p => p.a > 0) ?? 0).Append(" px");
 			if (Focused)
 				sb.Append(" focused");
 			if (Ui != null)
@@ -775,7 +780,10 @@ namespace UnityEngine.Host
 						case GUITexture gt when gt.texture:
 							Rect inset = gt.pixelInset;
 							var r = new Rect(pos.x * w + inset.x, h - (pos.y * h + inset.y) - inset.height, inset.width, inset.height);
-							legacy.Add((pos.z, new ScreenItem("guitexture", null, Gui.ImageName(gt.texture), r) { Owner = go.name }));
+							legacy.Add((pos.z, new ScreenItem("guitexture", null, Gui.ImageName(gt.texture), r)
+							{
+								Owner = go.name, Layer = gt.texture.name.Length == 0 ? gt.texture as Texture2D : null
+							}));
 							break;
 						case GUIText gx:
 							int size = gx.fontSize > 0 ? gx.fontSize : 13;

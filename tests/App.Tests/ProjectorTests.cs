@@ -130,8 +130,11 @@ namespace App.Tests
 			return new BinaryStateGenerator(stroke.GetFullState()).GetBuffer();
 		}
 
+		/// <summary>A layer comes to show nothing.</summary>
+		static bool Cleared(string layer) => Stage.Until(() => Pixels(layer).All(p => p.a == 0));
+
 		[Fact]
-		public void P5_P6_ShowsTheTeachersInkTheAnswersAndTheCorrectZonesUntilTheNextSlide()
+		public void P5_P6_ShowsTheTeachersInkTheAnswersAndTheCorrectZonesUntilTheNextQuestionOrSlide()
 		{
 			Open();
 			foreach (int receiver in new[] { TestsSession.RECEIVER_PROJECTOR, TestsSession.RECEIVER_PROJECTOR_AND_TEACHER })
@@ -149,8 +152,14 @@ namespace App.Tests
 			Stage.Relay(TestsSession.IN_SELECTED_TEACHER_ZONES, Body(b => b.AddLargeArray(zones, 0, (uint)zones.Length)));
 			Assert.True(Drawn("RemoteTeachDraw"));
 			Assert.True(Stage.Until(() => GameObject.Find("RemoteTeachDraw").GetComponent<GUITexture>().enabled));
+
+			// The next question: the answers and zones of the last one go, the teacher's ink stays.
+			StartQuestion(2, 0);
+			Assert.True(Cleared("RemoteStudentsDraw") && Cleared("RemoteTeachDraw"));
+			Assert.Contains(Pixels("RemoteDrawObject"), p => p.a > 0);
 			ShowSlide("pres\\x\\medium\\0_0002.jpg", "Lesson", 3);
 			Assert.True(Stage.Until(() => !GameObject.Find("RemoteTeachDraw").GetComponent<GUITexture>().enabled));
+			Assert.True(Cleared("RemoteDrawObject"));
 		}
 
 		[Fact]
@@ -174,7 +183,13 @@ namespace App.Tests
 		{
 			Open();
 			Stage.Relay(TestsSession.IN_SEND_MESSAGE_TO_TEACHER, Body(b => { b.AddUnicode("10:15"); b.AddUnicode("Anna"); b.AddUnicode("Slower, please"); }));
+			Stage.Relay(TestsSession.IN_SEND_MESSAGE_TO_TEACHER, Body(b => { b.AddUnicode("10:16"); b.AddUnicode("Boris"); b.AddUnicode("Louder"); }));
 			Stage.Relay(TestsSession.IN_SHOW_ONE_MESSAGE_ON_PROJECTOR, Body(b => b.Add(true)));
+			// The ticker shows the newest, then the one the teacher's ticker shows (IN 39); it does not cycle by itself.
+			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "OneMessageText" && i.Text == "Louder")));
+			Engine.RunFor(11);
+			Assert.Contains(Engine.Screen, i => i.Owner == "OneMessageText" && i.Text == "Louder");
+			Stage.Relay(TestsSession.IN_ENQUEUE_MESSAGE_NUMBER, Body(b => b.Add(0)));
 			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "OneMessageText" && i.Text == "Slower, please")));
 
 			Stage.Relay(TestsSession.IN_SHOW_MESSAGES_ON_PROJECTOR, Body(b => b.Add(true)));
@@ -184,7 +199,7 @@ namespace App.Tests
 
 			Stage.Relay(TestsSession.IN_SHOW_MESSAGES_ON_PROJECTOR, Body(b => b.Add(false)));
 			Stage.Relay(TestsSession.IN_SHOW_ONE_MESSAGE_ON_PROJECTOR, Body(b => b.Add(false)));
-			Assert.True(Gone("Slower, please"));
+			Assert.True(Gone("Slower, please") && Gone("Louder"));
 		}
 
 		[Fact]
@@ -198,8 +213,18 @@ namespace App.Tests
 			})));
 			Assert.True(Shows("Paris"));
 			Assert.Equal(presentation.PROJECTOR_SHOW_STICKERS_BOARD_STATE, presentation.state);
+
+			// A quiz on the slide has the slide behind it; it ends with the board, and the next sticker quiz has the board's own.
+			ShowSlide("demoPPT\\English\\medium\\0_0001.jpg", "Demo", 11);
+			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "SlideObject" && i.Image == "1024x768")));
+			Stage.Relay(TestsSession.IN_STICKERS_BOARD_STARTED, Body(b => b.Add(true)));
+			Stage.Relay(TestsSession.IN_STICKER_TEST_STARTED, Body(b => b.Add(2)));
+			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "StickerBackground" && i.Image == "1024x768")));
 			Stage.Relay(TestsSession.IN_STICKERS_BOARD_STARTED, Body(b => b.Add(false)));
 			Assert.True(Gone("Paris"));
+			Stage.Relay(TestsSession.IN_STICKERS_BOARD_STARTED, Body(b => b.Add(true)));
+			Stage.Relay(TestsSession.IN_STICKER_TEST_STARTED, Body(b => b.Add(1)));
+			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "StickerBackground" && i.Image == "common/img/stickers_background")));
 		}
 
 		static void StartQuestion(int id, int showOnProjector)

@@ -33,6 +33,7 @@ namespace App.Tests
 			// As in a new process: no earlier test's role, no work queued for the main thread.
 			ForgetRole();
 			GlobalManager.isProxyEnabled = false;
+			StickersManager.m_isStickerTest = false;
 			Assets.DoOnMainThread.ExecuteOnMainThread.Clear();
 			PlayerPrefs.SetString("serverHost", "localhost");
 			if (withServer)

@@ -61,7 +61,9 @@ namespace Player
 			GameObject canvas = Obj("MessagesCanvas");
 			Messages messages = Obj("Messages").AddComponent<Messages>();
 			GameObject one = Obj("OneMessage", canvas, false).At(60, 660, 904, 60);
+			// The ticker shows the message the teacher's ticker shows (IN 39): it is off in the scene, so it does not cycle.
 			OneMessageController oneMessage = one.AddComponent<OneMessageController>();
+			oneMessage.enabled = false;
 			Field(oneMessage, "_messages", messages);
 			Field(oneMessage, "_txtTime", Text("OneMessageTime", one, string.Empty, 60, 670, 80, 40));
 			Field(oneMessage, "_txtAuthor", Text("OneMessageAuthor", one, string.Empty, 150, 670, 150, 40));

@@ -171,14 +171,22 @@ namespace Assets.common
             m_rb2d.isKinematic = isOverlapping;
         }
 
-        /// <summary>
-        /// The panel offsets must be set before Initialize, because SetPosition clamps against
-        /// them.
-        /// </summary>
         private void Start()
         {
             //Getting static data
             m_participator = Participator.Instance;
+
+            Initialize(m_isStudent);
+        }
+
+        /// <summary>
+        /// Инициализирует свойства стикера, размеры, создателя, цвет, положение
+        /// </summary>
+        /// <param name="isStudent">true - если стикер создан учеником</param>
+        public void Initialize(bool isStudent = false)
+        {
+            // The panel offsets are set first, because SetPosition clamps against them; a new sticker
+            // is initialized and sent before its Start runs (StickersManager.CreateSticker).
             // Get offset's data (static) 
             m_heightTopPanelOffset = presentationTopPanel.GeTopPanelHeight();
             m_widthLeftPanelOffset = presentationLeftPanel.GeLeftPanelWidth();
@@ -192,16 +200,6 @@ namespace Assets.common
                 m_widthLeftPanelOffset = System.Convert.ToInt32(lineVertical.GetComponent<GUITexture>().pixelInset.x);
             }
 
-
-            Initialize(m_isStudent);
-        }
-
-        /// <summary>
-        /// Инициализирует свойства стикера, размеры, создателя, цвет, положение
-        /// </summary>
-        /// <param name="isStudent">true - если стикер создан учеником</param>
-        public void Initialize(bool isStudent = false)
-        {
             m_isStudent = isStudent;
             m_rt = gameObject.transform.GetComponent<RectTransform>();  //Получаем компонент RectTransform
             m_rb2d = gameObject.transform.GetComponent<Rigidbody2D>();  //Получаем компонент Rigidbody2D

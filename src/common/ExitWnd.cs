@@ -69,12 +69,15 @@ namespace Assets.common
 		/// <summary>
 		/// CLOSE_SESSION makes the key scene's GlobalManager.ResetAllManagersIfNeeded drop the
 		/// session's managers and the Participator, and shows no error there. The disconnect comes
-		/// first, so nothing reconnects before the scene changes.
+		/// first, so nothing reconnects before the scene changes; the teacher's exit ends the
+		/// lesson before it (OUT 16).
 		/// </summary>
 		private void Exit()
 		{
 			if (Login.participator != null)
 			{
+				if (presentation.IsTeacher())
+					Login.participator.GetTestsSession().SendLectionClosed();
 				Login.participator.Disconnect();
 			}
 			Login.bLoginError = LoginError.CLOSE_SESSION;

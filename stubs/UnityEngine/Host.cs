@@ -28,7 +28,8 @@
                             release. As in the engine, a GUI.Button/Toggle/SelectionGrid cell answers at the release over
                             the control pressed, a uGUI Button/Toggle/pointer-click handler at the release over the object
                             pressed; a text field or InputField takes the keyboard at the press. The topmost uGUI
-                            graphic under the point takes the press for the control at or above it, and blocks what lies behind.
+                            graphic under the point takes the press for the control at or above it, and blocks what lies behind
+                            (not under a CanvasGroup whose blocksRaycasts is off).
    ClickText(text)          the first clickable item of the current screen list, in click order, whose text (or uGUI
                             object name) equals text, else contains it, else whose image name contains it: a uGUI Button
                             is pressed, then released (onClick), else it is clicked at its centre. False if none.
@@ -624,7 +625,7 @@ namespace UnityEngine.Host
 		{
 			GameObject hit = null;
 			foreach (GameObject go in Hierarchy())
-				if (go.activeInHierarchy && go.transform is RectTransform rt && rt.m_size.x > 0 && rt.ScreenRect.Contains(p))
+				if (go.activeInHierarchy && go.transform is RectTransform rt && rt.m_size.x > 0 && rt.ScreenRect.Contains(p) && Raycast(go))
 					hit = go;
 			for (Transform t = hit?.transform; t != null; t = t.m_parent)
 				if (t.gameObject.m_components.Any(wanted))
@@ -707,7 +708,7 @@ namespace UnityEngine.Host
 		static ScreenItem HitAt(Vector2 p, List<ScreenItem> layout)
 		{
 			List<ScreenItem> ui = UiItems().ToList();
-			ScreenItem hit = Gui.ByPriority(ui.Concat(layout)).FirstOrDefault(i => (i.Clickable || i.Ui != null) && i.Visible.Contains(p));
+			ScreenItem hit = Gui.ByPriority(ui.Concat(layout)).FirstOrDefault(i => (i.Clickable || i.Ui != null && Raycast(i.Ui.gameObject)) && i.Visible.Contains(p));
 			if (hit?.Ui == null || hit.Clickable)
 				return hit;
 			for (Transform t = hit.Ui.transform; t != null; t = t.m_parent)
@@ -769,7 +770,7 @@ namespace UnityEngine.Host
 					continue;
 				Vector3 pos = go.transform.position;
 				Rect rect = go.transform is RectTransform rt && rt.m_size.x > 0 ? rt.ScreenRect : default;
-				bool selectable = go.GetComponent<Selectable>() != null;
+				bool selectable = go.GetComponent<Selectable>() != null, raycast = Raycast(go);
 				foreach (Component c in go.m_components)
 				{
 					if (c is Behaviour b && !b.enabled)
@@ -791,13 +792,13 @@ namespace UnityEngine.Host
 							legacy.Add((pos.z, new ScreenItem("guitext", gx.text, null, tr) { Owner = go.name }));
 							break;
 						case Button btn:
-							item = new ScreenItem("ui-button", go.GetComponentInChildren<Text>()?.text ?? go.name, Gui.ImageName(btn.image?.sprite?.texture), rect) { Clickable = btn.CanInteract() };
+							item = new ScreenItem("ui-button", go.GetComponentInChildren<Text>()?.text ?? go.name, Gui.ImageName(btn.image?.sprite?.texture), rect) { Clickable = btn.CanInteract() && raycast };
 							break;
 						case Toggle tg:
-							item = new ScreenItem("ui-toggle", go.GetComponentInChildren<Text>()?.text ?? go.name, null, rect) { Clickable = tg.CanInteract(), On = tg.isOn };
+							item = new ScreenItem("ui-toggle", go.GetComponentInChildren<Text>()?.text ?? go.name, null, rect) { Clickable = tg.CanInteract() && raycast, On = tg.isOn };
 							break;
 						case InputField field:
-							item = new ScreenItem("ui-input", field.text, null, rect) { Clickable = field.CanInteract(), Focused = field == s_uiFocus };
+							item = new ScreenItem("ui-input", field.text, null, rect) { Clickable = field.CanInteract() && raycast, Focused = field == s_uiFocus };
 							break;
 						case Scrollbar bar:
 							item = new ScreenItem("ui-scrollbar", bar.value.ToString("0.##", CultureInfo.InvariantCulture), null, rect);
@@ -818,6 +819,18 @@ namespace UnityEngine.Host
 				}
 			}
 			return legacy.OrderBy(l => l.Item1).Select(l => l.Item2).Concat(ui);
+		}
+
+		/// <summary>False under a CanvasGroup that lets raycasts through: the object takes no press.</summary>
+		static bool Raycast(GameObject go)
+		{
+			for (Transform t = go.transform; t != null; t = t.m_parent)
+			{
+				CanvasGroup g = t.gameObject.GetComponent<CanvasGroup>();
+				if (g != null && g.enabled && !g.blocksRaycasts)
+					return false;
+			}
+			return true;
 		}
 
 		static bool Hidden(GameObject go)

@@ -34,6 +34,8 @@ namespace App.Tests
 			ForgetRole();
 			GlobalManager.isProxyEnabled = false;
 			StickersManager.m_isStickerTest = false;
+			foreach (string offset in new[] { "m_heightTopPanelOffset", "m_widthLeftPanelOffset" })
+				typeof(BaseSticker).GetField(offset, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 			Assets.DoOnMainThread.ExecuteOnMainThread.Clear();
 			PlayerPrefs.SetString("serverHost", "localhost");
 			if (withServer)

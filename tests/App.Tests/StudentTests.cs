@@ -288,6 +288,8 @@ namespace App.Tests
 			Engine.RunFor(0.2f);
 			Assert.Equal("Anna", Engine.Screen.First(i => i.Owner == "NameField").Text);
 			Assert.Null(Login.participator);
+			// Only the teacher's exit ends the lesson.
+			Assert.False(Stage.Until(() => m_lesson.Got(16).Count > 0, 1));
 		}
 
 		[Fact]
@@ -432,7 +434,7 @@ namespace App.Tests
 			Enter("StickerText", "Rome");
 			Click("StickerSave");
 			Assert.True(Stage.Until(() => m_lesson.Got(31).Count == 2) && Shows("Rome"));
-			Assert.Equal((posted.stickerId, "Rome"), (Sticker(m_lesson.Got(31)[1]).stickerId, Sticker(m_lesson.Got(31)[1]).text));
+			Assert.Equal((posted.stickerId, "Rome", posted.pos), (Sticker(m_lesson.Got(31)[1]).stickerId, Sticker(m_lesson.Got(31)[1]).text, Sticker(m_lesson.Got(31)[1]).pos));
 
 			// After an edit, New sticker makes a new one.
 			Click("New sticker");

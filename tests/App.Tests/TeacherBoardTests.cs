@@ -64,7 +64,8 @@ namespace App.Tests
 			TeacherTests.Click("Paris");
 			Sent(TestsSession.OUT_STICKER_EDIT, 1);
 			Write("Rome");
-			Assert.Equal((paris.stickerId, "Rome"), (Sticker(Sent(31, 2)[1]).stickerId, Sticker(Sent(31, 2)[1]).text));
+			// The first sticker of the run went out where it is.
+			Assert.Equal((paris.stickerId, "Rome", paris.pos), (Sticker(Sent(31, 2)[1]).stickerId, Sticker(Sent(31, 2)[1]).text, Sticker(Sent(31, 2)[1]).pos));
 			ScreenItem rome = Engine.Find("Rome");
 			Engine.Drag(rome.X + 5, rome.Y + 5, rome.X - 195, rome.Y + 105);
 			Engine.RunFor(0.3f);
@@ -186,10 +187,10 @@ namespace App.Tests
 			Assert.True(presentation.bTrialOver && Engine.Find("Tariff expired") != null && Engine.Find("Choose a tariff") != null);
 		}
 
-		/// <summary>The clock in the lecture; the top bar's exit asks first, then leaves for the key screen (with the version
-		/// label). Leaving does not close the lecture (no OUT 16): the key screen offers its key to come back to it.</summary>
+		/// <summary>The clock in the lecture; the top bar's exit asks first, then ends the lesson (OUT 16) and leaves for the
+		/// key screen (with the version label), which offers the lesson's key.</summary>
 		[Fact]
-		public void J19_J22_TheClockThenExitToTheKeyScreenLeavingTheLectureOpen()
+		public void J19_J22_TheClockThenExitEndsTheLessonForTheKeyScreen()
 		{
 			m_teacher.InLecture();
 			string[] now = { DateTime.Now.AddSeconds(-5).ToString("HH:mm"), DateTime.Now.ToString("HH:mm") };
@@ -198,12 +199,13 @@ namespace App.Tests
 			TeacherTests.Click("b_exit");
 			TeacherTests.Click("Cancel");
 			Assert.Null(Engine.Find("Do you want to leave the lesson?"));
+			Assert.Empty(Sent(TestsSession.OUT_LECTION_CLOSED));
 			TeacherTests.Click("b_exit");
 			Assert.NotNull(Engine.Find("Do you want to leave the lesson?"));
 			TeacherTests.Click("OK");
 			Assert.True(Stage.Until(() => Application.loadedLevelName == Player.TeacherScenes.TeacherKey));
 			Assert.Null(Login.participator);
-			Assert.Empty(Sent(TestsSession.OUT_LECTION_CLOSED));
+			Sent(TestsSession.OUT_LECTION_CLOSED, 1);
 			Assert.Equal("4321", GameObject.Find("KeyField").GetComponent<UnityEngine.UI.InputField>().text);
 			Assert.Equal(Application.version, Engine.Screen.Single(i => i.Owner == "Version").Text);
 		}

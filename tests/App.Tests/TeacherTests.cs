@@ -493,6 +493,10 @@ namespace App.Tests
 			Assert.Null(Engine.Find("Enter pin from projector"));
 			Assert.Single(Engine.Screen, i => i.Kind == "label" && i.Text == "4321");
 			Assert.NotNull(Engine.Find("KeyDesc1"));
+			// A tap inside the window does not reach the Login button beneath it.
+			Engine.Click(512, 330);
+			Assert.False(Stage.Until(() => m_peer.Sent(TestsSession.OUT_HANDSHAKE).Count > 0, 2));
+			Assert.NotNull(Engine.Find("KeyDesc1"));
 			Engine.Click(100, 700);
 			Engine.RunFor(0.2f);
 			Assert.Null(Engine.Find("KeyDesc1"));

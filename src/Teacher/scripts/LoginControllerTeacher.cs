@@ -35,6 +35,8 @@ namespace Assets.Teacher.scripts
         // the first, joins its lecture; its other button shows this teacher's own PIN (the last key).
         private PopupPinWnd m_pinWnd;
         private PopupMyPinWnd m_myPinWnd;
+        // The screen beneath them: an IMGUI window does not keep a tap from its uGUI controls.
+        private CanvasGroup m_screenGroup;
 
         // Use this for initialization
         void Awake()
@@ -72,6 +74,7 @@ namespace Assets.Teacher.scripts
             m_pinWnd.SetMyKey(savedPresentationKey);
             m_myPinWnd = new PopupMyPinWnd();
             m_myPinWnd.SetParams(ScaleCoordinates2.Instance, 540, 360, string.Empty, string.Empty, 0, 0, null);
+            m_screenGroup = ifctrKey.transform.parent.gameObject.AddComponent<CanvasGroup>();
 
             FileManager.GetInstance(1);
 			presentation.showPropButton = false;
@@ -88,6 +91,8 @@ namespace Assets.Teacher.scripts
 
 		void Update()
 		{
+			// While a pairing window shows, the screen beneath it takes no tap.
+			m_screenGroup.blocksRaycasts = !m_pinWnd.IsShow() && !m_myPinWnd.IsShow();
 			// Network polling runs only while a participator exists. Until then BinaryStateManager
 			// is not updated either.
 			if (Student.Login.participator != null)

@@ -218,13 +218,7 @@ namespace Assets.Proektor
         /// </summary>
         private void ClearLayers(bool aInk)
         {
-            DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
-            {
-                GameObject.Find("RemoteStudentsDraw").GetComponent<ResultsDrawer>().ClearAll();
-                GameObject.Find("RemoteTeachDraw").GetComponent<TeachDrawer>().ClearAll();
-                if (aInk)
-                    GameObject.Find("RemoteDrawObject").GetComponent<ResultsDrawer>().ClearAll();
-            });
+            DoOnMainThread.ExecuteOnMainThread.Enqueue(() => m_remoteDraw.Clear(aInk));
         }
 
         private void OnTeacherSelectZones(object sender, EventArgs e)

@@ -83,6 +83,18 @@ namespace Assets.Proektor
             }
         }
 
+        /// <summary>
+        /// On the main thread: the students' answers and the teacher's zones, and the teacher's ink
+        /// too when asked, are cleared.
+        /// </summary>
+        public void Clear(bool aInk)
+        {
+            m_resultsDrawer.ClearAll();
+            m_teacherZonesDrawer.ClearAll();
+            if (aInk)
+                m_teacherDrawer.ClearAll();
+        }
+
         public void OnBinaryStateChanged(object sender, EventArgs e)
         {
             BinaryStateChangedIn packetIn = (BinaryStateChangedIn)sender;

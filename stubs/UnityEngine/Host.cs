@@ -822,23 +822,17 @@ namespace UnityEngine.Host
 		}
 
 		/// <summary>False under a CanvasGroup that lets raycasts through: the object takes no press.</summary>
-		static bool Raycast(GameObject go)
-		{
-			for (Transform t = go.transform; t != null; t = t.m_parent)
-			{
-				CanvasGroup g = t.gameObject.GetComponent<CanvasGroup>();
-				if (g != null && g.enabled && !g.blocksRaycasts)
-					return false;
-			}
-			return true;
-		}
+		static bool Raycast(GameObject go) => !UnderGroup(go, g => !g.blocksRaycasts);
 
-		static bool Hidden(GameObject go)
+		static bool Hidden(GameObject go) => UnderGroup(go, g => g.alpha <= 0);
+
+		/// <summary>An enabled CanvasGroup on the object or above it meets the test.</summary>
+		static bool UnderGroup(GameObject go, Func<CanvasGroup, bool> test)
 		{
 			for (Transform t = go.transform; t != null; t = t.m_parent)
 			{
 				CanvasGroup g = t.gameObject.GetComponent<CanvasGroup>();
-				if (g != null && g.enabled && g.alpha <= 0)
+				if (g != null && g.enabled && test(g))
 					return true;
 			}
 			return false;

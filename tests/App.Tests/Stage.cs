@@ -3,7 +3,9 @@ extern alias ServerStandIn;
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
 using AssemblyCSharp;
 using Assets.common;
 using Assets.Server;
@@ -93,6 +95,24 @@ namespace App.Tests
 			body.Add(1);
 			body.AddLargeArray(rating, 0, (uint)rating.Length);
 			Relay(TestsSession.IN_SHOW_RATING, body);
+		}
+
+		/// <summary>Starts the listener and serves each connection it takes on a thread of its own, until it stops.</summary>
+		public static void Accept(TcpListener listener, Action<TcpClient> serve)
+		{
+			listener.Start();
+			new Thread(() =>
+			{
+				try
+				{
+					while (true)
+					{
+						TcpClient client = listener.AcceptTcpClient();
+						new Thread(() => serve(client)) { IsBackground = true }.Start();
+					}
+				}
+				catch (SocketException) { }
+			}) { IsBackground = true }.Start();
 		}
 
 		/// <summary>The server goes away and its connections close: a lost connection.</summary>

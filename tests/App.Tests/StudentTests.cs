@@ -103,19 +103,7 @@ namespace App.Tests
 
 			public Proxy()
 			{
-				m_listener.Start();
-				new Thread(() =>
-				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = m_listener.AcceptTcpClient();
-							new Thread(() => Serve(client)) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-				}) { IsBackground = true }.Start();
+				Stage.Accept(m_listener, Serve);
 			}
 
 			void Serve(TcpClient client)

@@ -38,21 +38,12 @@ namespace App.Tests
 
 			public Peer()
 			{
-				m_listener.Start();
-				new Thread(() =>
+				Stage.Accept(m_listener, client =>
 				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = m_listener.AcceptTcpClient();
-							lock (m_clients)
-								m_clients.Add(client);
-							new Thread(() => Read(client.GetStream())) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-				}) { IsBackground = true }.Start();
+					lock (m_clients)
+						m_clients.Add(client);
+					Read(client.GetStream());
+				});
 			}
 
 			void Read(NetworkStream stream)

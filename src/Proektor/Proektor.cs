@@ -103,6 +103,7 @@ namespace Assets.Proektor
             m_participator.evOnShowOneMessageOnProjector = OnShowOneMessage;
             m_participator.evOnEnqueueMessageNumber = OnEnqueueMessageNumber;
             m_participator.evOnMessagesScrolled = OnMessagesScrolled;
+            m_participator.evOnQuestionStarted += OnNewQuestion;
             m_questionStarted = OnQuestionStarted;
             m_questionEnded = OnQuestionEnded;
             QuestionStateHandler.Instance.Subscribe(m_questionStarted, m_questionEnded);
@@ -124,6 +125,7 @@ namespace Assets.Proektor
         void OnDestroy()
         {
             QuestionStateHandler.Instance.Unsubscribe(m_questionStarted, m_questionEnded);
+            m_participator.evOnQuestionStarted -= OnNewQuestion;
             CWindowManager.GetInstance().RemoveWnd(m_pinWnd);
         }
 
@@ -194,10 +196,13 @@ namespace Assets.Proektor
 
         /// <summary>
         /// IN 9, on the network thread: the slide the teacher shows (null: the same slide again,
-        /// which ends the rating, zones or messages).
+        /// which ends the rating, zones or messages). A new slide clears the answers, the zones and
+        /// the ink that came before it.
         /// </summary>
         private void OnShowSlide(object sender, EventArgs e)
         {
+            if (sender != null)
+                m_remoteDraw.Clear(true);
             LoadSlide(sender == null ? null : ((ShowSlideIn)sender).GetFileName());
         }
 
@@ -206,19 +211,9 @@ namespace Assets.Proektor
             presentation.state = presentation.PROJECTOR_SHOW_PRESENT_STATE;
             if (aUrl != null)
             {
-                ClearLayers(true);
                 presentation.SetSlideNumber(presentation.GetSlideNumberFromPath(aUrl));
                 m_slideLoader.LoadAndSetSlide(presentation.GetSlideNumber());
             }
-        }
-
-        /// <summary>
-        /// The students' answers and the teacher's zones go at a new question; the teacher's ink
-        /// too at a new slide.
-        /// </summary>
-        private void ClearLayers(bool aInk)
-        {
-            DoOnMainThread.ExecuteOnMainThread.Enqueue(() => m_remoteDraw.Clear(aInk));
         }
 
         private void OnTeacherSelectZones(object sender, EventArgs e)
@@ -276,11 +271,19 @@ namespace Assets.Proektor
             DoOnMainThread.ExecuteOnMainThread.Enqueue(() => messagesScrollBar.value = 1f - value);
         }
 
+        /// <summary>
+        /// IN 5, on the network thread, in its place among the draws: the students' answers and
+        /// the teacher's zones go, the teacher's ink stays.
+        /// </summary>
+        private void OnNewQuestion(object sender, EventArgs e)
+        {
+            m_remoteDraw.Clear(false);
+        }
+
         private void OnQuestionStarted(object sender, EventArgs e)
         {
             QuestionStartedIn packetIn = (QuestionStartedIn)sender;
             presentation.state = presentation.PROJECTOR_SHOW_PRESENT_STATE;
-            ClearLayers(false);
             if (packetIn.IsShowOnProjector())
             {
                 m_question = packetIn.GetQuestion();

@@ -22,6 +22,10 @@ namespace Assets.Proektor
         private List<DrawHandler> m_drawTeacherHandlers = new List<DrawHandler>();
         private List<DrawHandler> m_drawStudentsHandlers = new List<DrawHandler>();
         private System.Object m_selectZonesLock = new System.Object();    
+        // Clears asked on the network thread, applied in Update before the draws that came after them.
+        private bool m_clearTeacher;
+        private bool m_clearStudents;
+        private bool m_clearZones;
 
         void Start()
         {
@@ -40,11 +44,14 @@ namespace Assets.Proektor
         /// Copying and clearing under one lock hands each handler out exactly once, and drawing
         /// then happens outside the lock.
         /// </summary>
-        private List<DrawHandler> GetCopyAndClearOfHandlers(List<DrawHandler> aList)
+        private List<DrawHandler> GetCopyAndClearOfHandlers(List<DrawHandler> aList, ref bool aClear, ResultsDrawer aDrawer)
         {
             List<DrawHandler> rList = new List<DrawHandler>();
             lock (aList)
             {
+                if (aClear)
+                    aDrawer.ClearAll();
+                aClear = false;
                 for (int i = 0; i < aList.Count; i++)
                 {
                     rList.Add(aList[i]);
@@ -57,14 +64,14 @@ namespace Assets.Proektor
         void Update()
         {
             {
-                List<DrawHandler> teacherHandlers = GetCopyAndClearOfHandlers(m_drawTeacherHandlers);
+                List<DrawHandler> teacherHandlers = GetCopyAndClearOfHandlers(m_drawTeacherHandlers, ref m_clearTeacher, m_teacherDrawer);
                 for (int i = 0; i < teacherHandlers.Count; i++)
                 {
                     m_teacherDrawer.DrawAnswer(teacherHandlers[i]);
                 }
             }
             {
-                List<DrawHandler> studentHandlers = GetCopyAndClearOfHandlers(m_drawStudentsHandlers);
+                List<DrawHandler> studentHandlers = GetCopyAndClearOfHandlers(m_drawStudentsHandlers, ref m_clearStudents, m_resultsDrawer);
                 for (int i = 0; i < studentHandlers.Count; i++)
                 {
                     m_resultsDrawer.DrawAnswer(studentHandlers[i]);
@@ -74,6 +81,9 @@ namespace Assets.Proektor
                 // Only the latest zone selection is kept; earlier ones not yet drawn are replaced.
                 lock(m_selectZonesLock)
                 {
+                    if (m_clearZones)
+                        m_teacherZonesDrawer.ClearAll();
+                    m_clearZones = false;
                     if (m_drawSelectZonesHandlers != null)
                     {
                         m_teacherZonesDrawer.DrawAnswer(m_drawSelectZonesHandlers);
@@ -84,15 +94,27 @@ namespace Assets.Proektor
         }
 
         /// <summary>
-        /// On the main thread: the students' answers and the teacher's zones, and the teacher's ink
-        /// too when asked, are cleared.
+        /// On the network thread: the students' answers and the teacher's zones, and the teacher's
+        /// ink too when asked, that came before are dropped, and cleared in the next Update.
         /// </summary>
         public void Clear(bool aInk)
         {
-            m_resultsDrawer.ClearAll();
-            m_teacherZonesDrawer.ClearAll();
+            lock (m_drawStudentsHandlers)
+            {
+                m_drawStudentsHandlers.Clear();
+                m_clearStudents = true;
+            }
+            lock (m_selectZonesLock)
+            {
+                m_drawSelectZonesHandlers = null;
+                m_clearZones = true;
+            }
             if (aInk)
-                m_teacherDrawer.ClearAll();
+                lock (m_drawTeacherHandlers)
+                {
+                    m_drawTeacherHandlers.Clear();
+                    m_clearTeacher = true;
+                }
         }
 
         public void OnBinaryStateChanged(object sender, EventArgs e)

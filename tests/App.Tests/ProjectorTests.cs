@@ -67,8 +67,13 @@ namespace App.Tests
 			Open();
 			string key = presentation.key;
 			Assert.True(Shows("Pin: <b>" + key + "</b>"));
+			Rejoin(key);
+			Assert.True(Shows("Pin: <b>" + key + "</b>"));
+		}
 
-			// Out through the top panel's exit, and back in by the key.
+		/// <summary>Out through the top panel's exit, and back in by the key.</summary>
+		static void Rejoin(string key)
+		{
 			Click("Teacher/img/login/b_exit");
 			Click("OK");
 			Assert.True(Stage.Until(() => Application.loadedLevelName == ProjectorScenes.ProectorKey));
@@ -76,8 +81,8 @@ namespace App.Tests
 			Engine.Click(512, 377);
 			Engine.Type(key);
 			Click("Join");
-			Assert.True(Shows("Pin: <b>" + key + "</b>"));
-			Assert.Equal(ProjectorScenes.ProectorScene, Application.loadedLevelName);
+			Assert.True(Stage.Until(() => Application.loadedLevelName == ProjectorScenes.ProectorScene));
+			Engine.RunFor(0.2f);
 		}
 
 		[Fact]
@@ -130,6 +135,16 @@ namespace App.Tests
 			return new BinaryStateGenerator(stroke.GetFullState()).GetBuffer();
 		}
 
+		/// <summary>Anna's stroke as the server relays it (IN 4) for a receiver.</summary>
+		static DataBuffer Drawing(int receiver)
+		{
+			byte[] states = Stroke();
+			return Body(b =>
+			{
+				b.AddUnicode("Anna"); b.AddUnicode("test_1_answer_1"); b.Add(receiver); b.Add(1); b.AddLargeArray(states, 0, (uint)states.Length);
+			});
+		}
+
 		/// <summary>A layer comes to show nothing.</summary>
 		static bool Cleared(string layer) => Stage.Until(() => Pixels(layer).All(p => p.a == 0));
 
@@ -138,13 +153,7 @@ namespace App.Tests
 		{
 			Open();
 			foreach (int receiver in new[] { TestsSession.RECEIVER_PROJECTOR, TestsSession.RECEIVER_PROJECTOR_AND_TEACHER })
-			{
-				byte[] states = Stroke();
-				Stage.Relay(TestsSession.IN_BINARY_STATE_CHANGED, Body(b =>
-				{
-					b.AddUnicode("Anna"); b.AddUnicode("test_1_answer_1"); b.Add(receiver); b.Add(1); b.AddLargeArray(states, 0, (uint)states.Length);
-				}));
-			}
+				Stage.Relay(TestsSession.IN_BINARY_STATE_CHANGED, Drawing(receiver));
 			Assert.True(Drawn("RemoteDrawObject"));
 			Assert.True(Drawn("RemoteStudentsDraw"));
 
@@ -160,6 +169,26 @@ namespace App.Tests
 			ShowSlide("pres\\x\\medium\\0_0002.jpg", "Lesson", 3);
 			Assert.True(Stage.Until(() => !GameObject.Find("RemoteTeachDraw").GetComponent<GUITexture>().enabled));
 			Assert.True(Cleared("RemoteDrawObject"));
+
+			// A question with an answer right behind it, in one write: the answer stays.
+			byte[] write = Frame(TestsSession.IN_QUESTION_STARTED, Question(3, 0).GetBuffer())
+				.Concat(Frame(TestsSession.IN_BINARY_STATE_CHANGED, Drawing(TestsSession.RECEIVER_PROJECTOR_AND_TEACHER).GetBuffer())).ToArray();
+			Login.participator.GetTestsSession().ReceiveData(write, write.Length);
+			Assert.True(Drawn("RemoteStudentsDraw"));
+			Engine.RunFor(1);
+			Assert.Contains(Pixels("RemoteStudentsDraw"), p => p.a > 0);
+
+			// A projector that joins the running question by its key: the answer the server hands it stays.
+			TestsSession session = Login.participator.GetTestsSession();
+			byte[] answer = Stroke();
+			session.SendShowSlide("demoPPT\\English\\", "demoPPT\\English\\medium\\0_0001.jpg", true, "en");
+			session.SendBinaryStateOperation(answer, (uint)answer.Length, false, "test_4_answer_1", TestsSession.RECEIVER_PROJECTOR_AND_TEACHER);
+			session.SendStartQuestion(presentation.currentSlidePath, "Where is Paris?", 4, 90, true);
+			Assert.True(Shows("Where is Paris?"));
+			Rejoin(presentation.key);
+			Assert.True(Drawn("RemoteStudentsDraw"));
+			Engine.RunFor(1);
+			Assert.Contains(Pixels("RemoteStudentsDraw"), p => p.a > 0);
 		}
 
 		[Fact]
@@ -227,13 +256,12 @@ namespace App.Tests
 			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Owner == "StickerBackground" && i.Image == "common/img/stickers_background")));
 		}
 
-		static void StartQuestion(int id, int showOnProjector)
+		static DataBuffer Question(int id, int showOnProjector) => Body(b =>
 		{
-			Stage.Relay(TestsSession.IN_QUESTION_STARTED, Body(b =>
-			{
-				b.AddUnicode(presentation.currentSlidePath); b.AddUnicode("Where is Paris?"); b.Add(id); b.Add(90); b.Add(showOnProjector); b.Add(1); b.Add(0);
-			}));
-		}
+			b.AddUnicode(presentation.currentSlidePath); b.AddUnicode("Where is Paris?"); b.Add(id); b.Add(90); b.Add(showOnProjector); b.Add(1); b.Add(0);
+		});
+
+		static void StartQuestion(int id, int showOnProjector) => Stage.Relay(TestsSession.IN_QUESTION_STARTED, Question(id, showOnProjector));
 
 		[Fact]
 		public void P10_ShowsTheQuestionAndItsTimerOnlyWhenMeantForTheProjector()

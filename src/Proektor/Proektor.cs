@@ -125,7 +125,9 @@ namespace Assets.Proektor
         void OnDestroy()
         {
             QuestionStateHandler.Instance.Unsubscribe(m_questionStarted, m_questionEnded);
-            m_participator.evOnQuestionStarted -= OnNewQuestion;
+            // The key screen has no participator.
+            if (m_participator != null)
+                m_participator.evOnQuestionStarted -= OnNewQuestion;
             CWindowManager.GetInstance().RemoveWnd(m_pinWnd);
         }
 

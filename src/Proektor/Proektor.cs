@@ -259,11 +259,7 @@ namespace Assets.Proektor
         private void OnEnqueueMessageNumber(object sender, EventArgs e)
         {
             int index = ((MessageChangeIn)sender).EnqueueMessageNumber();
-            DoOnMainThread.ExecuteOnMainThread.Enqueue(() =>
-            {
-                if (index < messages.GetStudentMessagesLength())
-                    messages.oneMessage.GetComponent<OneMessageController>().OnNewMessage(messages.GetStudentMessageByIndex(index));
-            });
+            DoOnMainThread.ExecuteOnMainThread.Enqueue(() => messages.oneMessage.GetComponent<OneMessageController>().OnNewMessage(messages.GetStudentMessageByIndex(index)));
         }
 
         // IN 37: 0 is the top, as the teacher's scrollbar sends it.

@@ -1,7 +1,8 @@
 // Stand-in for the web service that tells the app the session server's address (IpController._URL): it answers
 // every HTTP request with the host it is given, the one setting that points the app at this machine. Its domain does
 // not resolve here, so the proxy sends it on as to an upstream proxy (stubs/Proxy/tinyproxy.conf: Upstream).
-// dotnet run --project stubs/AddressService [-- --port 8081 --answer localhost]
+// It listens on 127.0.0.1:8081, where tinyproxy.conf's Upstream line sends the domain.
+// dotnet run --project stubs/AddressService [-- --answer localhost]
 using System;
 using System.IO;
 using System.Net;
@@ -14,23 +15,20 @@ namespace AddressService
 	{
 		public static int Main(string[] args)
 		{
-			int port = 8081;
 			string answer = "localhost";
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
-				if (args[i] == "--port")
-					port = int.Parse(args[i + 1]);
-				else if (args[i] == "--answer")
+				if (args[i] == "--answer")
 					answer = args[i + 1];
 				else
 				{
-					Console.Error.WriteLine("usage: AddressService [--port 8081] [--answer HOST]");
+					Console.Error.WriteLine("usage: AddressService [--answer HOST]");
 					return 2;
 				}
 			}
-			TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 8081);
 			listener.Start();
-			Console.WriteLine("address service on 127.0.0.1:" + port + ", answering " + answer);
+			Console.WriteLine("address service on 127.0.0.1:8081, answering " + answer);
 			while (true)
 			{
 				using (TcpClient client = listener.AcceptTcpClient())

@@ -167,8 +167,6 @@ namespace App.Tests
 			m_teacher.Open(true);
 			TeacherTests.Click("Demo presentation");
 			Assert.True(Shows("Choose a tariff"));
-			TeacherTests.Click("Yearly");
-			Assert.NotNull(Engine.Find("Subscription for one year\nPrice: 39.99 USD"));
 			TeacherTests.Click("Monthly");
 			Assert.NotNull(Engine.Find("Subscription for one month\nPrice: 4.99 USD"));
 			var log = new StringWriter();

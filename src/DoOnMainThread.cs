@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -11,15 +12,16 @@ namespace Assets
     public class DoOnMainThread : MonoBehaviour
     {
         /// <summary>
-        /// Queue is not thread-safe, and both producers and this consumer use it without a lock.
+        /// Worker threads enqueue while this consumer drains, so the queue is a concurrent one.
         /// </summary>
-        public static readonly Queue<Action> ExecuteOnMainThread = new Queue<Action>();
+        public static readonly ConcurrentQueue<Action> ExecuteOnMainThread = new ConcurrentQueue<Action>();
 
         void Update()
         {
-            while (ExecuteOnMainThread.Count > 0)
+            Action action;
+            while (ExecuteOnMainThread.TryDequeue(out action))
             {
-                ExecuteOnMainThread.Dequeue().Invoke();
+                action.Invoke();
             }
         }
     }

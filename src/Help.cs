@@ -437,7 +437,8 @@ namespace Assets
         /// </summary>
         private void Init() {
             // Everything from here is rebuilt on every show, so a reopened help starts again with
-            // fresh rects and no running tweens.
+            // fresh rects, no running tweens and no waits of the last show.
+            StopAllCoroutines();
             _slcr = ScaleCoordinates2.Instance;
 
             _tweenUpdater = new CTweenUpdater();

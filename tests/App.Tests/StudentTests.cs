@@ -238,6 +238,9 @@ namespace App.Tests
 		public void S1_S2_S16_LoginRefusesBadInputAndUnknownKeysThenJoinsRemembersTheNameAndLeaves()
 		{
 			m_lesson = new Lesson();
+			// The notice line's object starting inactive, as it is when idle: its first notice shows all the same.
+			Engine.LoadScene(StudentScenes.Login);
+			GameObject.Find("Notify").SetActive(false);
 			Click("Login");
 			Assert.True(Says("Empty key"));
 			Enter("KeyField", "12");
@@ -278,6 +281,27 @@ namespace App.Tests
 			Assert.Null(Login.participator);
 			// Only the teacher's exit ends the lesson.
 			Assert.False(Stage.Until(() => m_lesson.Got(16).Count > 0, 1));
+		}
+
+		/// <summary>Network threads hand work to the login scene's main thread (DoOnMainThread) while it drains the
+		/// queue: each piece runs once.</summary>
+		[Fact]
+		public void WorkQueuedFromNetworkThreadsRunsOnceEachOnTheMainThread()
+		{
+			int ran = 0;
+			Barrier start = new Barrier(4);
+			Thread[] threads = Enumerable.Range(0, 4).Select(_ => new Thread(() =>
+			{
+				start.SignalAndWait();
+				for (int i = 0; i < 100000; i++)
+					Assets.DoOnMainThread.ExecuteOnMainThread.Enqueue(() => ran++);
+			})).ToArray();
+			foreach (Thread thread in threads)
+				thread.Start();
+			while (threads.Any(t => t.IsAlive))
+				Engine.Step();
+			Engine.Step();
+			Assert.Equal(400000, ran);
 		}
 
 		[Fact]

@@ -233,6 +233,12 @@ namespace App.Tests
 			Assert.Null(Engine.Find("Tour"));
 			TeacherTests.Click("help/process");
 			Assert.NotNull(Engine.Find("Launch application"));
+			// Closed during its first wait and opened again, the walkthrough starts over one step at a time: its
+			// second label comes 7 s after, not before.
+			TeacherTests.Click("help/b_back");
+			TeacherTests.Click("help/process");
+			Engine.RunFor(6f);
+			Assert.Null(Engine.Find("Upload the presentation"));
 			Assert.Contains(Enumerable.Range(0, 100), _ => { Engine.RunFor(0.1f); return Engine.Screen.Count(i => i.Image == "1x1") == 4; });
 			TeacherTests.Click("help/b_back");
 			TeacherTests.Click("help/interface");

@@ -34,8 +34,12 @@ namespace App.Component
         protected override void Start()
         {
             base.Start();
-            canvasGroup.alpha = 0;
-            gameObject.SetActive(false);
+            // A message shown before Start (the object started inactive) stays on.
+            if (_timer <= 0)
+            {
+                canvasGroup.alpha = 0;
+                gameObject.SetActive(false);
+            }
         }
 
         private void Update()

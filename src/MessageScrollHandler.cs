@@ -10,7 +10,7 @@ public class MessageScrollHandler : MonoBehaviour
 
 	void Start ()
 	{		
-		messageScrollBar = messageScrollBar ?? transform.GetComponent<Scrollbar> ();
+		messageScrollBar = messageScrollBar != null ? messageScrollBar : transform.GetComponent<Scrollbar> ();
 	}
 		
 	public void OnScroll ()

@@ -166,7 +166,7 @@ public class presentationTopPanel : MonoBehaviour
         scl.ScaledStyle(guiSkinBtn.button, 0);
         scl.ScaledStyle(guiSkinBtn.label, 16);
         scl.GetScaleRect(ANCHOR.RIGHT, ANCHOR.TOP, ref m_rightMenuRect, true);
-        scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref m_skipBtnRect, true);
+        scl.GetScaleRect(ANCHOR.RIGHT, ANCHOR.TOP, ref m_skipBtnRect, true);
         scl.GetScaleRect(ANCHOR.CENTER, ANCHOR.TOP, ref m_appIconRect, true);
         scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.CENTER, ref txKeyTeacher);
         scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref m_loadPresetnBtnRect, true);

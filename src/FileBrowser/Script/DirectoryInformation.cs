@@ -32,8 +32,8 @@ namespace Assets.FileBrowser.Script
 		void SetParams (DirectoryInfo d, Texture2D img, GUIStyle aStyle, bool fullName)
 		{
 			di = d;
-			gc = new GUIContent ();
 			sText = fullName ? di.FullName : di.Name;
+			gc = new GUIContent (sText, img);
 			gs = aStyle;
 		}
 

@@ -32,8 +32,8 @@ namespace Assets.FileBrowser.Script
 		void SetParams (FileInfo f, Texture2D img, GUIStyle aStyle)
 		{
 			fi = f;
-			gc = new GUIContent ();
 			sText = fi.Name;
+			gc = new GUIContent (sText, img);
 			gs = aStyle;
 		}
 

@@ -56,13 +56,13 @@ namespace Assets.common
                     draggedNow = true;
                     _lastMousePos = curMousePos;
                 }
+                moving = false;
                 if (touchDown!=null)
                     touchDown();
             }
             if (Input.GetMouseButtonUp(0) && draggedNow)
             {
                 draggedNow = false;
-                moving = false;
                 if (touchUp != null)
                     touchUp();
             }
@@ -96,8 +96,8 @@ namespace Assets.common
             if (_deltaDragX < minScrollX) _deltaDragX = minScrollX;  //фиксированный лимит направо
 
 
-            // A change of less than 0.05 px per frame counts as stopped. moving is set only during
-            // a drag and cleared on release.
+            // A change of less than 0.05 px per frame counts as stopped. moving is set during a
+            // drag and cleared at the next press, so the GUI pass of the release still sees it.
             if (Math.Abs(oldPos - _deltaDragX) < 0.05f)
             {
                 movingNow = false;

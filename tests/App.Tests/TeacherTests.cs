@@ -365,6 +365,12 @@ namespace App.Tests
 			StepTo(994, 360, 2);
 			StepTo(70, 360, 1);
 			StepTo(420, 730, 4);
+			// A short drag of the thumbnails scrolls them and chooses no slide.
+			int shown = m_peer.Sent(TestsSession.OUT_SHOW_SLIDE).Count;
+			Engine.Drag(620, 730, 560, 730);
+			Engine.RunFor(0.5f);
+			Assert.Equal(shown, m_peer.Sent(TestsSession.OUT_SHOW_SLIDE).Count);
+			Assert.NotNull(Engine.Find("Slide: <b>4 of 11</b>"));
 			Assert.True(Stage.Until(() =>
 			{
 				ServeFiles();

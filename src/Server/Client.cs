@@ -127,7 +127,7 @@ namespace Assets.Server
 
 		/// <summary>
 		/// The event is set only on the second call for the same SendEndStruct. The first call only
-		/// marks it.
+		/// marks it: Send calls it once BeginSend is under way, and OnSend once the send is over.
 		/// </summary>
 		protected void SetEventIfNeeded(SendEndStruct sendEnd) {
 			if (sendEnd.endOfSendEvent != null) {
@@ -200,16 +200,17 @@ namespace Assets.Server
 				
 				IAsyncResult result = ipAddress != null ? _socket.BeginConnect(ipAddress, port, new AsyncCallback(OnConnect), _socket) : _socket.BeginConnect(address, port, new AsyncCallback(OnConnect), _socket);
 								
-				// Closing the socket on timeout ends the pending connect, then the next
-				// address-family attempt starts. The wait is registered once, so a connect that
-				// completes first never reaches this callback.
+				// Closing the socket on timeout ends the pending connect, and its OnConnect then
+				// starts the next address-family attempt. The wait is registered once, so a
+				// connect that completes first never reaches this callback.
 				ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, TimeoutCallback, _socket, _DOWNTIME_CONNECT, true);
 			}
 			catch (Exception e)
 			{
 				Debug.Log(_INFO_MESS_CONNECT + _ERR_MESS_CONNECT);
 				Debug.Log(e);
-				if (evOnConnectFailed != null)
+				// As a failed connect does, a throwing attempt moves on to the next one.
+				if (!TryNextAttempConnect() && evOnConnectFailed != null)
 					OnErrorConnect(e.ToString());
 			}
 		}	
@@ -222,8 +223,6 @@ namespace Assets.Server
 					if (socket != null) {
 						socket.Close();
 					}
-
-					TryNextAttempConnect();
 				}
 			}
 		}
@@ -237,6 +236,8 @@ namespace Assets.Server
 					// Connected is checked before EndConnect. A failed attempt moves on to the
 					// next strategy and reports failure only once all are used up.
 					if (socket == null || !socket.Connected) {
+						if (socket != null)
+							socket.Close();
 						if (!TryNextAttempConnect()){
 							OnErrorConnect("_socket not connected");
 						}
@@ -387,7 +388,10 @@ namespace Assets.Server
 				if (readBytes > 0)
 				{
 					ReceiveData(con.buffer, readBytes);
-					con.socket.BeginReceive(con.buffer, 0, con.buffer.Length, SocketFlags.None, new AsyncCallback(OnReceive), con);
+					// ReceiveData closes the link on a bad frame, and then no receive follows.
+					Socket socket = con.socket;
+					if (socket != null)
+						socket.BeginReceive(con.buffer, 0, con.buffer.Length, SocketFlags.None, new AsyncCallback(OnReceive), con);
 				}
 				else
 				{
@@ -397,6 +401,10 @@ namespace Assets.Server
 			catch (SocketException e)
 			{
 				OnErrorClose("Сервер не доступен " + e.Message);
+			}
+			catch (ObjectDisposedException)
+			{
+				// Disconnect closed the socket while this receive was pending: the link is already down.
 			}
 		}
 
@@ -441,8 +449,9 @@ namespace Assets.Server
 					
 					if (type == _IN_ALIVE_MESSAGE)
 					{
-						// OnAlive returns 4, so 4 + 9 = 13 bytes are removed for a keep-alive.
-						messageSize = OnAlive();
+						// OnAlive returns 4, so 4 + 9 = 13 bytes are removed for a keep-alive. A
+						// keep-alive not yet fully arrived waits for the next receive.
+						messageSize = dataLength < sizeof(Int32) ? _HM_NOT_ENOUGH_DATA : OnAlive();
 					}
 					else
 					{
@@ -669,10 +678,12 @@ namespace Assets.Server
 					try
 					{
 						connectInfo.socket.BeginSend(aData, 0, (int)size, SocketFlags.None, new AsyncCallback(OnSend), sendEnd);
+						SetEventIfNeeded(sendEnd);
 					}
 					catch (Exception e)
 					{
 						Debug.Log(e.ToString());
+						needClose = true;
 					}
 				}
 			}
@@ -737,7 +748,7 @@ namespace Assets.Server
 
 			// Every non-zero type carries the 4-byte size. Type 0 carries it only when
 			// _outMessageSizes[0] is negative.
-			bool exsistsMessageSize = aType > _outMessageSizes.Length || aType > 0 || _outMessageSizes[aType] < 0;
+			bool exsistsMessageSize = aType >= _outMessageSizes.Length || aType > 0 || _outMessageSizes[aType] < 0;
 			if(exsistsMessageSize) {
 				offset += 4;
 			}

@@ -71,7 +71,8 @@ using UnityEngine;
                 IAsyncResult result = socket.BeginConnect(_proxyInfo.ip, _proxyInfo.port,
                     new AsyncCallback(OnConnect), socket);
                 // One-shot 20000 ms (20 s) watchdog on the pending connect. If OnConnect has not
-                // completed by then, TimeoutCallback closes the socket and reports a failure.
+                // completed by then, TimeoutCallback closes the socket, and OnConnect reports the
+                // failure.
                 ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, TimeoutCallback, socket, 20000, true);
 
             }
@@ -94,8 +95,6 @@ using UnityEngine;
                     Socket pendingSocket = state as Socket;
                     if (pendingSocket != null)
                         pendingSocket.Close();
-
-                    OnErrorConnect("PROXY BeginConnect timeout");
                 }
             }
         }
@@ -118,6 +117,8 @@ using UnityEngine;
                     // reported as a failure instead of calling EndConnect.
                     if (handlerSocket == null || handlerSocket.Connected == false)
                     {
+                        if (handlerSocket != null)
+                            handlerSocket.Close();
                         OnErrorConnect("socket not connected");
                         return;
                     }
@@ -280,6 +281,7 @@ using UnityEngine;
                     catch (Exception e)
                     {
                         Debug.Log(e.ToString());
+                        OnErrorClose(e.Message);
                     }
                 }
             }

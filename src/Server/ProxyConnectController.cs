@@ -48,6 +48,7 @@ namespace Assets.Server
         private const string _SLASH_STR = @"\";
         private const char _SPLITER = ':';
         private const char _SPLITER_EQUALLY = '=';
+        private const char _SPLITER_ENTRIES = ';';
         private const string _ERR_MESS_LOGIN_EMPTY_STR = "enter your login account windows";
         private const string _ERR_MESS_CONNECTION_STR = "can not connect to the proxy server";
         #endregion
@@ -137,8 +138,9 @@ namespace Assets.Server
             if (adrs.Length<=1) return;
             try
             {
-                // A port that is not a number is logged and leaves the previous port in place.
-                _proxyInfo.port = Convert.ToInt32(adrs[1]);
+                // A port that is not a number is logged and leaves the previous port in place. Set
+                // per protocol ("http=host:port;https=host:port"), the first entry's port is taken.
+                _proxyInfo.port = Convert.ToInt32(adrs[1].Split(_SPLITER_ENTRIES)[0]);
             }
             catch (Exception e)
             {

@@ -304,6 +304,16 @@ namespace App.Tests
 			Assert.Equal(400000, ran);
 		}
 
+		/// <summary>On an iPhone, whose first connect attempt is IPv6, with the server given by its IPv4 address: the
+		/// second attempt joins.</summary>
+		[Fact]
+		public void S1_OnAnIPhoneTheStudentJoinsAServerGivenByItsIPv4Address()
+		{
+			Engine.Platform = RuntimePlatform.IPhonePlayer;
+			PlayerPrefs.SetString("serverHost", "127.0.0.1");
+			Join();
+		}
+
 		[Fact]
 		public void S3_TheOnScreenKeyboardTypesTheKeyAndTheNameAndLogsIn()
 		{
@@ -517,9 +527,19 @@ namespace App.Tests
 		public void S4_BehindAWindowsProxyTheStudentLogsInToItThenJoinsThroughIt()
 		{
 			using Proxy proxy = new Proxy();
-			File.WriteAllText(Path.Combine(Engine.DataFolder, "registry.reg"),
+			void Registry(string server) => File.WriteAllText(Path.Combine(Engine.DataFolder, "registry.reg"),
 				"[HKEY_CURRENT_USER\\Software\\Microsoft\\Windows\\CurrentVersion\\Internet Settings]\n\"ProxyEnable\"=dword:00000001\n"
-				+ "\"ProxyServer\"=\"127.0.0.1:" + proxy.Port + "\"\n[HKEY_CURRENT_USER\\Volatile Environment]\n\"USERNAME\"=\"student\"\n");
+				+ "\"ProxyServer\"=\"" + server + "\"\n[HKEY_CURRENT_USER\\Volatile Environment]\n\"USERNAME\"=\"student\"\n");
+			// A proxy set per protocol: the form logs in to the first entry's host and port.
+			Registry("http=127.0.0.1:" + proxy.Port + ";https=127.0.0.1:" + proxy.Port);
+			Engine.LoadScene(StudentScenes.Login);
+			Play();
+			Enter("ProxyPassword", "secret");
+			Click("Connect");
+			Assert.True(Stage.Until(() => !GameObject.Find("ProxyForm")));
+			GlobalManager.isProxyEnabled = false;
+
+			Registry("127.0.0.1:" + proxy.Port);
 			Engine.LoadScene(StudentScenes.Login);
 			Play();
 			Assert.Equal("student", Engine.Screen.Single(i => i.Owner == "ProxyLogin").Text);

@@ -863,7 +863,7 @@ namespace AssemblyCSharp
             FileStream fStream;
             try
             {
-                fStream = File.Open(fileName, FileMode.Open);
+                fStream = File.Open(fileName, FileMode.Open, FileAccess.Read);
             }
             catch (Exception error)
             {

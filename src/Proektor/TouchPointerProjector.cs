@@ -19,6 +19,11 @@ namespace Assets.Proektor
             base.Start();
             m_participator.evOnChangePointer += OnChangePointer;
         }
+
+        void OnDestroy()
+        {
+            m_participator.evOnChangePointer -= OnChangePointer;
+        }
         
         override public void Update()
         { } 

@@ -177,7 +177,7 @@ using System.IO;
 
                 // The file is reopened for every part and read at the current pos. Read errors are
                 // only logged.
-                FileStream fs = System.IO.File.Open(m_filePath, FileMode.Open);
+                FileStream fs = System.IO.File.Open(m_filePath, FileMode.Open, FileAccess.Read);
                 BinaryReader br = new BinaryReader(fs);
                 fs.Seek(pos, SeekOrigin.Begin);
                 byte[] fileContent = new byte[dataSize];
@@ -208,7 +208,7 @@ using System.IO;
             pos = 0;
             m_saveFilePath = string.Empty;
             m_filePath = aFilePath;
-            FileStream fs = System.IO.File.Open(m_filePath, FileMode.Open);
+            FileStream fs = System.IO.File.Open(m_filePath, FileMode.Open, FileAccess.Read);
             size = (uint)(fs.Length);
             fs.Close();
 

@@ -269,10 +269,16 @@ namespace Assets.Student
             PreloadSlideHandler.Instance.Unsubscribe(m_preloadSlide);
             Resources.UnloadUnusedAssets();
 
-            // The sticker and feedback events are not cleared here.
             m_participator.evOnShowSlide = null;
             m_participator.evOnSlideForAll = null;
             m_participator.evOnTeacherSelectZones = null;
+            m_participator.evOnMessageFeedbackActivate = null;
+            m_participator.evOnStickersBoardActivate = null;
+            m_participator.evOnStickerEdit = null;
+            m_participator.evOnStickerUpdate = null;
+            m_participator.evOnStickerDelete = null;
+            m_participator.evOnStickerTestStarted = null;
+            m_participator.evOnStickerTestShowAnswers = null;
 
             CWindowManager.GetInstance().RemoveWnd(m_waitWnd);
             CWindowManager.GetInstance().RemoveWnd(m_endQuezWnd);

@@ -161,6 +161,7 @@ namespace Assets.Student
             isOtherKey = false;
 
             bLoginError = LoginError.NO_ERROR;
+            bLoginSuccess = false;
             evOnLoginSuccess = aLoginSuccess;
             evOnLoginError = aLoginFailed;
 
@@ -200,6 +201,7 @@ namespace Assets.Student
             isOtherKey = false;
 
             bLoginError = LoginError.NO_ERROR;
+            bLoginSuccess = false;
             UnityEngine.Debug.Log("ConnectProjector");
 
             participator = Participator.GetInstance(3, 0, string.Empty);

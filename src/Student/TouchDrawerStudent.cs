@@ -7,8 +7,9 @@ using Assets.common.draw;
 namespace Assets.Student
 {
     /// <summary>
-    /// Student drawing surface: sends the student's strokes to the server and replaces the drawing
-    /// with states that arrive for the student.
+    /// Student drawing surface: sends the student's strokes to the server. The teacher's ink
+    /// (receiver type 1, for the projector) is not taken onto it: RemoteDrawHandler draws that on
+    /// its own layer, and here it would replace the student's own strokes for good.
     /// </summary>
     public class TouchDrawerStudent : TouchDrawer
     {
@@ -20,8 +21,6 @@ namespace Assets.Student
             m_participator = Participator.Instance;
             
             base.Start();
-
-            BinaryStateManager.Instance.Subscribe(OnBinaryStateChanged);
         }
 
         /// <summary>

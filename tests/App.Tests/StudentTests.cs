@@ -358,6 +358,9 @@ namespace App.Tests
 		public void S8_AnAnswerIsDrawnClearedAndSentThenSentByItselfWhenTheQuestionEnds()
 		{
 			Join();
+			// The teacher's ink, which the server relays to the students too, does not take the student's canvas.
+			Relay(4, b => { byte[] ink = Stroke(DrawColors.DRAW_RED_COLOR); b.AddUnicode("Teacher"); b.AddUnicode("ink"); b.Add(1); b.Add(1); b.AddLargeArray(ink, 0, (uint)ink.Length); });
+			Engine.RunFor(0.3f);
 			Relay(5, b => { b.AddUnicode(Lesson.Slide(1)); b.AddUnicode(""); b.Add(7); b.Add(60); b.Add(0); b.Add(1); b.Add(0); });
 			Assert.True(Shows("Send answer"));
 			ScreenItem yellow = Engine.Screen.First(i => i.Kind == "grid" && i.Text == "1");
@@ -386,6 +389,25 @@ namespace App.Tests
 			Assert.Equal("test__answer_8", answer.name);
 			Assert.Contains(answer.states, s => s.type == DrawInfo.POSITION_STATE);
 			Assert.True(Shows("Quiz has been ended"));
+		}
+
+		/// <summary>A student who joins while a question runs, which the server hands over with the login: the question
+		/// is answered and the lesson's slides are followed.</summary>
+		[Fact]
+		public void S8_AStudentWhoJoinsDuringAQuestionAnswersItAndFollowsTheSlides()
+		{
+			m_lesson = new Lesson();
+			m_lesson.ShowSlide(1);
+			Enter("KeyField", m_lesson.Key.ToString());
+			Enter("NameField", "Anna");
+			Assert.True(Engine.ClickText("Login"));
+			Assert.True(Stage.Until(() => Login.bLoginSuccess));
+			Relay(5, b => { b.AddUnicode(Lesson.Slide(1)); b.AddUnicode(""); b.Add(7); b.Add(60); b.Add(0); b.Add(1); b.Add(0); });
+			Assert.True(Stage.Until(() => Application.loadedLevelName == StudentScenes.DrawTouch && Shows("Send answer")));
+			Engine.Drag(300, 300, 600, 400);
+			Assert.True(Drawn("touchDraw"));
+			m_lesson.ShowSlide(2);
+			Assert.True(Stage.Until(() => SlideManager.Instance.GetLoader().GetSlideNumber() == 2));
 		}
 
 		[Fact]

@@ -174,6 +174,10 @@ namespace App.Tests
 			Engine.Click(497, 620);
 			Engine.RunFor(0.2f);
 			Assert.NotNull(Engine.Find("You don't have painted anything"));
+			// While it asks, the slide takes no marks.
+			Engine.Drag(300, 450, 700, 450);
+			Engine.RunFor(0.3f);
+			Assert.DoesNotContain(Stage.Pixels("teachDraw"), p => p.a > 0);
 			TeacherTests.Click("Cancel");
 			Assert.Empty(Sent(TestsSession.OUT_SELECTED_TEACHER_ZONES));
 

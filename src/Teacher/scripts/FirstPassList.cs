@@ -39,6 +39,20 @@ namespace Assets.Teacher.scripts
 				
 		}
 		
+		/// <summary>
+		/// Student indices change: an entry i becomes newIndexOf[i]; -1 stays.
+		/// </summary>
+		public void Renumber(List<int> newIndexOf)
+		{
+			for (int i = 0; i < list.Count; i++)
+			{
+				if ( list[i] >= 0 )
+				{
+					list[i] = newIndexOf[list[i]];
+				}
+			}
+		}
+		
 		public int GetFastestStudentID(int questionNumber)
 		{
 			if ( list.Count <= questionNumber )

@@ -56,8 +56,11 @@ namespace Assets.Teacher.scripts
 		public void Clear()
 		{
 			// Clear does not reset m_hasChanges.
-			studentList = new List<StudentTestsResult>();
-			firstPassList = new FirstPassList();
+			lock (lockThis)
+			{
+				studentList = new List<StudentTestsResult>();
+				firstPassList = new FirstPassList();
+			}
 		}
 
         /// <summary>
@@ -486,8 +489,9 @@ namespace Assets.Teacher.scripts
 			{
 				m_hasChanges = true;
 				
-				// The student index is stored in FirstPassList, so studentList must never be
-				// reordered or trimmed while fastest data is kept.
+				// The student index is stored in FirstPassList, so studentList is reordered only
+				// by Sort, which moves those indices too, and never trimmed while fastest data is
+				// kept.
 				int studentNumber = GetStudentInd(studentName);
 				if ( studentNumber == -1 )
 				{
@@ -512,12 +516,17 @@ namespace Assets.Teacher.scripts
 		}
 		
 		/// <summary>
-		/// Sorting studentList in place breaks the indices stored in firstPassList; it also runs
-		/// without the lock.
+		/// Sorts studentList in place under the lock; the student indices stored in firstPassList
+		/// are moved with their students.
 		/// </summary>
 		public void Sort()
 		{
-			studentList.Sort(0, studentList.Count, comparer1);
+			lock (lockThis)
+			{
+				List<StudentTestsResult> before = new List<StudentTestsResult>(studentList);
+				studentList.Sort(0, studentList.Count, comparer1);
+				firstPassList.Renumber(before.ConvertAll(student => studentList.IndexOf(student)));
+			}
 		}
 		
         /// <summary>
@@ -527,33 +536,36 @@ namespace Assets.Teacher.scripts
         /// <returns></returns>
 		public bool IsFirstPlace(string studentName)
 		{
-			int studentIndex = -1;
-			for (int i = 0; i < GetCountStudents(); i++)
+			lock (lockThis)
 			{
-				if ( studentList[i].StudentName == studentName )
-				{
-					studentIndex = i;
-				}
-			}
-			if ( studentIndex != -1)
-			{
-				if ( studentList[studentIndex].GradeSum == 0 )
-				{
-					return false;
-				}
+				int studentIndex = -1;
 				for (int i = 0; i < GetCountStudents(); i++)
 				{
-					if ( studentList[i].GradeSum > studentList[studentIndex].GradeSum )
+					if ( studentList[i].StudentName == studentName )
+					{
+						studentIndex = i;
+					}
+				}
+				if ( studentIndex != -1)
+				{
+					if ( studentList[studentIndex].GradeSum == 0 )
 					{
 						return false;
 					}
+					for (int i = 0; i < GetCountStudents(); i++)
+					{
+						if ( studentList[i].GradeSum > studentList[studentIndex].GradeSum )
+						{
+							return false;
+						}
+					}
 				}
+				else
+				{
+					return false;
+				}
+				return true;
 			}
-			else
-			{
-				return false;
-			}
-			return true;
 		}
 		
 		void TraceForOne(int index)

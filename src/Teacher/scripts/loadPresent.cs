@@ -837,7 +837,7 @@ namespace Assets.Teacher.scripts
 			{
 				// Only checks that the file can be opened. The stream is closed straight away. Any
 				// exception counts as failure.
-				FileStream fs = File.Open (aFileName, FileMode.Open);
+				FileStream fs = File.Open (aFileName, FileMode.Open, FileAccess.Read);
 				fs.Close ();
 			}
 			catch (Exception ex)

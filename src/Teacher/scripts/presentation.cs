@@ -501,7 +501,7 @@ namespace Assets.Teacher.scripts
                 String Number = path.Substring(begin, end - begin); // 0000
                
                 int index = 0;
-                while (index < Number.Length && Number[index] == '0') // remove 0 from left
+                while (index < Number.Length - 1 && Number[index] == '0') // remove 0 from left, keep the last digit
                 {
                     ++index;
                 }

@@ -432,8 +432,10 @@ namespace Assets.Teacher.scripts
 			{
 				m_touchDrawer.SetEnabled(false);
 				m_touchPointer.SetEnabled(false);
-				m_touchDrawForCheck.SetEnabled(bActPen);
-				m_teachDrawer.SetEnabled(bActPen);
+				// While the empty-zones warning shows, the zones take no marks (ShowEmptyNotification).
+				bool zonesEnabled = bActPen && (m_emptyConfirm == null || !m_emptyConfirm.IsShow());
+				m_touchDrawForCheck.SetEnabled(zonesEnabled);
+				m_teachDrawer.SetEnabled(zonesEnabled);
 				m_touchDrawForCheck.SetColor(m_currentSelectedColor);
                 m_teachDrawer.SetColor(m_currentSelectedColor);
 				if (aStateChange)
@@ -898,6 +900,8 @@ namespace Assets.Teacher.scripts
 						// RatingSelectZones branch.
 						m_touchDrawer.SetColor(setColor);
                         m_currentSelectedColor = setColor;
+                        // A colour click also turns the pen on, as the pen button does.
+                        ChangeSlideListMode();
 					}
 
 					if (bActQuestion)

@@ -138,6 +138,10 @@ namespace Assets.common.draw {
             // list starts again with just those settings.
             numOfPoint = 0;
             m_drawHandler.ClearAll();
+            // Before Start has made the texture (a question replayed to a screen still starting up)
+            // there is nothing drawn to clear; Start makes it blank.
+            if (m_drawingTarget == null)
+                return;
             ClearTexture();
             m_drawingTexture.Apply();
         }

@@ -433,10 +433,11 @@ namespace Assets.common
         public Vector3 GetPositionInPercentage()
         {
             // Maps x onto the area right of the left panel, so 0 is the panel edge and 1 is the
-            // screen's right edge; y is a share of the full screen height.
+            // screen's right edge; y is a share of the height below the teacher's top panel, the
+            // full height elsewhere, as SetPositionInPercentage takes it back.
             float percentageX = (GetPosition().x - m_widthLeftPanelOffset) / (Screen.width - m_widthLeftPanelOffset); //Получение процентного соотношения по X
             if (presentation.IsTeacher())
-                return new Vector3(percentageX, GetPosition().y / (Screen.height), 0);
+                return new Vector3(percentageX, GetPosition().y / (Screen.height - m_heightTopPanelOffset), 0);
             else// для случая не учителя, а ученика 
                 return new Vector3(percentageX, GetPosition().y / (Screen.height), 0);
         }

@@ -72,7 +72,8 @@ namespace Assets.common
 
             Thread.CurrentThread.CurrentCulture = new CultureInfo("nl-NL");
             DateTime dataDateTime = DateTime.Parse(dataTimeSuffix);
-            m_dataTimeSuffix = dataDateTime.ToShortDateString();
+            // The start time as well as the day, so two reports of one day get files of their own.
+            m_dataTimeSuffix = dataDateTime.ToShortDateString() + DELIMITER_SUFFIX + dataDateTime.ToString("HH-mm");
 
             switch (mode)
             {
@@ -181,10 +182,10 @@ namespace Assets.common
                     }
                     else
                     {
-                        // BinaryWriter.Write(char) encodes the character with the writer's UTF-8
-                        // encoding, so ASCII stays one byte and any character not in the table
-                        // becomes a multi-byte sequence.
-                        binWrtR.Write(fileContent[i]);
+                        // One byte a character, as the table's: ASCII as it is, any other
+                        // character not in the table as '?', so the whole file reads as one
+                        // single-byte Cyrillic code page.
+                        binWrtR.Write(fileContent[i] < 0x80 ? (byte)fileContent[i] : (byte)'?');
                     }
                 }
                 binWrtR.Close();

@@ -32,6 +32,8 @@ namespace Assets.common {
             m_movingPos = aStart;
             m_endPos = new Rect(aEnd.rect);
             m_movingNow = true;
+            m_completed = false;
+            m_backPlay = false;
         }
 
         public void PlayBack()

@@ -11,7 +11,7 @@ namespace Assets.common
         {
             // Keeps a manager assigned in the Inspector; otherwise looks it up by object name,
             // which throws if "StickersBoard" is missing.
-            stickersManager = stickersManager ?? GameObject.Find("StickersBoard").GetComponent<StickersManager>();
+            stickersManager = stickersManager != null ? stickersManager : GameObject.Find("StickersBoard").GetComponent<StickersManager>();
         }
 
         public void OnClick()

@@ -146,6 +146,7 @@ public class KeyClosedHandler
 		int error = Participator.Instance.GetTestsSession().GetLoginErrorCode();
 		// Any other login error value is ignored and causes no scene change.
 		if(error == LoginError.KEY_INCORRECT_ERROR ||
+			error == LoginError.KEY_CLOSED_ERROR ||
 			error == LoginError.TEACHER_LOGGED_ALREADY ||
 			error == LoginError.PROJECTOR_LOGGED_ALREADY ||
 			error == LoginError.TOO_MANY_STUDENTS || 

@@ -43,7 +43,9 @@ namespace Assets.common {
       }
 
       cancelButton.onClick.RemoveAllListeners();
-      cancelButton.onClick.AddListener(cancelEvent);
+      // Without a cancel callback, cancel only closes the panel.
+      if (cancelEvent != null)
+        cancelButton.onClick.AddListener(cancelEvent);
       cancelButton.onClick.AddListener(ClosePanel);
 
       cancelButton.gameObject.SetActive(true);

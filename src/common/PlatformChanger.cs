@@ -38,8 +38,15 @@ namespace Assets.common {
 
     // Use this for initialization
     private void Awake() {
-      // The platform is always WIN here, so only lists that contain WIN pick inPlatforms.
-      _currPatform = Platform.WIN;
+      // The platform the app runs on; any other than Android, iOS and WSA counts as WIN.
+      switch (Application.platform) {
+        case RuntimePlatform.Android: _currPatform = Platform.ANDROID; break;
+        case RuntimePlatform.IPhonePlayer: _currPatform = Platform.IOS; break;
+        case RuntimePlatform.WSAPlayerX86:
+        case RuntimePlatform.WSAPlayerX64:
+        case RuntimePlatform.WSAPlayerARM: _currPatform = Platform.WSA; break;
+        default: _currPatform = Platform.WIN; break;
+      }
     }
 
     // Use this for initialization

@@ -101,7 +101,9 @@ namespace Assets.common
         
         void EmptyList()
         {
-            // Detaching removes the old rows from the list layout but does not destroy them.
+            // Detaching removes the old rows from the list layout at once; they are destroyed too.
+            foreach (Transform row in m_itemsList)
+                Destroy(row.gameObject);
             m_itemsList.DetachChildren();
         }
         /// <summary>

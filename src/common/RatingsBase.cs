@@ -227,7 +227,7 @@ namespace Assets.common
                     // gliding toward it and is stopped only by the clamps below.
                     m_scrollPositionReq = m_scrollPosition + m_touchDelta.y*1000;
                     m_scrollSpeed = m_touchDelta.y / 5;
-                    if (m_scrollSpeed < 1)
+                    if (m_scrollSpeed < 0)
                     {
                         m_scrollSpeed = -m_scrollSpeed;
                     }

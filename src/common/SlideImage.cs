@@ -90,6 +90,8 @@ namespace Assets.common
                 catch (Exception e)
                 {
                     Debug.Log("SlifeImage exception==" + e.Message);
+                    // A payload that cannot be read is dropped, not tried again every frame.
+                    textureData = null;
                 }
 
                

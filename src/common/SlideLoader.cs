@@ -100,18 +100,17 @@ namespace Assets.common {
 
         protected void SetDataToSlideImage(SlideImage aSlideImage, ushort aNum, byte[] aData, ref ushort aNeedNum )
         {
-            // Data for any slide other than the one requested is dropped, so late replies for
-            // earlier requests are ignored.
-            if (aNeedNum <= 0 || aNeedNum != aNum)
-            {
-                return;
-            }
-            Debug.Log("SlideLoader SetDataToSlideImage::aNeedNum==" + aNeedNum + "  aNum==" + aNum);
-
             lock (lockNeedNum)
             {
-                // Cleared before the image is set so a repeat delivery of the same slide is not
-                // applied twice.
+                // Data for any slide other than the one requested is dropped, so late replies for
+                // earlier requests are ignored.
+                if (aNeedNum <= 0 || aNeedNum != aNum)
+                {
+                    return;
+                }
+                Debug.Log("SlideLoader SetDataToSlideImage::aNeedNum==" + aNeedNum + "  aNum==" + aNum);
+                // Checked and cleared under the lock before the image is set, so a repeat
+                // delivery of the same slide is not applied twice.
                 aNeedNum = 0;
             }
 

@@ -237,6 +237,7 @@ namespace Assets.common {
             // Runs after the start packet is sent, and each deletion is sent on as well.
             DeleteAllStickers();
             modalWindow.CreateSaveDeleteCancel();
+            m_StickerWindowCreated = true;
         }
 
 

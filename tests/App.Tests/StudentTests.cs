@@ -81,6 +81,9 @@ namespace App.Tests
 				Send(9, b => { b.Add(true); b.AddUnicode(Slide(n)); b.AddUnicode("demoPPT\\English\\"); b.Add(true); b.AddUnicode("en"); });
 			}
 
+			/// <summary>Ends the lesson (LECTION_CLOSED, as the teacher's exit sends it).</summary>
+			public void Close() => Send(16, b => { });
+
 			public static string Slide(int n) => "demoPPT\\English\\medium\\0_" + n.ToString("0000") + ".jpg";
 
 			/// <summary>The bodies of the frames of a type the server has sent the projector so far.</summary>
@@ -585,6 +588,14 @@ namespace App.Tests
 			Join();
 			Relay(16, b => { });
 			Assert.True(Stage.Until(() => Application.loadedLevelName == StudentScenes.Login));
+			Assert.True(Says("Lesson is completed"));
+
+			// A lesson that ends while the student's link is down: the server refuses the rejoin with KEY_CLOSED.
+			m_lesson.Dispose();
+			Join();
+			Login.participator.GetTestsSession().DisConnectWithFutureReconnect();
+			m_lesson.Close();
+			Assert.True(Stage.Until(() => Application.loadedLevelName == StudentScenes.Login, 15));
 			Assert.True(Says("Lesson is completed"));
 		}
 

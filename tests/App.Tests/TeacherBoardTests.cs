@@ -60,6 +60,13 @@ namespace App.Tests
 			Write("Paris");
 			BaseSticker.StickerInfo paris = Sticker(Sent(TestsSession.OUT_STICKER_UPDATE, 1)[0]);
 			Assert.Equal(("Paris", "Teacher", false), (paris.text, paris.author, paris.isStudent));
+			// Handed back as the server replays the board to a teacher who joins again, it stays where it is.
+			ScreenItem made = Engine.Find("Paris");
+			var back = new DataBuffer();
+			back.AddStickerInfo(paris);
+			Stage.Relay(TestsSession.IN_STICKER_UPDATE, back);
+			Engine.RunFor(0.3f);
+			Assert.Equal((made.X, made.Y), (Engine.Find("Paris").X, Engine.Find("Paris").Y));
 			// A tap opens it (OUT 33), saved as Rome it goes out again; dragged, it sends where it is.
 			TeacherTests.Click("Paris");
 			Sent(TestsSession.OUT_STICKER_EDIT, 1);

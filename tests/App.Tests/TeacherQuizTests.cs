@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using AssemblyCSharp;
 using Assets.common;
 using Assets.common.draw;
@@ -239,21 +240,29 @@ namespace App.Tests
 		{
 			Checked(EndedQuestion());
 			TeacherTests.Click("Show Rating");
-			// The lecture's start and its history (IN 43): one earlier report.
-			Stage.Relay(TestsSession.IN_LECTURE_ID, Body(8, "2026-03-03T10:00:00", true, "5|2026-03-02T14:05:00|Place\tName\r\n1\tZoe\r\n|t|c|s"));
+			// The lecture's start and its history (IN 43): one earlier report, of the same day.
+			Stage.Relay(TestsSession.IN_LECTURE_ID, Body(8, "2026-03-03T16:00:00", true, "5|2026-03-03T14:05:00|Place\tName\r\n1\tZoë\r\n|t|1;Zoë;Иван|s"));
 			Await(presentation.TEACHER_QUESTION_SHOW_RATING_STATE);
 			ScreenItem save = Engine.Screen.Single(i => i.Image == "Teacher/img/b_save");
 			Engine.Click(save.X + 5, save.Y + 5);
 			Engine.RunFor(0.3f);
-			string earlier = new DateTime(2026, 3, 2, 14, 5, 0, DateTimeKind.Utc).ToLocalTime().ToString("HH:mm dd MMMM", new CultureInfo("en-US"));
+			string earlier = new DateTime(2026, 3, 3, 14, 5, 0, DateTimeKind.Utc).ToLocalTime().ToString("HH:mm dd MMMM", new CultureInfo("en-US"));
 			Assert.Equal(new[] { "This quiz", "Report " + earlier }, Engine.Screen.Where(i => i.Owner == "LectureDateBegin").Select(i => i.Text));
+
+			// The earlier report ticked too, and saved into the same folder: each report has files of its own.
+			GameObject.Find("QuizTotalsList").transform.GetChild(1).GetComponent<QuizInfoContainer>().shareToggle.isOn = true;
 
 			string folder = Path.Combine(m_teacher.m_stage.Dir, "reports");
 			Engine.AnswerFileDialog(folder);
+			Engine.AnswerFileDialog(folder);
 			TeacherTests.Click("Save");
 			Assert.Null(Engine.Find("Quiz reports"));
-			Assert.Equal(new[] { ".csv", ".csv", ".pdf", ".tsv", ".tsv" }, Directory.GetFiles(folder).Select(Path.GetExtension).OrderBy(e => e));
-			Assert.Equal(ResultKeeper.Instance.GetTSVString() + Environment.NewLine, File.ReadAllText(Directory.GetFiles(folder, "*_Full_TSV_4321_*").Single()));
+			Assert.Equal(new[] { ".csv", ".csv", ".csv", ".csv", ".pdf", ".pdf", ".tsv", ".tsv", ".tsv", ".tsv" },
+				Directory.GetFiles(folder).Select(Path.GetExtension).OrderBy(e => e));
+			Assert.Equal(ResultKeeper.Instance.GetTSVString() + Environment.NewLine, File.ReadAllText(Directory.GetFiles(folder, "*_Full_TSV_4321_*16-00.tsv").Single()));
+			// A CSV is one byte a character, in the Cyrillic code page: ë, which it lacks, as '?'.
+			Assert.Equal(Encoding.ASCII.GetBytes("1;Zo?;").Concat(new byte[] { 0xC8, 0xE2, 0xE0, 0xED }),
+				File.ReadAllBytes(Directory.GetFiles(folder, "*_Full_CSV_4321_*14-05.csv").Single()));
 		}
 	}
 

@@ -22,6 +22,7 @@ namespace Assets.Proektor
 
         void OnDestroy()
         {
+            base.OnDestroy();
             m_participator.evOnChangePointer -= OnChangePointer;
         }
         

@@ -329,7 +329,7 @@ namespace Assets.common
 		public int GetScaleX(ANCHOR anchor, int aX, bool aProportionSave )
 		{
 			int dummyWidth = 0;
-			return GetScaleX(anchor, aX, ref dummyWidth, false, balansByProportion);
+			return GetScaleX(anchor, aX, ref dummyWidth, false, aProportionSave ? balansByProportion : m_balansW);
 		}
 
 		/// <summary>
@@ -426,7 +426,7 @@ namespace Assets.common
 		public int GetScaleY(ANCHOR anchor, int aY, bool aProportionSave)
 		{
 			int dummyHeight = 0;
-			return GetScaleY(anchor, aY, ref dummyHeight, false, balansByProportion);
+			return GetScaleY(anchor, aY, ref dummyHeight, false, aProportionSave ? balansByProportion : m_balansH);
 		}
 
 		public int GetScaleH(int aH, bool aProportionSave = false)
@@ -557,7 +557,7 @@ namespace Assets.common
 
 		public void InscribeToScreen(ref int aWidth, ref int aHeight, bool aProportionSave)
 		{
-			InscribeToScreen(screenWidth, screenHeight, ref aWidth, ref aHeight, true );
+			InscribeToScreen(screenWidth, screenHeight, ref aWidth, ref aHeight, aProportionSave );
 		}
 
 		public void InscribeToScreen(int aScreenWidth, int aScreenHeight, ref int aWidth, ref int aHeight)
@@ -583,8 +583,9 @@ namespace Assets.common
 					aHeight = aScreenHeight;
 					aWidth = Mathf.RoundToInt(aWidth * balansWidht);
 				}
-				else if (balansHight > balansWidht)
+				else
 				{
+					// Equal ratios land here too, and the size fills the screen.
 					balansHight = balansWidht;
 					aWidth = aScreenWidth;
 					aHeight = Mathf.RoundToInt(aHeight * balansHight);

@@ -280,6 +280,25 @@ namespace App.Tests
 			return new TextureDataContainer { totalTexture = texture, drawedRect = new Rect(x1, y1, x2 - x1, y2 - y1) };
 		}
 
+		/// <summary>A zone circled on the slide, as the teacher's drawer records it (a move each frame, so the release
+		/// comes where the last move was), is closed and filled.</summary>
+		[Fact]
+		public void ACircledZoneIsFilled()
+		{
+			var pen = new DrawHandler();
+			pen.SetWidth(2);
+			pen.AddPosition(DrawInfo.TOUCH_DOWN_STATE, 0.2f, 0.2f);
+			foreach ((float x, float y) in new[] { (0.8f, 0.2f), (0.8f, 0.8f), (0.2f, 0.8f), (0.2f, 0.8f) })
+				pen.AddPosition(DrawInfo.TOUCH_MOVE_STATE, x, y);
+			pen.AddPosition(DrawInfo.TOUCH_UP_STATE, 0.2f, 0.8f);
+			var texture = new Texture2DForMultiThread(100, 100);
+			texture.SetPixels(Enumerable.Repeat(DrawColors.TRANSPARENT_COLOR, 100 * 100).ToArray());
+			var zone = new TextureDrawer(pen, texture);
+			zone.SetCycleMode(true);
+			zone.UpdateDrawingTexture();
+			Assert.False(GlobalManager.CompareColors(texture.GetPixel(50, 50), DrawColors.TRANSPARENT_COLOR));
+		}
+
 		[Fact]
 		public void AnAnswerPassesWhenAtLeast95PercentOfItIsInsideTheZones()
 		{

@@ -62,6 +62,9 @@ namespace Assets.common.draw {
 			// area.
 			m_textureWidth = Mathf.FloorToInt( DrawSizeShared.Instance.GetWidth() * TextureDrawer.SCALE_TEXTURE_DRAW_KOEF );
 			m_textureHeight = Mathf.FloorToInt( DrawSizeShared.Instance.GetHeight() * TextureDrawer.SCALE_TEXTURE_DRAW_KOEF );
+			// The texture of an earlier size is freed; the drawer is given the new one below.
+			if (m_drawingTexture != null)
+				Destroy(m_drawingTexture);
 			m_drawingTexture = new Texture2D(m_textureWidth, m_textureHeight, TextureFormat.RGBA32 , false );	
 			gameObject.GetComponent<GUITexture>().texture = m_drawingTexture;
 			int xDrawSize = DrawSizeShared.Instance.GetX();

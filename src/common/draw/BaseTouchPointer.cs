@@ -30,6 +30,11 @@ namespace Assets.common.draw
 			InitTarget();
 		}
 
+		protected void OnDestroy()
+		{
+			DrawSizeShared.Instance.evOnChangeInscribeRect -= OnChangeInscribeRect;
+		}
+
 		public void OnChangeInscribeRect(object sender, System.EventArgs e )
 		{
 			InitTarget();
@@ -106,8 +111,9 @@ namespace Assets.common.draw
 				{
 					yield break;
 				}
-				bForceSend = false;
 			}
+			// A forced send is used once, in or out of the slide.
+			bForceSend = false;
 			rectCursor.x = lastMousePos.x;
 			// GUI.Box uses top-left origin, so mouse y is flipped.
 			rectCursor.y = Screen.height - lastMousePos.y;

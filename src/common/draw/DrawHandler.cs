@@ -66,9 +66,9 @@ namespace Assets.common.draw {
         #region Sets
 
         public void AddPosition(byte aClickType, float aX, float aY) {
-            // Repeats of the same coordinates are dropped whatever the click type, so a down and
-            // up at the exact same point keep only the first.
-            if (m_lastAddedPos == new Vector2(aX, aY)) return;
+            // A move to the point last added is dropped; a down or an up there is kept, so a line
+            // whose release comes where its last move was still ends (and a zone closes).
+            if (aClickType == DrawInfo.TOUCH_MOVE_STATE && m_lastAddedPos == new Vector2(aX, aY)) return;
                 
                 DrawState state = new DrawState();
                 state.type = DrawInfo.POSITION_STATE;
@@ -151,7 +151,7 @@ namespace Assets.common.draw {
         public List<DrawState> DropNewStates() {
             List<DrawState> newStates = new List<DrawState>();
 
-            newStates.RemoveRange(m_lastGetUpdateIndex, m_statesArray.Count - m_lastGetUpdateIndex);
+            m_statesArray.RemoveRange(m_lastGetUpdateIndex, m_statesArray.Count - m_lastGetUpdateIndex);
             m_lastGetUpdateIndex = m_statesArray.Count;
             
             return newStates;
@@ -234,6 +234,7 @@ namespace Assets.common.draw {
             CurrentInstrument = DrawInfo.INSTRUMENT_UNKNOWN;
             m_statesArray.Clear();
             m_lastGetUpdateIndex = 0;
+            m_lastAddedPos = new Vector2(-1, -1);
         }
     }
 

@@ -49,8 +49,8 @@ namespace Assets.common
 
         /// <summary>
         /// Sets the current thread's culture to nl-NL as a side effect, so dataTimeSuffix is parsed
-        /// and the short date is formatted with that culture, and that date goes into every file
-        /// name.
+        /// and the short date is formatted with that culture, and that date, with the start time,
+        /// goes into every file name.
         /// </summary>
         public void CreateQuizTotalsFiles(List<QuizTotalsInfo> QuizTotalsList, int mode, string dataTimeSuffix)
         {

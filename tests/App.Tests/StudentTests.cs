@@ -213,6 +213,12 @@ namespace App.Tests
 			Assert.True(Stage.Until(() => SlideManager.Instance.GetLoader().GetSlideNumber() == 1));
 		}
 
+		/// <summary>The teacher's ink (IN 4, receiver 1) as the server relays it: one red stroke.</summary>
+		static void RelayTeachersInk()
+		{
+			Relay(4, b => { byte[] ink = Stroke(DrawColors.DRAW_RED_COLOR); b.AddUnicode("Teacher"); b.AddUnicode("ink"); b.Add(1); b.Add(1); b.AddLargeArray(ink, 0, (uint)ink.Length); });
+		}
+
 		/// <summary>The draw states a teacher's pen would send: one stroke across the slide.</summary>
 		static byte[] Stroke(Color32 color)
 		{
@@ -362,7 +368,7 @@ namespace App.Tests
 		{
 			Join();
 			// The teacher's ink, which the server relays to the students too, does not take the student's canvas.
-			Relay(4, b => { byte[] ink = Stroke(DrawColors.DRAW_RED_COLOR); b.AddUnicode("Teacher"); b.AddUnicode("ink"); b.Add(1); b.Add(1); b.AddLargeArray(ink, 0, (uint)ink.Length); });
+			RelayTeachersInk();
 			Engine.RunFor(0.3f);
 			Relay(5, b => { b.AddUnicode(Lesson.Slide(1)); b.AddUnicode(""); b.Add(7); b.Add(60); b.Add(0); b.Add(1); b.Add(0); });
 			Assert.True(Shows("Send answer"));
@@ -429,7 +435,7 @@ namespace App.Tests
 			Join();
 			Relay(29, b => b.Add(true));
 			Assert.True(Gone("Quiz hasn't been started"));
-			Relay(4, b => { byte[] ink = Stroke(DrawColors.DRAW_RED_COLOR); b.AddUnicode("Teacher"); b.AddUnicode("ink"); b.Add(1); b.Add(1); b.AddLargeArray(ink, 0, (uint)ink.Length); });
+			RelayTeachersInk();
 			Assert.True(Drawn("RemoteDrawObject"));
 			Relay(13, b => { b.Add(true); b.Add(0.5f); b.Add(0.5f); });
 			Assert.True(Stage.Until(() => Engine.Screen.Any(i => i.Image == "common/skins/GUISkinCursor" && i.X > 300 && i.X < 700)));

@@ -420,9 +420,9 @@ namespace Assets {
             ushort currSlide = presentation.GetSlideNumber();
             // Screen x of the current thumbnail in the strip. For example, with a gap of 5, width
             // 109, slide 3 and no scroll: 5 + 2 * 114 = 233.
-            float temp = _sb1.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
+            float slideX = _sb1.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
                 (currSlide - 1) * (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap);
-            Debug.Log(temp);
+            Debug.Log(slideX);
             float t1 = Screen.width - (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap);
             float t2 = Screen.width - (0.5f * _slideSwitcherScrollViewSlideHorGap + currSlide *
                 (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap));
@@ -430,14 +430,14 @@ namespace Assets {
             // If the thumbnail runs past the right edge, scroll so it ends at the screen edge. If
             // it is left of 0, scroll so it starts at the left edge. Otherwise leave the strip
             // alone.
-            if (temp > Screen.width - (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap))
+            if (slideX > Screen.width - (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap))
             {
                 Debug.Log("t1 = " + t1);
                 Debug.Log("t2 = " + t2);
                 _sb1.GoToX(Screen.width - (0.5f * _slideSwitcherScrollViewSlideHorGap + currSlide *
                     (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap)));
             }
-            else if (temp < 0)
+            else if (slideX < 0)
             {
                 _sb1.GoToX(-(0.5f * _slideSwitcherScrollViewSlideHorGap + (currSlide - 1) *
                     (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap)));
@@ -684,10 +684,10 @@ namespace Assets {
             // Scroll limit of the thumbnail strip: content width minus screen width, never below
             // 0. For example, with 10 slides at 114 each plus a 5 gap on 1024: 5 + 1140 - 1024 =
             // 121, so minScrollX = -121.
-            float slideSwitcherScrollViewSlideHorGap = _slideSwitcherScrollViewSlideHorGap +
+            float scrollLimit = _slideSwitcherScrollViewSlideHorGap +
                 presentation.slideCount * (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap) - Screen.width;
-            if (slideSwitcherScrollViewSlideHorGap < 0) slideSwitcherScrollViewSlideHorGap = 0;
-            _sb1.minScrollX = -slideSwitcherScrollViewSlideHorGap;
+            if (scrollLimit < 0) scrollLimit = 0;
+            _sb1.minScrollX = -scrollLimit;
 
         }
 
@@ -740,9 +740,9 @@ namespace Assets {
 
                     for (ushort slideNum = 1; slideNum <= presentation.slideCount; slideNum++)
                     {
-                        float slideSwitcherScrollViewSlideHorGap = _sb1.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
+                        float slideX = _sb1.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
                             (slideNum - 1) * (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap);
-                        var b = new Rect(slideSwitcherScrollViewSlideHorGap, 0, _slideSwitcherScrollViewSlideWidth, _slideSwitcherScrollViewSlideHeight);
+                        var b = new Rect(slideX, 0, _slideSwitcherScrollViewSlideWidth, _slideSwitcherScrollViewSlideHeight);
 
                         // Thumbnails wholly outside the screen are skipped, so the cost does not
                         // grow with the slide count.

@@ -70,7 +70,7 @@ namespace Assets {
         // for invisible texture preview
         private Texture2D _t2DEmpty;
 
-        private ScrollBase _sb1, _sb2;
+        private ScrollBase _slideSwitcherScroll, _slideScroll;
 
         private Rect _rectSlideLeft, _rectSlideRight;
         private GUISkin _skinSlideLeft, _skinSlideRight;
@@ -151,14 +151,14 @@ namespace Assets {
             _rectSlideLeft.y = y;
             _rectSlideRight.y = y;
 
-            _sb2 = new ScrollBase(_slideScrollRect)
+            _slideScroll = new ScrollBase(_slideScrollRect)
             {
                 maxScrollX = Screen.width,
                 minScrollX = -Screen.width,
                 touchUp = TouchUp,
                 touchDown = TouchDown
             };
-            _sb1 = new ScrollBase(_slideSwitcherBoxRect);
+            _slideSwitcherScroll = new ScrollBase(_slideSwitcherBoxRect);
             
             _slideWidth = Screen.width;
 
@@ -237,7 +237,7 @@ namespace Assets {
         // Update is called once per frame
         private void Update()
         {
-            _sb2.Update();
+            _slideScroll.Update();
             // Zoom and pan are taken before ScrollSlide, which places the slides at normal size.
             if (!presentationLeftPanel.bActPen && !presentationLeftPanel.bActPointer)
                 _scaleObjects.Update();
@@ -288,7 +288,7 @@ namespace Assets {
             // drawn.
             if (presentation.state == 0)
             {
-                _sb1.Update();
+                _slideSwitcherScroll.Update();
             }
 
             if(_bLoadFirstSlide)
@@ -329,8 +329,8 @@ namespace Assets {
             if (_slideLoader == null) return;
 
             // An empty rectangle off screen disables slide swiping without removing the scroller.
-            _sb2.SetActiveRect(CanBeScroll() ? _slideScrollRect : new Rect(-1, -1, 0, 0));
-            deltaDrag = _sb2.GetScrollX();
+            _slideScroll.SetActiveRect(CanBeScroll() ? _slideScrollRect : new Rect(-1, -1, 0, 0));
+            deltaDrag = _slideScroll.GetScrollX();
 
             // hp is the drag as a fraction of the screen width, and slide objects are placed one
             // unit apart. For example, a drag of -512 on a 1024-wide screen gives hp = -0.5, half
@@ -342,12 +342,12 @@ namespace Assets {
             if (curSlideNum >= presentation.slideCount && hp < 0)
             {
                 deltaDrag = 0;
-                _sb2.GoToX(0);
+                _slideScroll.GoToX(0);
             }
             if (curSlideNum <= 1 && hp > 0)
             {
                 deltaDrag = 0;
-                _sb2.GoToX(0);
+                _slideScroll.GoToX(0);
             }
 
             if (_scaleObjects.IsNormalSize())
@@ -398,20 +398,20 @@ namespace Assets {
             if (_prevPressDelta > deltaDrag)
             {
                 LoadNextSlide();
-                _sb2.GoToXInstant(deltaDrag + _slideWidth);
+                _slideScroll.GoToXInstant(deltaDrag + _slideWidth);
                 ScrollToCurrSlide();
             }
             else if (_prevPressDelta < deltaDrag)
             {
                 LoadPrevSlide();
-                _sb2.GoToXInstant(deltaDrag - _slideWidth);
+                _slideScroll.GoToXInstant(deltaDrag - _slideWidth);
                 ScrollToCurrSlide();
             }
             // Snap back only once the finger is lifted; during a drag the scroller keeps following
             // the touch.
-            if (!_sb2.draggedNow)
+            if (!_slideScroll.draggedNow)
             {
-                _sb2.GoToX(0);
+                _slideScroll.GoToX(0);
             }
         }
 
@@ -420,7 +420,7 @@ namespace Assets {
             ushort currSlide = presentation.GetSlideNumber();
             // Screen x of the current thumbnail in the strip. For example, with a gap of 5, width
             // 109, slide 3 and no scroll: 5 + 2 * 114 = 233.
-            float slideX = _sb1.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
+            float slideX = _slideSwitcherScroll.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
                 (currSlide - 1) * (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap);
             Debug.Log(slideX);
             float t1 = Screen.width - (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap);
@@ -434,12 +434,12 @@ namespace Assets {
             {
                 Debug.Log("t1 = " + t1);
                 Debug.Log("t2 = " + t2);
-                _sb1.GoToX(Screen.width - (0.5f * _slideSwitcherScrollViewSlideHorGap + currSlide *
+                _slideSwitcherScroll.GoToX(Screen.width - (0.5f * _slideSwitcherScrollViewSlideHorGap + currSlide *
                     (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap)));
             }
             else if (slideX < 0)
             {
-                _sb1.GoToX(-(0.5f * _slideSwitcherScrollViewSlideHorGap + (currSlide - 1) *
+                _slideSwitcherScroll.GoToX(-(0.5f * _slideSwitcherScrollViewSlideHorGap + (currSlide - 1) *
                     (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap)));
             }
         }
@@ -687,7 +687,7 @@ namespace Assets {
             float scrollLimit = _slideSwitcherScrollViewSlideHorGap +
                 presentation.slideCount * (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap) - Screen.width;
             if (scrollLimit < 0) scrollLimit = 0;
-            _sb1.minScrollX = -scrollLimit;
+            _slideSwitcherScroll.minScrollX = -scrollLimit;
 
         }
 
@@ -740,7 +740,7 @@ namespace Assets {
 
                     for (ushort slideNum = 1; slideNum <= presentation.slideCount; slideNum++)
                     {
-                        float slideX = _sb1.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
+                        float slideX = _slideSwitcherScroll.GetScrollX() + _slideSwitcherScrollViewSlideHorGap +
                             (slideNum - 1) * (_slideSwitcherScrollViewSlideWidth + _slideSwitcherScrollViewSlideHorGap);
                         var b = new Rect(slideX, 0, _slideSwitcherScrollViewSlideWidth, _slideSwitcherScrollViewSlideHeight);
 
@@ -776,7 +776,7 @@ namespace Assets {
                         if (GUI.Button(b, string.Empty, _guiSkinSlideBtn.button))
                         {
                             // A click that ends a strip drag is not treated as a slide choice.
-                            if (!_sb1.moving)
+                            if (!_slideSwitcherScroll.moving)
                             {
                                 OnSlideChange(slideNum);
                             }

@@ -885,20 +885,20 @@ namespace Assets
 
             Color32 lineColor = new Color32(55, 55, 55, 255);
             Vector2 p1 = new Vector2(_backMovingGroupRect.rect.x, _backMovingGroupRect.rect.y);
-            Vector2 _p1 = new Vector2(_backMovingGroupRect.rect.x + _backMovingGroupRect.rect.width, _backMovingGroupRect.rect.y );
-            Drawing.DrawLine( p1, _p1,  lineColor, 1f  );
+            Vector2 p2 = new Vector2(_backMovingGroupRect.rect.x + _backMovingGroupRect.rect.width, _backMovingGroupRect.rect.y );
+            Drawing.DrawLine( p1, p2,  lineColor, 1f  );
 
             p1 = new Vector2(_backMovingGroupRect.rect.x, _backMovingGroupRect.rect.y + _backMovingGroupRect.rect.height );
-            _p1 = new Vector2(_backMovingGroupRect.rect.x + _backMovingGroupRect.rect.width, _backMovingGroupRect.rect.y + _backMovingGroupRect.rect.height );
-            Drawing.DrawLine( p1, _p1,  lineColor, 1f  );
+            p2 = new Vector2(_backMovingGroupRect.rect.x + _backMovingGroupRect.rect.width, _backMovingGroupRect.rect.y + _backMovingGroupRect.rect.height );
+            Drawing.DrawLine( p1, p2,  lineColor, 1f  );
 
             p1 = new Vector2( _backMovingGroupRect.rect.x, _backMovingGroupRect.rect.y );
-            _p1 = new Vector2( _backMovingGroupRect.rect.x, _backMovingGroupRect.rect.y + _backMovingGroupRect.rect.height );
-            Drawing.DrawLine( p1, _p1, lineColor, 1f  );
+            p2 = new Vector2( _backMovingGroupRect.rect.x, _backMovingGroupRect.rect.y + _backMovingGroupRect.rect.height );
+            Drawing.DrawLine( p1, p2, lineColor, 1f  );
 
             p1 = new Vector2(_backMovingGroupRect.rect.x + _backMovingGroupRect.rect.width, _backMovingGroupRect.rect.y );
-            _p1 = new Vector2(_backMovingGroupRect.rect.x + _backMovingGroupRect.rect.width, _backMovingGroupRect.rect.y + _backMovingGroupRect.rect.height );
-            Drawing.DrawLine( p1, _p1,  lineColor, 1f );
+            p2 = new Vector2(_backMovingGroupRect.rect.x + _backMovingGroupRect.rect.width, _backMovingGroupRect.rect.y + _backMovingGroupRect.rect.height );
+            Drawing.DrawLine( p1, p2,  lineColor, 1f );
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace Assets {
         private float _angle;
 
         private const int _SLIDE_SWITCHER_BOX_HEIGHT = 92;
-        private const int _SLIDE_SWITCHER_BOX_Y = 768 - _SLIDE_SWITCHER_BOX_HEIGHT;
+        private const int _SLIDE_SWITCHER_BOX_Y = _INIT_SCREEN_HEIGHT - _SLIDE_SWITCHER_BOX_HEIGHT;
         private Rect _slideSwitcherBoxRect;
         private Rect _slidePreloaderRect;
         private const int _SLIDE_SWITCHER_SCROLL_VERT_GAP = 5;
@@ -221,7 +221,7 @@ namespace Assets {
             presentation.questionID = cmd.GetQuestionID();
             CTimer.GetInstance().SetTimeLimit(cmd.GetTimeout());
             CTimer.GetInstance().RestartTimer();
-            presentation.state = 2;
+            presentation.state = presentation.TEACHER_QUESTION_STATE;
         }
 
         /// <summary>
@@ -286,7 +286,7 @@ namespace Assets {
 
             // The thumbnail strip only scrolls in normal state 0, the only state in which it is
             // drawn.
-            if (presentation.state == 0)
+            if (presentation.state == presentation.TEACHER_START_STATE)
             {
                 _slideSwitcherScroll.Update();
             }
@@ -316,7 +316,7 @@ namespace Assets {
                 || presentationLeftPanel.bActMoney 
                 || presentationLeftPanel.bActQuestion 
                 || presentationLeftPanel.bActRating
-                || presentation.state != 0
+                || presentation.state != presentation.TEACHER_START_STATE
                 || !_scaleObjects.IsNormalSize())
             {
                 return false;
@@ -704,7 +704,7 @@ namespace Assets {
                 && !presentationLeftPanel.bActRating
                 && !presentationLeftPanel.bActStickers
                 && !presentationLeftPanel.bActShowMessages
-                && presentation.state == 0
+                && presentation.state == presentation.TEACHER_START_STATE
                 && !ExitWnd.Instance.IsShow()
                 && _slideLoader != null) //show preloader
             {
@@ -722,7 +722,7 @@ namespace Assets {
 
         private void GUIMainSlides()
         {
-            if (presentation.state == 0)
+            if (presentation.state == presentation.TEACHER_START_STATE)
             {
                 Monitor.Enter(_slidePreviewTextures);
                 try

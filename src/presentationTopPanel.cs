@@ -234,11 +234,11 @@ public class presentationTopPanel : MonoBehaviour
             && Application.loadedLevelName == "loadPresentationFindFile")
             return true;
         
-        if (presentation.state == 5 ||
+        if (presentation.state == presentation.TEACHER_QUESTION_SHOW_RATING_STATE ||
             presentationLeftPanel.bActRating == true ||
             presentationLeftPanel.bActMoney == true ||
             presentationLeftPanel.bActHelp == true ||
-            presentation.state == 1)
+            presentation.state == presentation.TEACHER_QUESTION_START_STATE)
             return true;
 
         return false;
@@ -307,7 +307,7 @@ public class presentationTopPanel : MonoBehaviour
                 if (presentationLeftPanel.bActQuestion)
                 {
                     presentationLeftPanel.bActQuestion = false;
-                    presentation.state = 0;
+                    presentation.state = presentation.TEACHER_START_STATE;
 
                     // Drawing on the slide is switched back on once the question panel closes.
                     GameObject.Find("touchDraw").GetComponent<TouchDrawerTeacher>().SetEnabled(true); 
@@ -318,7 +318,7 @@ public class presentationTopPanel : MonoBehaviour
                 }
                 else
                 {
-                    presentation.state = 0;
+                    presentation.state = presentation.TEACHER_START_STATE;
                     presentationLeftPanel.bActQuestion = false;
                 }
 
@@ -586,7 +586,7 @@ public class presentationTopPanel : MonoBehaviour
         {
             // In projector state 16 the back arrow is shown instead of exit, but both open the
             // same exit dialog.
-            if (presentation.state == 16)
+            if (presentation.state == presentation.PROJECTOR_SHOW_RATING_STATE)
             {
                 if (m_backBtn.DrawButton(m_backButtonRect, "Teacher/img/login/b_back"))
                 {

@@ -183,7 +183,7 @@ namespace Assets {
 
                 // Students are sent slide 1 before the local loader starts, so both sides open on
                 // the same slide.
-                var slidePath = presentation.GetSlidePath((ushort)1);
+                var slidePath = presentation.GetSlidePath(1);
                 _participator.GetTestsSession().SendShowSlide(slidePath);
 
                 _slideLoader.SetSlideObjects(_currSlide, _prevSlide, _nextSlide);

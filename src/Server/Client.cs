@@ -92,7 +92,7 @@ namespace Assets.Server
 		
 		protected UInt64 sessionID = 0;
 
-		private Int64 _ticks = (Int64)0;
+		private Int64 _ticks = 0;
 		#endregion
 		
 		#region Constructors and destructor

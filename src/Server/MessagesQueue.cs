@@ -60,7 +60,7 @@ public class MessagesQueue
 			var i = 0;
 			while(i < m_messages.Count)
 			{
-				var hash = m_messages[i] as Hashtable;
+				var hash = m_messages[i];
 				var mType = (byte)hash["messageType"];
 				if(mType == (byte)DataBuffer.MESSAGE_TYPE.UPLOAD_FILE_PART_OUT)
 					m_messages.RemoveAt(i);
@@ -105,7 +105,7 @@ public class MessagesQueue
     public void RemoveMessage(ushort messageID) {
         lock(m_messages) {
             for(int i=0; i<m_messages.Count; i++) {
-                var ht = m_messages[i] as Hashtable;
+                var ht = m_messages[i];
                 var mID = (ushort)ht["messageID"];
                 if(mID == messageID) {
                     m_messages.RemoveAt(i);
@@ -122,7 +122,7 @@ public class MessagesQueue
     public void ResendAllMessages(TestsSession session) {
         lock(m_messages) {
             for(int i=0; i<m_messages.Count; i++) {
-                var ht = m_messages[i] as Hashtable;
+                var ht = m_messages[i];
                 var mType = (byte)ht["messageType"];
                 var mID = (ushort)ht["messageID"];
                 var outPacket = (DataBuffer)ht["outPacket"];

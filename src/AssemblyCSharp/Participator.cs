@@ -734,7 +734,7 @@ namespace AssemblyCSharp
 
 				// The disconnect window appears only after the problem has lasted over 5 seconds,
 				// so short drops stay hidden.
-				if (m_netProblemTimer.isNetProblem && delta.TotalSeconds > 5)
+				if (m_netProblemTimer.isNetProblem && delta.TotalSeconds > HIDDEN_RECONNECT_INTERVAL)
 					Assets.Teacher.scripts.presentation.ShowDisconnectWindow (); 
 				else 
 					Assets.common.DisconnectWindow.isDisconnected = false;

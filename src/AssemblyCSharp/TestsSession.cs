@@ -196,7 +196,7 @@ namespace AssemblyCSharp
             aInMessageHandlers[IN_STICKER_EDIT] = OnStickerEdit;
             aInMessageHandlers[IN_STICKER_UPDATE] = OnStickerUpdate;
             aInMessageHandlers[IN_SEND_MESSAGE_TO_TEACHER] = OnSendMessageToTeacher;
-            aInMessageHandlers[OUT_MESSAGE_FEEDBACK_STARTED] = OnMessageFeedbackActivate;
+            aInMessageHandlers[IN_MESSAGE_FEEDBACK_STARTED] = OnMessageFeedbackActivate;
             aInMessageHandlers[IN_SHOW_MESSAGES_ON_PROJECTOR] = OnShowMessagesOnProjector;
             aInMessageHandlers[IN_SCROLLED_MESSAGES_VALUE] = OnMessagesScroll;
             aInMessageHandlers[IN_SHOW_ONE_MESSAGE_ON_PROJECTOR] = OnShowOneMessageOnProjector;

@@ -407,17 +407,16 @@ namespace Assets.Teacher.scripts
         }
 
         /// <summary>
-        /// A size fits when the screen minus 10 is smaller than the slide in both directions. The
-        /// 10 is PROJECTOR_START_STATE used as a margin.
+        /// A size fits when the screen minus 10 is smaller than the slide in both directions.
         /// </summary>
         private static bool CheckSlideSize(SlideSize slideSize)
         {   
             SlideSizeDimensions actualSlideSize = GetSlideSizeDimensions(slideSize);
 
             return
-                common.draw.DrawSizeShared.Instance.GetScreenWidth() - PROJECTOR_START_STATE
+                common.draw.DrawSizeShared.Instance.GetScreenWidth() - 10
                     < actualSlideSize.width &&
-                common.draw.DrawSizeShared.Instance.GetScreenHeight() - PROJECTOR_START_STATE
+                common.draw.DrawSizeShared.Instance.GetScreenHeight() - 10
                     < actualSlideSize.height;
         }
 

@@ -36,7 +36,7 @@ namespace Assets.Teacher.scripts
             // Runs every frame. While presentation.state is 3, answers that arrived since the last
             // frame are drawn onto the check layer. Each answer is drawn once, tracked by
             // alreadyDrawed.
-            if (presentation.state == 3)
+            if (presentation.state == presentation.TEACHER_QUESTION_END_STATE)
             {
                 //отображение ответов для выделения зон
                 presentation.ShowObject("studentForCheckDraw", true);
@@ -119,7 +119,7 @@ namespace Assets.Teacher.scripts
             // The teacher's zone state is sent before the state switches to 32, so it goes out
             // once per first completion.
             Participator.Instance.GetTestsSession().SendTecherSelectedZonesBinaryState(gen.GetBuffer(), gen.GetBufferSize());
-            presentation.state = 32; //переходим к окну рейтингов
+            presentation.state = presentation.TEACHER_QUESTION_SHOW_RESULT_STATE; //переходим к окну рейтингов
         }
 		
 		/// <summary>

@@ -143,7 +143,7 @@ namespace Assets.Teacher.scripts
 				// Teacher only: reset the participator and the state manager, then create the
 				// uploader. onUploaderLoginSuccess starts the actual upload once the uploader has
 				// logged in.
-				Participator.KillInstanceIfNeeded(4);
+				Participator.KillInstanceIfNeeded(TestsSession.TYPE_UPLOADER);
 				Assets.common.BinaryStateManager.KillInstance();
 				Assets.Student.Login.CreateUploader(new EventHandler(onUploaderLoginSuccess), new EventHandler(onUploaderLoginFailed));
 			}
@@ -183,7 +183,7 @@ namespace Assets.Teacher.scripts
 			
 			// With presentation.state 102, this scene's own camera and audio listener are switched
 			// off.
-			if (presentation.state == 102)
+			if (presentation.state == presentation.PROJECTOR_LOAD_PRESENT_STATE)
 			{
 				GameObject customMainCamera = GameObject.Find("Main Camera Load");
 				customMainCamera.GetComponent<AudioListener>().enabled = false;
@@ -362,11 +362,11 @@ namespace Assets.Teacher.scripts
                 }
 				// On the projector with presentation.state 102, state 101 is set after a path
 				// arrives. The first slide is sent only when this screen did the upload.
-				if (presentation.IsProjector() && presentation.state == 102 && presentation.curPresentPath != string.Empty)
+				if (presentation.IsProjector() && presentation.state == presentation.PROJECTOR_LOAD_PRESENT_STATE && presentation.curPresentPath != string.Empty)
 				{
 					if (bMineLoaded)
                         m_participator.GetTestsSession().SendShowSlide(presentation.GetSlidePath(1));
-					presentation.state = 101;
+					presentation.state = presentation.PROJECTOR_LOAD_END_PRESENT_STATE;
 				}
 				bMineLoaded = false;
 			}
@@ -526,7 +526,7 @@ namespace Assets.Teacher.scripts
             || Application.platform == RuntimePlatform.WindowsEditor
             || Application.platform == RuntimePlatform.WindowsPlayer
             || Application.platform == RuntimePlatform.OSXPlayer
-            || presentation.state == 102)
+            || presentation.state == presentation.PROJECTOR_LOAD_PRESENT_STATE)
             return false;
 
             return true;
@@ -636,7 +636,7 @@ namespace Assets.Teacher.scripts
             InitStyles();
 			// The load UI is drawn only while presentation.state is 0 or 102. Errors and managed
 			// windows are drawn in every state.
-			if (presentation.state == 102 || presentation.state == 0)
+			if (presentation.state == presentation.PROJECTOR_LOAD_PRESENT_STATE || presentation.state == presentation.TEACHER_START_STATE)
 			{
 				GUI.skin.settings.cursorColor = Color.gray;
 				DrawLoadBuutons();
@@ -937,7 +937,7 @@ namespace Assets.Teacher.scripts
 			case 12:
 				str = Translate.Instance.T("File not found");
 				break;
-			case 13:
+			case presentation.EMPTY_PATH_ERROR:
 				str = Translate.Instance.T("Empty path");
 				break;
 			default:

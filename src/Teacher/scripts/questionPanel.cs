@@ -93,13 +93,13 @@ namespace Assets.Teacher.scripts
                 return;
 
             // fon
-            if (presentation.state != 5 && presentation.state != 107 && presentation.state != 110)
+            if (presentation.state != presentation.TEACHER_QUESTION_SHOW_RATING_STATE && presentation.state != presentation.TEACHER_STICKERS_BOARD_SHOW_STATE && presentation.state != presentation.TEACHER_MESSAGES_SHOW_STATE)
             {
                 GUI.Box(rectBack, string.Empty, m_fonStyle);
             }
             // State 1 draws before the modal check, so the bar still shows while a modal window is
             // open, with preparation marked.
-            if (presentation.state == 1)
+            if (presentation.state == presentation.TEACHER_QUESTION_START_STATE)
             {
                 GUI.Button(rectBtnPodgotovka, Translate.Instance.T("Quizcreation1") + "\n" + Translate.Instance.T("Quizcreation2"), guiSkinBtn12.button);
                 GUI.Button(rectBtnOpros, Translate.Instance.T("Quiz"), guiSkinBtn11.button);
@@ -115,7 +115,7 @@ namespace Assets.Teacher.scripts
                 return;
             }
 
-            if (presentation.state == 2)
+            if (presentation.state == presentation.TEACHER_QUESTION_STATE)
             {
                 if (GUI.Button(rectBtnPodgotovka, Translate.Instance.T("Quizcreation1") + "\n" + Translate.Instance.T("Quizcreation2"), guiSkinBtn11.button))
                 {
@@ -139,7 +139,7 @@ namespace Assets.Teacher.scripts
                 }
             }
 
-            if (presentation.state == 3)
+            if (presentation.state == presentation.TEACHER_QUESTION_END_STATE)
             {
                 if (GUI.Button(rectBtnPodgotovka, Translate.Instance.T("Quizcreation1") + "\n" + Translate.Instance.T("Quizcreation2"), guiSkinBtn11.button))
                 {
@@ -163,7 +163,7 @@ namespace Assets.Teacher.scripts
                 }
             }
 
-            if (presentation.state == 32)
+            if (presentation.state == presentation.TEACHER_QUESTION_SHOW_RESULT_STATE)
             {
                 if (GUI.Button(rectBtnPodgotovka, Translate.Instance.T("Quizcreation1") + "\n" + Translate.Instance.T("Quizcreation2"), guiSkinBtn11.button))
                 {
@@ -189,7 +189,7 @@ namespace Assets.Teacher.scripts
 
             // No background is drawn in state 5, but the buttons are still drawn there, with
             // rating marked.
-            if (presentation.state == 5)
+            if (presentation.state == presentation.TEACHER_QUESTION_SHOW_RATING_STATE)
             {
                 if (GUI.Button(rectBtnPodgotovka, Translate.Instance.T("Quizcreation1") + "\n" + Translate.Instance.T("Quizcreation2"), guiSkinBtn11.button))
                 {

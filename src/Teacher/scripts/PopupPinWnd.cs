@@ -59,7 +59,7 @@ namespace Assets.Teacher.scripts
 
             if(m_keyboard.GetText() != string.Empty)
             {
-                m_otherKeyHandler((System.Object)m_keyboard.GetText(),
+                m_otherKeyHandler(m_keyboard.GetText(),
                     null);
             }
             else

@@ -86,7 +86,7 @@ namespace Assets.Teacher.scripts
 
             if (Application.systemLanguage == SystemLanguage.Russian)
             {
-                if (presentation.state == (int)presentation.testingResult)
+                if (presentation.state == presentation.testingResult)
                 {
                     if (presentationLeftPanel.bActHelp)
                     {
@@ -105,7 +105,7 @@ namespace Assets.Teacher.scripts
             }
             else
             {
-                if (presentation.state == (int)presentation.testingResult)
+                if (presentation.state == presentation.testingResult)
                 {
                     if (presentationLeftPanel.bActHelp)
                     {
@@ -124,7 +124,7 @@ namespace Assets.Teacher.scripts
             }
 
 
-            if (presentation.state == (int)presentation.drawRating)
+            if (presentation.state == presentation.drawRating)
             {
                 if (presentationLeftPanel.bActHelp)
                 {
@@ -138,7 +138,7 @@ namespace Assets.Teacher.scripts
                         byte[] data = ResultKeeper.Instance.ToByteArray();
                         Participator.Instance.GetTestsSession().SendShowRating(data, presentation.questionID);
                         Participator.Instance.GetTestsSession().SendChangeRatingPanel(RatingsBase.m_curPanel);
-                        presentation.state = (int)presentation.testingShowResult;
+                        presentation.state = presentation.testingShowResult;
                     }
                 }
             }
@@ -150,7 +150,7 @@ namespace Assets.Teacher.scripts
 
             if (m_userResultDrawHandlers.Count > 0)
             {
-                int QuestionNumber = (int)presentation.questionID;
+                int QuestionNumber = presentation.questionID;
 
                 TestAnswerContainer answerContainer = FindCurrentAnswerContainer();
                 if (answerContainer != null)
@@ -173,7 +173,7 @@ namespace Assets.Teacher.scripts
 
             // Automatic resends are held back while the teacher is checking or rating, where
             // sending is manual.
-            if (ResultKeeper.Instance.HaveChanges && presentation.state != (int)presentation.testingResult && presentation.state != (int)presentation.drawRating)
+            if (ResultKeeper.Instance.HaveChanges && presentation.state != presentation.testingResult && presentation.state != presentation.drawRating)
             {
                 // The timer starts from the first change seen, not from the latest one.
                 if (!m_needReSendRatingInfo.isNeedUpdate)
@@ -196,7 +196,7 @@ namespace Assets.Teacher.scripts
         /// </summary>
         TestAnswerContainer FindCurrentAnswerContainer()
         {
-            int QuestionNumber = (int)presentation.questionID;
+            int QuestionNumber = presentation.questionID;
 
             if (!m_userResultDrawHandlers.Contains(QuestionNumber))
             {
@@ -259,9 +259,8 @@ namespace Assets.Teacher.scripts
             }
         }
 
-        private void ApplyIncomingPacket(BinaryStateChangedIn aPacketIn)
+        private void ApplyIncomingPacket(BinaryStateChangedIn incoming)
         {
-            BinaryStateChangedIn incoming = (BinaryStateChangedIn)aPacketIn;
             BinaryStateParser stateParser = new BinaryStateParser(incoming.GetData(), 0, (int)incoming.GetSize());
             if (!stateParser.Analyse())
             {

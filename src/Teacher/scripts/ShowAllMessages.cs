@@ -19,7 +19,7 @@ namespace Assets.Teacher.scripts
 		public void OnClick()
 		{
 			// Toggling is blocked while results are shown to students.
-			if (presentation.state == (int)presentation.testingShowResult)
+			if (presentation.state == presentation.testingShowResult)
 			{
 				return;
 			}

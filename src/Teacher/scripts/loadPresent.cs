@@ -131,7 +131,7 @@ namespace Assets.Teacher.scripts
 				fileBrowser = new Assets.FileBrowser.Script.FileBrowser();
 			}
 			
-			guiTopBox = Resources.Load<GUISkin>("Teacher/skins/GUISkinBlueBox") as GUISkin;
+			guiTopBox = Resources.Load<GUISkin>("Teacher/skins/GUISkinBlueBox");
 			
 			m_allPresentationDataLoaded = false;
 			m_previewLoader = null;
@@ -190,21 +190,21 @@ namespace Assets.Teacher.scripts
 				customMainCamera.GetComponent<Camera>().enabled = false;
 			}
 			
-			guiSkinEditKey = Resources.Load<GUISkin>("Student/skins/GUISkinEditKey") as GUISkin;
-			guiRedError = Resources.Load<GUISkin>("Teacher/skins/GUISkinRedError") as GUISkin;
-			guiRedBox = Resources.Load<GUISkin>("Teacher/skins/GUISkinRedBox") as GUISkin;
+			guiSkinEditKey = Resources.Load<GUISkin>("Student/skins/GUISkinEditKey");
+			guiRedError = Resources.Load<GUISkin>("Teacher/skins/GUISkinRedError");
+			guiRedBox = Resources.Load<GUISkin>("Teacher/skins/GUISkinRedBox");
 			
-			m_loadDemoTex = Resources.Load<Texture2D>("common/img/b_loadDemo") as Texture2D;
-			m_copyLinkHelpTex = Resources.Load<Texture2D>(Translate.Instance.T("common/img/ipad_dropbox_en")) as Texture2D;
+			m_loadDemoTex = Resources.Load<Texture2D>("common/img/b_loadDemo");
+			m_copyLinkHelpTex = Resources.Load<Texture2D>(Translate.Instance.T("common/img/ipad_dropbox_en"));
 			if (presentation.IsProjector())
 			{
-				popupWndPart1Skin = Resources.Load<GUISkin>("Proektor/skins/GUISkinProektorPopupWndPart1") as GUISkin;
-				guiCloseRed = Resources.Load<GUISkin>("Proektor/skins/guiKeyBoxClose") as GUISkin;
+				popupWndPart1Skin = Resources.Load<GUISkin>("Proektor/skins/GUISkinProektorPopupWndPart1");
+				guiCloseRed = Resources.Load<GUISkin>("Proektor/skins/guiKeyBoxClose");
 			}
 			else
 			{
-				popupWndPart1Skin = Resources.Load<GUISkin>("common/skins/GUISkinPopupEditWndPart1") as GUISkin;
-				guiFonLoad = Resources.Load<GUISkin>("common/skins/GUISkinPopupEditWndPart2") as GUISkin;
+				popupWndPart1Skin = Resources.Load<GUISkin>("common/skins/GUISkinPopupEditWndPart1");
+				guiFonLoad = Resources.Load<GUISkin>("common/skins/GUISkinPopupEditWndPart2");
 			}
 
             // Must run after the skins and the projector or teacher rectangles above are set,
@@ -399,7 +399,7 @@ namespace Assets.Teacher.scripts
 				PlayerPrefs.SetString("teacherLastPresent", presentation.curPresentPath);
 				PlayerPrefs.SetString("teacherLastPresentName", presentation.presentationName);
 				PlayerPrefs.SetString("teacherLastPresentDate", presentDate);
-				PlayerPrefs.SetInt("teacherLastPresentSlideCount", (int)presentation.slideCount);
+				PlayerPrefs.SetInt("teacherLastPresentSlideCount", presentation.slideCount);
 				PlayerPrefs.Save();
 				m_participator.GetTestsSession().SendConfirmUploadFile(presentation.curPresentPath);
                 GlobalManager.isNeedLoad = true;

@@ -5,7 +5,7 @@ namespace Assets.Teacher.scripts
 {
 	public class PreviewSlideTask : SlideTaskBase
 	{	
-		protected PreviewSlideManager cf = PreviewSlideManager.Instance; 
+		protected PreviewSlideManager previewSlideManager = PreviewSlideManager.Instance; 
 		
 		public PreviewSlideTask () {}
 
@@ -14,12 +14,12 @@ namespace Assets.Teacher.scripts
 			
 			// One preview is requested at a time: a new one starts only when the last has finished
 			// and the timeout check allows it.
-			if  ( (bRunning) && (!cf.IsAllLoaded()) && (!cf.IsLoadingSlide()) )
+			if  ( (bRunning) && (!previewSlideManager.IsAllLoaded()) && (!previewSlideManager.IsLoadingSlide()) )
 			{
 				if (!CheckTimeout()) return;
 				
 				// выполняемое
-				curSlide = cf.GetNumSlideForLoading ();
+				curSlide = previewSlideManager.GetNumSlideForLoading ();
 				// A number of 0 or less means no slide is waiting, so nothing is loaded.
 				if (curSlide > 0)
 				{

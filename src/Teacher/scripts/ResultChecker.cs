@@ -16,7 +16,7 @@ namespace Assets.Teacher.scripts
         {
             public int x;
             public int y;
-            public Coords(int p1, int p2) { x = p1; y = p2; }
+            public Coords(int aX, int aY) { x = aX; y = aY; }
         }
 
         #region public

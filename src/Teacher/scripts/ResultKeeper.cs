@@ -24,8 +24,8 @@ namespace Assets.Teacher.scripts
 		List<StudentTestsResult> studentList = new List<StudentTestsResult>();
 		FirstPassList firstPassList = new FirstPassList();
 		
-		CompareStudentResults comparer1 = new CompareStudentResults();
-    	CompareStudentLastResults comparer1Last = new CompareStudentLastResults();
+		CompareStudentResults resultsComparer = new CompareStudentResults();
+    	CompareStudentLastResults lastResultsComparer = new CompareStudentLastResults();
 
         public bool HaveChanges
         {
@@ -325,11 +325,11 @@ namespace Assets.Teacher.scripts
 			if ( aNormalRating )
 			{
 				// Sorting happens outside the lock on the copy, so callers may reorder it freely.
-				list.Sort(0, list.Count, comparer1);
+				list.Sort(0, list.Count, resultsComparer);
 			}
 			else
 			{
-				list.Sort(0, list.Count, comparer1Last);
+				list.Sort(0, list.Count, lastResultsComparer);
 			}
 			
 			return list;
@@ -524,7 +524,7 @@ namespace Assets.Teacher.scripts
 			lock (lockThis)
 			{
 				List<StudentTestsResult> before = new List<StudentTestsResult>(studentList);
-				studentList.Sort(0, studentList.Count, comparer1);
+				studentList.Sort(0, studentList.Count, resultsComparer);
 				firstPassList.Renumber(before.ConvertAll(student => studentList.IndexOf(student)));
 			}
 		}

@@ -36,7 +36,7 @@ namespace Assets.Teacher.scripts
 		public GUISkin line;
 
 		private Rect rectBtnPointer= new Rect(0, 46, 50, 50);
-		private Rect rectBtn2 = new Rect(0, 95, 50, 50);
+		private Rect rectBtnPen = new Rect(0, 95, 50, 50);
 		private Rect rectBtnC1 = new Rect(rectBtnBase);
 		private Rect rectBtnC2 = new Rect(0, 188, 50, 30);
 		private Rect rectBtnC3 = new Rect(0, 226, 50, 30);
@@ -47,7 +47,7 @@ namespace Assets.Teacher.scripts
 		private Rect rectBtnT = new Rect(0, 439, 50, 50);
 		private Rect toggleRect = new Rect(0, 480, 50, 50);
 		private Rect rectBtnPointerLine = new Rect(10, 95, 30, 1);
-		private Rect rectBtn2Line = new Rect(10, 143, 30, 1);
+		private Rect rectBtnPenLine = new Rect(10, 143, 30, 1);
 		private Rect rectBtnC5Line = new Rect(10, 339, 30, 1);
 		private Rect rectBtnEyeLine = new Rect(10, 387, 30, 1);
 		private Rect rectBtnStickerLine = new Rect(10, 438, 30, 1);
@@ -263,7 +263,7 @@ namespace Assets.Teacher.scripts
 			m_scl.GetScaleRect(ANCHOR.CENTER, ANCHOR.CENTER, ref rectMsgPath, true);
 
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnPointer, true);
-			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtn2, true);
+			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnPen, true);
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnC1, true);
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnC2, true);
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnC3, true);
@@ -274,7 +274,7 @@ namespace Assets.Teacher.scripts
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnT, true);
 
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnPointerLine, true);
-			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtn2Line, true);
+			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnPenLine, true);
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnC5Line, true);
 			m_scl.GetScaleRect(ANCHOR.LEFT, ANCHOR.TOP, ref rectBtnLLine, true);
 
@@ -740,7 +740,7 @@ namespace Assets.Teacher.scripts
 
 					if (bActPen)
 					{
-						if (GUI.Button(rectBtn2, "", rectBtnPenActSkin.button))
+						if (GUI.Button(rectBtnPen, "", rectBtnPenActSkin.button))
 						{
 							bActPen = false;
                             ChangeSlideListMode();
@@ -748,7 +748,7 @@ namespace Assets.Teacher.scripts
 					}
 					else
 					{
-						if (GUI.Button(rectBtn2, "", rectBtnPenSkin.button))
+						if (GUI.Button(rectBtnPen, "", rectBtnPenSkin.button))
 						{
 							bActPen = true;
 							bActPointer = false;
@@ -967,11 +967,11 @@ namespace Assets.Teacher.scripts
 
 					if (bActPen)
 					{
-						GUI.Button(rectBtn2, string.Empty, rectBtnPenActSkin.button);
+						GUI.Button(rectBtnPen, string.Empty, rectBtnPenActSkin.button);
 					}
 					else
 					{
-						GUI.Button(rectBtn2, string.Empty, rectBtnPenSkin.button);
+						GUI.Button(rectBtnPen, string.Empty, rectBtnPenSkin.button);
 					}
 
                     GUI.Button(rectBtnC1, string.Empty, rectBtnC1Skin.button);
@@ -1005,7 +1005,7 @@ namespace Assets.Teacher.scripts
 					GUI.Toggle(toggleRect, activeToggle, " ", guiSkinToggle.toggle);
 				}
 
-				GUI.Box(rectBtn2Line, string.Empty, line.box);
+				GUI.Box(rectBtnPenLine, string.Empty, line.box);
 				GUI.Box(rectBtnC5Line, string.Empty, line.box);
 				GUI.Box(rectBtnPointerLine, string.Empty, line.box);
 				GUI.Box(rectBtnEyeLine, string.Empty, line.box);

@@ -36,7 +36,7 @@ namespace Assets.Student
             // is cleared before this screen uses it.
             GlobalManager.ResetAllManagersIfNeeded();
 
-			Teacher.scripts.presentation.state = 104;														 
+			Teacher.scripts.presentation.state = presentation.STUDENT_START_STATE;														 
             // Keeps the screen on so the device does not sleep while it waits for a lesson.
             Screen.sleepTimeout = SleepTimeout.NeverSleep;
 

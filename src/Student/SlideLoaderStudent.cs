@@ -92,7 +92,7 @@ namespace Assets.Student
             // This is set on every start whatever the mode, so the check above never changes the
             // result.
             bChangeMode = true;
-            presentation.state = 104;
+            presentation.state = presentation.STUDENT_START_STATE;
 
 			questionID = packetIn.GetQuestionID();
 			question = string.Empty;

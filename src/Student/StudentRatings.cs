@@ -134,7 +134,7 @@ namespace Assets.Student
         /// </summary>
         protected override void OnGUI()
         {
-            if (Assets.Teacher.scripts.presentation.state == 26)
+            if (Assets.Teacher.scripts.presentation.state == presentation.STUDENT_SHOW_RATING_STATE)
             {
                 if (_gameObject != null)
                 {

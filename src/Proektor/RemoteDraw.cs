@@ -1,6 +1,7 @@
 using UnityEngine;
 
 using Assets.Server;
+using AssemblyCSharp;
 using Assets.Teacher.scripts;
 using Assets.common.draw;
 using Assets.common;
@@ -136,7 +137,7 @@ namespace Assets.Proektor
             // type is discarded.
             switch (packetIn.GetReceiverType())
             {
-                case 1:
+                case TestsSession.RECEIVER_PROJECTOR:
                     {
                         lock (m_drawTeacherHandlers)
                         {
@@ -144,7 +145,7 @@ namespace Assets.Proektor
                         }
                         break;
                     }
-                case 3:
+                case TestsSession.RECEIVER_PROJECTOR_AND_TEACHER:
                     {
                         lock (m_drawStudentsHandlers)
                         {

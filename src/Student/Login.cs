@@ -84,7 +84,7 @@ namespace Assets.Student
             Login.userName = aName;
             // Role 2 is the student; the other paths use 1 for the teacher, 3 for the projector
             // and 4 for the uploader.
-            participator = Participator.GetInstance(2, key, aName);
+            participator = Participator.GetInstance(TestsSession.TYPE_STUDENT, key, aName);
 
 			// The handlers are wired before ExternalConnect, so no packets arriving right after
 			// connect are missed.
@@ -109,7 +109,7 @@ namespace Assets.Student
             evOnLoginSuccess = aLoginSuccess;
             evOnLoginError = aLoginFailed;
 
-            Login.participator = Participator.GetInstance(4, 0, string.Empty);
+            Login.participator = Participator.GetInstance(TestsSession.TYPE_UPLOADER, 0, string.Empty);
         }
 
         public static void ConnectUploader()
@@ -136,7 +136,7 @@ namespace Assets.Student
             int key = ConvertKey(aKey);
             if (key == 0) return;
 
-            participator = Participator.GetInstance(1, key, string.Empty);
+            participator = Participator.GetInstance(TestsSession.TYPE_TEACHER, key, string.Empty);
 
 			QuestionStateHandler.Instance.SetHandlersToParticipator();
 			BinaryStateManager.Instance.Update();
@@ -166,7 +166,7 @@ namespace Assets.Student
             evOnLoginError = aLoginFailed;
 
             // A key of 0 asks the server to issue one, and OnSetKey then stores the issued key.
-            participator = Participator.GetInstance(1, 0, string.Empty);
+            participator = Participator.GetInstance(TestsSession.TYPE_TEACHER, 0, string.Empty);
 
 			QuestionStateHandler.Instance.SetHandlersToParticipator();
 			BinaryStateManager.Instance.Update();
@@ -204,7 +204,7 @@ namespace Assets.Student
             bLoginSuccess = false;
             UnityEngine.Debug.Log("ConnectProjector");
 
-            participator = Participator.GetInstance(3, 0, string.Empty);
+            participator = Participator.GetInstance(TestsSession.TYPE_PROJECTER, 0, string.Empty);
 
             ProektorManager.Instance.SetAppHandlers();
 			QuestionStateHandler.Instance.SetHandlersToParticipator();
@@ -234,7 +234,7 @@ namespace Assets.Student
             int key = ConvertKey(aKey);
             if (key == 0) return;
 
-            participator = Participator.GetInstance(3, key, string.Empty);
+            participator = Participator.GetInstance(TestsSession.TYPE_PROJECTER, key, string.Empty);
 
             ProektorManager.Instance.SetAppHandlers();
 			QuestionStateHandler.Instance.SetHandlersToParticipator();

@@ -50,7 +50,7 @@ namespace Assets.Student
             testsSession.SendBinaryStateOperation(
                 binaryStateBuilder.GetBuffer(),
                 binaryStateBuilder.GetBufferSize(),
-                false, "test_" + aQuestion + "_answer_" + aQuestionID, 3);
+                false, "test_" + aQuestion + "_answer_" + aQuestionID, TestsSession.RECEIVER_PROJECTOR_AND_TEACHER);
 
         }
 
@@ -60,7 +60,7 @@ namespace Assets.Student
         public void OnBinaryStateChanged(object sender, EventArgs e)
         {
             Server.BinaryStateChangedIn evetArgs = (Server.BinaryStateChangedIn)sender;
-            if (evetArgs.GetReceiverType() != 1)
+            if (evetArgs.GetReceiverType() != TestsSession.RECEIVER_PROJECTOR)
             {
                 return;
             }

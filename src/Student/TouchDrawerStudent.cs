@@ -41,10 +41,10 @@ namespace Assets.Student
             if (m_drawHandler.HasTouchState() == false)
                 return;
 
-            List <DrawState> m_changedState = m_drawHandler.GetFullState();
+            List <DrawState> changedStates = m_drawHandler.GetFullState();
 
             TestsSession testsSession = m_participator.GetTestsSession();
-            BinaryStateGenerator binaryStateBuilder = new BinaryStateGenerator(m_changedState);
+            BinaryStateGenerator binaryStateBuilder = new BinaryStateGenerator(changedStates);
 
             // The key has the form "test_<question>_answer_<id>".
             testsSession.SendBinaryStateOperation(
@@ -59,27 +59,27 @@ namespace Assets.Student
         /// </summary>
         public void OnBinaryStateChanged(object sender, EventArgs e)
         {
-            Server.BinaryStateChangedIn evetArgs = (Server.BinaryStateChangedIn)sender;
-            if (evetArgs.GetReceiverType() != TestsSession.RECEIVER_PROJECTOR)
+            Server.BinaryStateChangedIn packetIn = (Server.BinaryStateChangedIn)sender;
+            if (packetIn.GetReceiverType() != TestsSession.RECEIVER_PROJECTOR)
             {
                 return;
             }
 
             Update();
 
-            BinaryStateParser testmp = new BinaryStateParser(evetArgs.GetData(), 0, (int)evetArgs.GetSize());
+            BinaryStateParser parser = new BinaryStateParser(packetIn.GetData(), 0, (int)packetIn.GetSize());
             // On a failed parse the current drawing is left unchanged.
-            bool res = testmp.Analyse();
+            bool res = parser.Analyse();
             if (res == false)
             {
                 UnityEngine.Debug.Log("TouchDrawerStudent OnBinaryStateChanged analyse is false");
                 return;
             }
-            List<DrawState> forCreateStateChange = testmp.GetStates();
+            List<DrawState> states = parser.GetStates();
             // A fresh handler holds only the received states, so the drawing is replaced, not
             // merged.
             DrawHandler newHandler = new DrawHandler();
-		    newHandler.AddUpdate(forCreateStateChange);
+		    newHandler.AddUpdate(states);
 
             m_drawingTarget.ChangeAndUpdateDrawHandler(newHandler);
         }

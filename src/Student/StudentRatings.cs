@@ -12,7 +12,7 @@ namespace Assets.Student
     /// </summary>
     public class StudentRatings : RatingsBase
     {
-        GameObject _gameObject;
+        GameObject _verticalLine;
 
         /// <summary>
         /// The scaler and back skin are assigned before base.Start so the base setup sees them;
@@ -34,7 +34,7 @@ namespace Assets.Student
 			m_rectAlphaBtn.y = 1;
 
             // May be null when no object of that name is in the scene; OnGUI checks for that.
-            _gameObject = GameObject.Find("verticalLine");
+            _verticalLine = GameObject.Find("verticalLine");
         }
 
         /// <summary>
@@ -136,17 +136,17 @@ namespace Assets.Student
         {
             if (Assets.Teacher.scripts.presentation.state == presentation.STUDENT_SHOW_RATING_STATE)
             {
-                if (_gameObject != null)
+                if (_verticalLine != null)
                 {
-                    _gameObject.GetComponent<GUITexture>().enabled = false;
+                    _verticalLine.GetComponent<GUITexture>().enabled = false;
                 }
                 base.OnGUI();
             }
             else
             {
-                if (_gameObject != null)
+                if (_verticalLine != null)
                 {
-                    _gameObject.GetComponent<GUITexture>().enabled = true;
+                    _verticalLine.GetComponent<GUITexture>().enabled = true;
                 }
             }
         }

@@ -120,7 +120,7 @@ namespace Assets.Student
             }
             m_scaleObjects = new ScaleObjects();
             m_scaleObjects.m_objectsList.Add(GameObject.Find("SlideObject").GetComponent<SlideImage>());
-            m_scaleObjects.m_objectsList.Add(GameObject.Find("RemoteDrawObject").GetComponent<global::Assets.Teacher.scripts.ResultsDrawer>());
+            m_scaleObjects.m_objectsList.Add(GameObject.Find("RemoteDrawObject").GetComponent<ResultsDrawer>());
             m_scaleObjects.m_objectsList.Add(GameObject.Find("touchDraw").GetComponent<TouchDrawerStudent>());
             m_scaleObjects.m_objectsList.Add(stickersBoard.GetComponent<StickersManager>().canvas);
             m_scaleObjects.m_objectsList.Add(stickersBoard.GetComponent<StickersManager>().sticker);
@@ -472,7 +472,7 @@ namespace Assets.Student
                 }
                 else
                 {
-                    GameObject.Find("RemoteTouchPointer").GetComponent<global::Assets.Proektor.TouchPointerProjector>().SetEnabled(false);
+                    GameObject.Find("RemoteTouchPointer").GetComponent<TouchPointerProjector>().SetEnabled(false);
                 }
 
                 // Rescaling of the slide is held back while drawing or while a notice is open.

@@ -136,7 +136,7 @@ namespace Assets.Student
             int key = ConvertKey(aKey);
             if (key == 0) return;
 
-            participator = Participator.GetInstance(TestsSession.TYPE_TEACHER, key, string.Empty);
+            participator = Participator.GetInstance(1, key, string.Empty);
 
 			QuestionStateHandler.Instance.SetHandlersToParticipator();
 			BinaryStateManager.Instance.Update();
@@ -166,7 +166,7 @@ namespace Assets.Student
             evOnLoginError = aLoginFailed;
 
             // A key of 0 asks the server to issue one, and OnSetKey then stores the issued key.
-            participator = Participator.GetInstance(TestsSession.TYPE_TEACHER, 0, string.Empty);
+            participator = Participator.GetInstance(1, 0, string.Empty);
 
 			QuestionStateHandler.Instance.SetHandlersToParticipator();
 			BinaryStateManager.Instance.Update();

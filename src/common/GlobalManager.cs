@@ -64,7 +64,7 @@ public class GlobalManager
             FirstFullLoginStateReceived = false;
             FirstAbortedQuestionReceived = false;
 
-            Participator.KillInstanceIfNeeded(5);
+            Participator.KillInstanceIfNeeded(TestsSession.TYPE_RESET);
             ResLoader.KillInstanceIfNeeded();
 
             // The participator reference is dropped after Participator.KillInstanceIfNeeded, so

@@ -293,7 +293,7 @@ namespace Assets.common
             {
                 // An existing controller is kept; otherwise it is looked up by object name.
                 m_QuizzesListController = m_QuizzesListController ?? GameObject.Find("QuizzesTotals").GetComponent<QuizzesListController>();
-                m_sendTotalsMode = 1;
+                m_sendTotalsMode = CSender.SAVE_MODE;
             }
             // The delegate is stored so OnDestroy unsubscribes the same instance.
             m_questionStarted = new EventHandler(OnQuestionStarted);
@@ -375,7 +375,7 @@ namespace Assets.common
         protected void OnQuestionStarted(object sender, EventArgs e)
         {
             Debug.Log(DateTime.Now + "____________OnQuestionStarted____________");
-            if (presentation.state == 26)
+            if (presentation.state == presentation.STUDENT_SHOW_RATING_STATE)
             {
                 SlideLoaderStudent.OnQuestionStarted(sender);
 
@@ -459,9 +459,9 @@ namespace Assets.common
 
         private bool CanShowRating()
         {
-            if (presentation.state == 5 
-                || presentation.state == 16
-                || presentation.state == 26) return true;
+            if (presentation.state == presentation.TEACHER_QUESTION_SHOW_RATING_STATE 
+                || presentation.state == presentation.PROJECTOR_SHOW_RATING_STATE
+                || presentation.state == presentation.STUDENT_SHOW_RATING_STATE) return true;
             if (presentationLeftPanel.bActRating) return true;
             return false;
         }
@@ -530,7 +530,7 @@ namespace Assets.common
                     presentationLeftPanel.bActRating = false;
                     BinaryStateGenerator binaryState = GameObject.Find("teachDraw").GetComponent<TeachDrawer>().GetFullBinaryState();
                     Participator.Instance.GetTestsSession().SendTecherSelectedZonesBinaryState(binaryState.GetBuffer(), binaryState.GetBufferSize());
-                    presentation.state = 32;
+                    presentation.state = presentation.TEACHER_QUESTION_SHOW_RESULT_STATE;
                 }
 
                 //корректировка положения контролов, так как добавляется еще кнопка "Последние ответы"
@@ -1054,10 +1054,10 @@ namespace Assets.common
                         presentationLeftPanel.bActRating = false;
                         // The question state is only left when a question was active in this
                         // state. Then drawing is re-enabled and the current slide is sent again.
-                        if (presentationLeftPanel.bActQuestion && presentation.state == 5)
+                        if (presentationLeftPanel.bActQuestion && presentation.state == presentation.TEACHER_QUESTION_SHOW_RATING_STATE)
                         {
                             presentationLeftPanel.bActQuestion = false;
-                            presentation.state = 0;
+                            presentation.state = presentation.TEACHER_START_STATE;
                             GameObject.Find("touchDraw").GetComponent<TouchDrawerTeacher>().SetEnabled(true);
                             Participator.Instance.GetTestsSession().SendShowSlide(presentation.currentSlidePath);
                         }

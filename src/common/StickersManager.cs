@@ -358,7 +358,7 @@ namespace Assets.common {
 
             // State 104 ends the test: it restores the create button and resets the background and
             // window flags so the next test rebuilds them.
-            if (m_isStickerTest && presentation.state == 104 && createStickerButton != null)
+            if (m_isStickerTest && presentation.state == presentation.STUDENT_START_STATE && createStickerButton != null)
             {
                 if (createStickerButton != null) {
                     createStickerButton.SetActive(true);
@@ -429,7 +429,7 @@ namespace Assets.common {
         /// </summary>
         public void ShowLeaderboard()
         {
-            presentation.state = 3;
+            presentation.state = presentation.TEACHER_QUESTION_END_STATE;
             List<string> STICKERIDs = new List<string>();
             int numberOfStickers = 0;
             _mParticipator.GetTestsSession().SendStickerTestShowAnswers(false);
@@ -467,7 +467,7 @@ namespace Assets.common {
 
             }
             // State passes through 3 and 32 before ending at 5.
-            presentation.state = 32;
+            presentation.state = presentation.TEACHER_QUESTION_SHOW_RESULT_STATE;
 
             m_isStickerTest = false;
             presentationLeftPanel.bActStickers = false;
@@ -478,7 +478,7 @@ namespace Assets.common {
             bottomStickerQuizPanel.SetActive(false);
             topStickerQuizPanel.SetActive(false);
 
-            presentation.state = 5;
+            presentation.state = presentation.TEACHER_QUESTION_SHOW_RATING_STATE;
         }
 
 

@@ -414,7 +414,7 @@ namespace Assets.common
                 0);
 
             //Устанавливаем позицию
-            (m_rt as RectTransform).position = this.m_position;
+            m_rt.position = this.m_position;
         }
 
         /// <summary>
@@ -423,7 +423,7 @@ namespace Assets.common
         /// <returns>Вернёт позицию стикера</returns>
         public Vector3 GetPosition()
         {
-            return m_position = (m_rt as RectTransform).position;
+            return m_position = m_rt.position;
         }
 
         /// <summary>
@@ -494,11 +494,11 @@ namespace Assets.common
         {
 
             // Kinematic exactly while any edge of the sticker is outside the allowed area.
-            m_rb2d.isKinematic = (Screen.width < (m_rt as RectTransform).position.x + m_rt.rect.width ||
-                Screen.height - m_heightTopPanelOffset < (m_rt as RectTransform).position.y + m_rt.rect.height ||
-                (m_rt as RectTransform).position.x - m_widthLeftPanelOffset < 0 ||
-                (m_rt as RectTransform).position.y < 0); ;
-            m_position = (m_rt as RectTransform).position;
+            m_rb2d.isKinematic = (Screen.width < m_rt.position.x + m_rt.rect.width ||
+                Screen.height - m_heightTopPanelOffset < m_rt.position.y + m_rt.rect.height ||
+                m_rt.position.x - m_widthLeftPanelOffset < 0 ||
+                m_rt.position.y < 0); ;
+            m_position = m_rt.position;
         }
 
 
@@ -523,16 +523,16 @@ namespace Assets.common
             {
                 // A move is taken only if the whole sticker stays strictly inside the area after
                 // it; otherwise the drag step is dropped, not clamped.
-                if (Screen.width > (m_rt as RectTransform).position.x + eventData.delta.x + m_rt.rect.width &&
-                    Screen.height - m_heightTopPanelOffset > (m_rt as RectTransform).position.y + eventData.delta.y + m_rt.rect.height &&
-                    (m_rt as RectTransform).position.x + eventData.delta.x - m_widthLeftPanelOffset > 0 &&
-                    (m_rt as RectTransform).position.y + eventData.delta.y > 0)
+                if (Screen.width > m_rt.position.x + eventData.delta.x + m_rt.rect.width &&
+                    Screen.height - m_heightTopPanelOffset > m_rt.position.y + eventData.delta.y + m_rt.rect.height &&
+                    m_rt.position.x + eventData.delta.x - m_widthLeftPanelOffset > 0 &&
+                    m_rt.position.y + eventData.delta.y > 0)
                 {
-                    (m_rt as RectTransform).position += new Vector3(eventData.delta.x, eventData.delta.y, 0);
+                    m_rt.position += new Vector3(eventData.delta.x, eventData.delta.y, 0);
 
                     // Unlike SetPosition, this stores the position with both panel offsets
                     // removed.
-                    m_position = new Vector3((m_rt as RectTransform).position.x - m_widthLeftPanelOffset, (m_rt as RectTransform).position.y - m_heightTopPanelOffset, 0);
+                    m_position = new Vector3(m_rt.position.x - m_widthLeftPanelOffset, m_rt.position.y - m_heightTopPanelOffset, 0);
 
                     // Sends the state on every accepted drag step, not only when the drag ends.
                     m_participator.GetTestsSession().SendSticker(GetStickerInfo());
@@ -540,14 +540,14 @@ namespace Assets.common
             }
             else if (m_participator.GetStudent().GetName() == GetAuthor() && StickersManager.m_isStickerTest != true)
             {
-                if (Screen.width > (m_rt as RectTransform).position.x + eventData.delta.x + m_rt.rect.width &&
-                    Screen.height - m_heightTopPanelOffset > (m_rt as RectTransform).position.y + eventData.delta.y + m_rt.rect.height &&
-                    (m_rt as RectTransform).position.x + eventData.delta.x - m_widthLeftPanelOffset > 0 &&
-                    (m_rt as RectTransform).position.y + eventData.delta.y > 0)
+                if (Screen.width > m_rt.position.x + eventData.delta.x + m_rt.rect.width &&
+                    Screen.height - m_heightTopPanelOffset > m_rt.position.y + eventData.delta.y + m_rt.rect.height &&
+                    m_rt.position.x + eventData.delta.x - m_widthLeftPanelOffset > 0 &&
+                    m_rt.position.y + eventData.delta.y > 0)
                 {
-                    (m_rt as RectTransform).position += new Vector3(eventData.delta.x, eventData.delta.y, 0);
+                    m_rt.position += new Vector3(eventData.delta.x, eventData.delta.y, 0);
 
-                    m_position = new Vector3((m_rt as RectTransform).position.x - m_widthLeftPanelOffset, (m_rt as RectTransform).position.y - m_heightTopPanelOffset, 0);
+                    m_position = new Vector3(m_rt.position.x - m_widthLeftPanelOffset, m_rt.position.y - m_heightTopPanelOffset, 0);
 
                     m_participator.GetTestsSession().SendSticker(GetStickerInfo());
                 }

@@ -436,7 +436,7 @@ public class GlobalManager
 
 		// Diagonal in inches from pixel size over dpi. For example, 1920x1080 at 96 dpi gives 20 x
 		// 11.25 inches, so about 22.9.
-		m_diagonalInInch = (float)Mathf.Sqrt( Mathf.Pow( Screen.width / Screen.dpi, 2 ) +
+		m_diagonalInInch = Mathf.Sqrt( Mathf.Pow( Screen.width / Screen.dpi, 2 ) +
 		                                      Mathf.Pow( Screen.height / Screen.dpi, 2 ) );
 		Debug.Log( "diagonalInInch = "+m_diagonalInInch );
 		Debug.Log( "Screen.dpi = "+Screen.dpi );

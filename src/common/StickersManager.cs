@@ -321,11 +321,11 @@ namespace Assets.common {
             // The start point is the centre of the area left after the left and top panels; for
             // example an 1920x1080 screen with a 320 panel and a 80 top bar gives x = 790, y =
             // 500.
-            float newCanvasWidth_pix = (float) (Screen.width - presentationLeftPanel.GetLeftPanelScaledWidth());
+            float newCanvasWidth_pix = Screen.width - presentationLeftPanel.GetLeftPanelScaledWidth();
             float newCanvasHeight_pix = (float) (Screen.height - presentationTopPanel.GeTopPanelHeight());
 
-            _newX = (float) (newCanvasWidth_pix / 2 - _OFFSET_X);
-            _newY = (float) (newCanvasHeight_pix / 2);
+            _newX = newCanvasWidth_pix / 2 - _OFFSET_X;
+            _newY = newCanvasHeight_pix / 2;
             Initialization();
         }
 

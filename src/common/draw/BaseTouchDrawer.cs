@@ -153,8 +153,8 @@ namespace Assets.common.draw {
 
             // Horizontal margin is 10% of the width scaled by height/width, which equals 10% of
             // the height; a 200x40 button gets 4 px on each side, the same as vertically.
-            int moveRight = (int) (((float) aBtnRect.xMax - (float) aBtnRect.xMin) * IGNORE_BUTTON_MARGIN_DIFFERENCE * ((float) aBtnRect.height / (float) aBtnRect.width));
-            int moveUp = (int) (((float)aBtnRect.yMax - (float)aBtnRect.yMin) * IGNORE_BUTTON_MARGIN_DIFFERENCE);
+            int moveRight = (int) ((aBtnRect.xMax - aBtnRect.xMin) * IGNORE_BUTTON_MARGIN_DIFFERENCE * (aBtnRect.height / aBtnRect.width));
+            int moveUp = (int) ((aBtnRect.yMax - aBtnRect.yMin) * IGNORE_BUTTON_MARGIN_DIFFERENCE);
 
             m_ignoreRect.xMin = aBtnRect.xMin - moveRight;
             m_ignoreRect.xMax = aBtnRect.xMax + moveRight;

@@ -251,10 +251,10 @@ namespace Assets.common
 			else
 			{
 				// Non-modal popups only get a 3-unit scaled frame around themselves.
-				int sep = scl.GetScaleX(ANCHOR.LEFT, 3);
-				int sep2 = scl.GetScaleY(ANCHOR.TOP, 3);
-				rectZastavka = new Rect(popupWndRect.x - sep, popupWndRect.y - sep2,
-										popupWndRect.width + 2 * sep, popupWndRect.height + 2 * sep2);
+				int sepX = scl.GetScaleX(ANCHOR.LEFT, 3);
+				int sepY = scl.GetScaleY(ANCHOR.TOP, 3);
+				rectZastavka = new Rect(popupWndRect.x - sepX, popupWndRect.y - sepY,
+										popupWndRect.width + 2 * sepX, popupWndRect.height + 2 * sepY);
 			}
 		} //InitializeBase
 

@@ -161,11 +161,11 @@ namespace Assets.common
                     m_quizTotalsSelectedLecturesList.Clear();
                 }
 
-                foreach (var selectedLectureQuizInfo in selectedLecturesList)
+                foreach (var selectedLectureID in selectedLecturesList)
                 {
                     // Find gives a default struct (id 0, null strings) when an id is missing, and
                     // that default is still added to the result.
-                    quizTotalsLecturesList quizTotalsLecturesListByKey = m_quizTotalsLecturesList.Find(selectedLecture => selectedLecture.lectureID == selectedLectureQuizInfo);
+                    quizTotalsLecturesList quizTotalsLecturesListByKey = m_quizTotalsLecturesList.Find(selectedLecture => selectedLecture.lectureID == selectedLectureID);
                     m_quizTotalsSelectedLecturesList.Add(quizTotalsLecturesListByKey);
                 }
 

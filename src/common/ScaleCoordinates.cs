@@ -83,14 +83,14 @@ namespace Assets.common
 		{
 			screenWidth = aW;
 			screenHeight = aH;
-			float bw1;
-			float bh2;
-			bw1 = m_balansW = (float)aW / (float)baseScreenWidth;
-			bh2 = m_balansH = (float)aH / (float)baseScreenHeight;
+			float balansW;
+			float balansH;
+			balansW = m_balansW = (float)aW / (float)baseScreenWidth;
+			balansH = m_balansH = (float)aH / (float)baseScreenHeight;
 
 			// balans by proporsion
-			scaleProportion(ref bw1, ref bh2);
-			balansByProportion = bw1;
+			scaleProportion(ref balansW, ref balansH);
+			balansByProportion = balansW;
 		}
 
 		public bool IsNeedBalans()

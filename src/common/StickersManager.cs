@@ -384,10 +384,10 @@ namespace Assets.common {
                 else
                 {
                     GameObject slideObj = GameObject.Find("SlideObject");
-                    Texture2D text = slideObj.transform.GetComponent<GUITexture>().texture as Texture2D;
+                    Texture2D slideTexture = slideObj.transform.GetComponent<GUITexture>().texture as Texture2D;
                     // Sprite.Create builds a new sprite from the slide texture each time a mode 2
                     // test starts.
-                    backGroundStickerObj.transform.GetComponent<Image>().sprite = Sprite.Create(text, new Rect(0.0f, 0.0f, text.width, text.height), new Vector2(text.width / 2, text.height / 2), 100.0f);
+                    backGroundStickerObj.transform.GetComponent<Image>().sprite = Sprite.Create(slideTexture, new Rect(0.0f, 0.0f, slideTexture.width, slideTexture.height), new Vector2(slideTexture.width / 2, slideTexture.height / 2), 100.0f);
                 }
                 backGroundShown = true;
 

@@ -158,6 +158,9 @@ namespace Assets.Proektor
                     Login.participator.Update();
                 if (Login.bLoginError != LoginError.NO_ERROR)
                 {
+                    // As on the student's login screen: the refused session is no longer pumped, so it
+                    // does not dial the same key again.
+                    Login.participator = null;
                     m_pinWnd.Show();
                     PreloaderCenter.visible = false;
                 }

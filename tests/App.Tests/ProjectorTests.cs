@@ -69,6 +69,25 @@ namespace App.Tests
 			Assert.True(Shows("Pin: <b>" + key + "</b>"));
 			Rejoin(key);
 			Assert.True(Shows("Pin: <b>" + key + "</b>"));
+
+			// A key another projector holds is refused, and the refused projector does not dial it again by itself:
+			// after 12 s, the holder, which left at once, joins its own key again.
+			Click("Teacher/img/login/b_exit");
+			Click("OK");
+			Assert.True(Stage.Until(() => Application.loadedLevelName == ProjectorScenes.ProectorKey));
+			Engine.RunFor(0.2f);
+			StudentTests.Lesson holder = new StudentTests.Lesson();
+			Engine.Click(512, 377);
+			Engine.Type(holder.Key.ToString());
+			Click("Join");
+			Assert.True(Stage.Until(() => Login.bLoginError == LoginError.PROJECTOR_LOGGED_ALREADY));
+			Engine.RunFor(0.2f);
+			holder.Dispose();
+			// Frames 6 s apart, as in a stalled app: both 5 s marks of the refused session pass in one frame.
+			Assert.False(Engine.RunUntil(() => Application.loadedLevelName != ProjectorScenes.ProectorKey, 12, 6));
+			Assert.True(Shows("Join"));
+			using (StudentTests.Lesson again = new StudentTests.Lesson(holder.Key))
+				Assert.Equal(LoginError.NO_ERROR, again.Got(0)[0][0]);
 		}
 
 		/// <summary>Out through the top panel's exit, and back in by the key.</summary>

@@ -29,8 +29,9 @@ namespace App.Tests
 	public sealed class StudentTests : IDisposable
 	{
 		/// <summary>The lesson: a projector's connection (handshake type 3, code 0, GET_KEY) that shows the demo slides
-		/// and keeps every frame the server sends it; with a key and a name, another student's device in it.</summary>
-		sealed class Lesson : IDisposable
+		/// and keeps every frame the server sends it; with a key alone, that projector back in it; with a key and a name,
+		/// another student's device in it.</summary>
+		internal sealed class Lesson : IDisposable
 		{
 			readonly TcpClient m_client = new TcpClient("localhost", 80);
 			readonly List<(int type, byte[] body)> m_frames = new List<(int, byte[])>();
@@ -42,10 +43,11 @@ namespace App.Tests
 				byte[] uuid = new byte[100];
 				device.Select(c => (byte)c).ToArray().CopyTo(uuid, 0);
 				Send(254, b => { b.Add(38739); b.Add(name == null ? 3 : 2); b.Add(key); b.Add(1); b.AddArray(uuid); b.Add(-1); b.Add(-100 + (device + key + device + "-1").Sum(c => (byte)c)); });
-				Send(name == null ? 2 : 1, b => { if (name == null) b.Add(0); else b.AddUnicode(name); });
+				if (key == 0 || name != null)
+					Send(name == null ? 2 : 1, b => { if (name == null) b.Add(0); else b.AddUnicode(name); });
 				new Thread(Read) { IsBackground = true }.Start();
-				Assert.True(SpinWait.SpinUntil(() => Got(name == null ? 2 : 0).Count > 0, 10000));
-				if (name == null)
+				Assert.True(SpinWait.SpinUntil(() => Got(key == 0 ? 2 : 0).Count > 0, 10000));
+				if (key == 0)
 					Assert.True(new DataReader(Got(2)[0]).Read(ref Key));
 			}
 

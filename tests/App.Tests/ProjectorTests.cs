@@ -59,9 +59,7 @@ namespace App.Tests
 		[Fact]
 		public void P1_OpensALessonAndShowsItsKeyOrJoinsOneByItsKey()
 		{
-			Engine.Click(512, 377);
-			Engine.Type("1234");
-			Click("Join");
+			Join("1234");
 			Assert.True(Shows("It is an unknown pin"));
 
 			Open();
@@ -72,14 +70,9 @@ namespace App.Tests
 
 			// A key another projector holds is refused, and the refused projector does not dial it again by itself:
 			// after 12 s, the holder, which left at once, joins its own key again.
-			Click("Teacher/img/login/b_exit");
-			Click("OK");
-			Assert.True(Stage.Until(() => Application.loadedLevelName == ProjectorScenes.ProectorKey));
-			Engine.RunFor(0.2f);
+			Exit();
 			StudentTests.Lesson holder = new StudentTests.Lesson();
-			Engine.Click(512, 377);
-			Engine.Type(holder.Key.ToString());
-			Click("Join");
+			Join(holder.Key.ToString());
 			Assert.True(Stage.Until(() => Login.bLoginError == LoginError.PROJECTOR_LOGGED_ALREADY));
 			Engine.RunFor(0.2f);
 			holder.Dispose();
@@ -90,16 +83,28 @@ namespace App.Tests
 				Assert.Equal(LoginError.NO_ERROR, again.Got(0)[0][0]);
 		}
 
-		/// <summary>Out through the top panel's exit, and back in by the key.</summary>
-		static void Rejoin(string key)
+		/// <summary>Out through the top panel's exit, to the key screen.</summary>
+		static void Exit()
 		{
 			Click("Teacher/img/login/b_exit");
 			Click("OK");
 			Assert.True(Stage.Until(() => Application.loadedLevelName == ProjectorScenes.ProectorKey));
 			Engine.RunFor(0.2f);
+		}
+
+		/// <summary>The key typed in the pin window, and Join.</summary>
+		static void Join(string key)
+		{
 			Engine.Click(512, 377);
 			Engine.Type(key);
 			Click("Join");
+		}
+
+		/// <summary>Out through the top panel's exit, and back in by the key.</summary>
+		static void Rejoin(string key)
+		{
+			Exit();
+			Join(key);
 			Assert.True(Stage.Until(() => Application.loadedLevelName == ProjectorScenes.ProectorScene));
 			Engine.RunFor(0.2f);
 		}
